@@ -1,0 +1,77 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Builds a tree from this GameObject's hierarchy. Each child object becomes a group keyed by its
+/// name, and each AudioDataSampleBehaviour becomes a sample in its object's group.
+/// </summary>
+public class AudioManagerData : MonoBehaviour
+{
+	protected AudioNode _rootNode;
+
+	public AudioNode AudioRootNode
+	{
+		get
+		{
+			return this._rootNode;
+		}
+	}
+
+	private void Awake()
+	{
+		// The root group has an empty path and no parent.
+		this._rootNode = this.GetGroupFromGameObject(base.gameObject, string.Empty, null);
+		this._rootNode.TraverseInit();
+	}
+
+	private void OnDestroy()
+	{
+		this._rootNode.TraverseDestroy();
+	}
+
+	private void Update()
+	{
+	}
+	
+	public AudioNode GetAudioNode(string fullName)
+	{
+		// Builds the tree lazily if a lookup arrives before Awake.
+		if (this._rootNode == null)
+		{
+			this._rootNode = this.GetGroupFromGameObject(base.gameObject, string.Empty, null);
+			this._rootNode.TraverseInit();
+		}
+		// '/' and '.' both separate segments, so "SFX/Game" and "SFX.Game" resolve alike.
+		string[] array = fullName.Replace('/', '.').Split(new char[]{'.'});
+		int num = 0;
+		AudioNode parent = this.AudioRootNode;
+		for (; num < array.Length; num++)
+		{
+			if (!parent.Childs.TryGetValue(array[num], out parent))
+			{
+				// A missing segment anywhere makes the whole lookup return null.
+				parent = null;
+				break;
+			}
+		}
+		return parent;
+	}
+
+	private AudioDataGroup GetGroupFromGameObject(GameObject obj, string path, AudioDataGroup parent)
+	{
+		AudioDataGroup audioDataGroup = new AudioDataGroup();
+		audioDataGroup.Parent = parent;
+		foreach (Transform transform in obj.transform)
+		{
+			audioDataGroup.Childs.Add(transform.name, this.GetGroupFromGameObject(transform.gameObject, path + "." + transform.name, audioDataGroup));
+		}
+		foreach (AudioDataSampleBehaviour audioDataSampleBehaviour in obj.GetComponents<AudioDataSampleBehaviour>())
+		{
+			AudioDataSample audioDataSample = new AudioDataSample(audioDataSampleBehaviour.AudioSourceRef, audioDataSampleBehaviour.AudioSourceRefBundlePath, obj, path);
+			audioDataSample.Parent = audioDataGroup;
+			audioDataGroup.Childs.Add(audioDataSample.SampleName, audioDataSample);
+			audioDataGroup.Samples.Add(audioDataSample);
+		}
+		return audioDataGroup;
+	}
+}

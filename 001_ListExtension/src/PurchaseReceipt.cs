@@ -1,0 +1,5 @@
+class PurchaseReceipt 
+{		
+	// item Id that the user is updating
+	public string ItemId;
+}

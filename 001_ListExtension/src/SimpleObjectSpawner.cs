@@ -1,0 +1,6 @@
+/// <summary>
+/// A concrete non-generic type, so Unity can add and serialize it as a component.
+/// </summary>
+public class SimpleObjectSpawner : Spawner<SimpleObjectSpawnable> {
+	
+}
