@@ -405,6 +405,66 @@ public class AudioManager : ManagerSingleton<AudioManager>
 		return this._audioManagerData.GetAudioNode(fullName);
 	}
 
+	/// <summary>
+	/// True when a sample at or below the node at fullName comes from a bundle rather than from the
+	/// build.
+	/// </summary>
+	public bool IsCompressed(string fullName)
+	{
+		List<AudioDataSample> samples = new List<AudioDataSample>();
+		AudioManager.CollectSamples(this.GetAudioNode(fullName), samples);
+		return samples.Exists(x => !string.IsNullOrEmpty(x.BundlePath));
+	}
+
+	/// <summary>
+	/// The samples at or below the node at fullName that still have to be loaded from their bundle:
+	/// what a loading bar waits for. Empty when the node does not exist.
+	/// </summary>
+	public List<AudioDataSample> GetContextSamplesForLoadingBar(string fullName)
+	{
+		AudioNode node = this.GetAudioNode(fullName);
+		AudioManager.DebugError(node == null, string.Format("no audio node at path {0}", fullName));
+		List<AudioDataSample> samples = new List<AudioDataSample>();
+		AudioManager.CollectSamples(node, samples);
+		return samples.FindAll(x => !x.IsLoaded && !string.IsNullOrEmpty(x.BundlePath));
+	}
+
+	/// <summary>
+	/// Loads the sample's bundle; on success the AudioSource of the bundle's prefab becomes the
+	/// sample's template before onLoaded runs.
+	/// </summary>
+	public void LoadSample(AudioDataSample sample, BundleInfo.OnBundleLoadSucceededDelegate onLoaded, BundleInfo.OnBundleLoadFailedDelegate onFailed)
+	{
+		UnityService<BundleDownloadManager>.Instance.LoadBundle(sample.BundlePath, false,
+			delegate(BundleInfo bundleInfo, object customData)
+			{
+				GameObject prefab = bundleInfo.Asset as GameObject;
+				if (prefab != null)
+				{
+					sample.AudioSourceRef = prefab.GetComponent<AudioSource>();
+				}
+				onLoaded(bundleInfo, customData);
+			},
+			onFailed, sample);
+	}
+
+	private static void CollectSamples(AudioNode node, List<AudioDataSample> samples)
+	{
+		if (node == null)
+		{
+			return;
+		}
+		AudioDataSample sample = node as AudioDataSample;
+		if (sample != null)
+		{
+			samples.Add(sample);
+		}
+		foreach (AudioNode child in node.Childs.Values)
+		{
+			AudioManager.CollectSamples(child, samples);
+		}
+	}
+
 	public void RegisterAudioSample(AudioSamplePlayer sample)
 	{
 		this._audioSamples.Add(sample);

@@ -87,7 +87,7 @@ public class BaseCapsule : MonoBehaviour
         if (IsDownloading)
         {
             // The ratio comes from the shared AmpsWrapper, not from this capsule's BundleID.
-            _downloadProgress = ManagerSingletonPlugins<AmpsWrapper>.Instance.CurrentDownloadRatio;
+            _downloadProgress = ManagerSingletonPlugins<AmpsWrapper>.Instance.CurrentDownloadRatio / 100.0f;
 
             //eviter le 0 car sinon la slider met la largeur fixe a 0
             //barre de progression minimal pendant le loading amps

@@ -34,6 +34,7 @@ public class GameCenterData : ScriptableObject {
 		ScareFrosh,
 		Scare220,
 		Scare330,
+		GoodAtRemembering,
 	}
 
 	[System.Serializable]

@@ -140,7 +140,7 @@ public class LevelSelect : UIWindow {
         UpdateInterfaceValues();
 
 		// preload loading screen, it's missing in many levels
-        UnityService<BundleDownloadManager>.Instance.LoadBundle("Image_Background_Loading", false);
+        UnityService<BundleDownloadManager>.Instance.LoadBundle("Image_Background_Loading", false, null, null, null);
     
         LittleCard.OnLittleCardClicked += new LittleCard.OnLittleCardClickedHandler(OnLittleCardClicked);
 

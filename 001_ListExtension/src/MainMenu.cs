@@ -94,7 +94,7 @@ public class MainMenu : UIWindow
 		QualityManager.Instantiate();
 		CrittersismPlugin.Instance.Init();
 
-		BundleDownloadManager.Instance.LoadBundle( "Image_Background_Loading", false );
+		BundleDownloadManager.Instance.LoadBundle( "Image_Background_Loading", false, null, null, null );
 
 		LittleCard.OnLittleCardClicked += OnLittleCardClicked;
 		// Spawn the selected character

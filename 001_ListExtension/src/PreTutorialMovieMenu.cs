@@ -11,7 +11,7 @@ public class PreTutorialMovieMenu : GenericMovieMenu
 
 	/// <summary>
 	/// Indexed by (int)GameManager.Minigame, so the order must follow that enum, with one entry per
-	/// minigame below COUNT.
+	/// minigame below Count.
 	/// </summary>
 	private static string[] _tutorialMovies = new string[] 
 	{ 
@@ -38,7 +38,7 @@ public class PreTutorialMovieMenu : GenericMovieMenu
 
     public static string GetTutorialMovieName(GameManager.Minigame minigame)
 	{
-		DebugTools.Assert(minigame < GameManager.Minigame.COUNT, 
+		DebugTools.Assert(minigame < GameManager.Minigame.Count, 
 		                  string.Format("PreTutorialMovieMenu - GetTutorialMovie() Invalid GameManager.CurrentMinigame {0}\n", minigame));
 		return _tutorialMovies[(int)minigame];
 	}

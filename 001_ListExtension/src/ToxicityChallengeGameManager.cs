@@ -637,8 +637,8 @@ public class ToxicityChallengeGameManager : GameManager
             if (!ManagerSingleton<AssetsSceneManager>.Instance.AssetsDatas.ContainsKey(p.Key))
             {
                 bool finished = false;
-                BundleDependencyNames dependencies = new BundleDependencyNames();
-                dependencies.Add(p.Value.BundleInfo.BundleName);
+                BundleDependencyNames dependencies = new GameObject("BundleDependencyNames").AddComponent<BundleDependencyNames>();
+                dependencies.BundlesDependencies.Add(p.Value.BundleInfo.BundleName);
                 // Both callbacks set finished, so the wait below ends whether the load succeeds or
                 // fails.
                 p.Value.BundleInfo.Load(delegate(BundleInfo b, object o)
@@ -652,6 +652,7 @@ public class ToxicityChallengeGameManager : GameManager
                     finished = true;
                 });
                 yield return StartCoroutine(BundleDependenciesManager.LoadDependencyList(dependencies, "ToxImbalance"));
+                Destroy(dependencies.gameObject);
                 while (!finished)
                 {
                     yield return null;

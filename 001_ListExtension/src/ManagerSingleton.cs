@@ -4,13 +4,13 @@ using UnityEngine;
 /// The first instance to Awake with IsTheSingleton set becomes _instance. Later ones log an error,
 /// are demoted and still get Init.
 /// </summary>
-public class SingletonPattern<T> : MonoBehaviour where T : Component {
+public class ManagerSingleton<T> : MonoBehaviour where T : Component {
 
 	// Singleton Instantiation Management
 	protected static T _instance;
 	public bool IsTheSingleton = true;
 
-	static SingletonPattern() { }
+	static ManagerSingleton() { }
 	public static string SingletonName
 	{
 		get
@@ -20,44 +20,49 @@ public class SingletonPattern<T> : MonoBehaviour where T : Component {
 		}
 	}
 	
-	private static T Instantiate()
+	public static T Instantiate()
 	{
 		GameObject managerGo = new GameObject(SingletonName);
 		// AddComponent runs Awake right away, which stores _instance before Instance reads it.
 		return managerGo.AddComponent<T>();
 	}
 	
-	public static bool IsValid() { return SingletonPattern<T>._instance != null; }
+	public static bool IsValid() { return ManagerSingleton<T>._instance != null; }
 
 	public static T Instance
 	{
 		get
 		{
 			// no need to search
-			if( SingletonPattern<T>._instance == null)
+			if( ManagerSingleton<T>._instance == null)
 			{				
 				// -> instantiate one
-				Instantiate();
-				
-				// Name it
-				SingletonPattern<T>._instance.gameObject.name = SingletonName;
+				T created = Instantiate();
+
+				// A component that is not a ManagerSingleton (an outside plug-in's class) has no
+				// Awake of ours, so it is recorded here.
+				if( !(created is ManagerSingleton<T>) )
+					ManagerSingleton<T>._instance = created;
 
 				// Conderned by the singleton and error ?
-				if( SingletonPattern<T>._instance == null && (SingletonPattern<T>._instance as ManagerSingleton<T>).IsTheSingleton )
+				if( ManagerSingleton<T>._instance == null )
 					Debug.LogError("ManagerSingleton - The ManagerSingleton " + typeof(T).ToString() + " is not overriding correctly the Awake VIRTUAL function. Please do it to prevent null pointer !");
+				else
+					// Name it
+					ManagerSingleton<T>._instance.gameObject.name = SingletonName;
 			}
 			
-			return SingletonPattern<T>._instance;
+			return ManagerSingleton<T>._instance;
 		}
 	}
 
 	protected virtual void Awake()
 	{		
-		if( SingletonPattern<T>._instance == null )
+		if( ManagerSingleton<T>._instance == null )
 		{
 			// this will override the unkown bug!
 			if( IsTheSingleton )
-				SingletonPattern<T>._instance = this as T;
+				ManagerSingleton<T>._instance = this as T;
 
 			Init();
 		}

@@ -1,0 +1,106 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The hero's pick-up side: coins and power-ups that touch the hero come here. A power-up runs on
+/// its timer until it runs out or EndPowerup stops it; one runs at a time.
+/// </summary>
+public class Collector : MonoBehaviour
+{
+	public const float kPowerupBaseDuration		= 10.0f;
+	public const float kPowerupDurationPerLevel	= 2.0f;
+	public const int kBigCoinValue				= 10;
+	public const float kTimeBonusSeconds		= 5.0f;
+	public const int kCoinMultiplierValue		= 2;
+
+	private PowerupType _activePowerupType = PowerupType.None;
+	private GameTimer _activePowerupTimer = new GameTimer(kPowerupBaseDuration);
+
+	/// <summary>
+	/// While true the running power-up's timer does not run (Chase Archie pauses it during a ride).
+	/// </summary>
+	public bool IsPaused;
+
+	public PowerupType ActivePowerupType
+	{
+		get { return _activePowerupType; }
+	}
+
+	public GameTimer ActivePowerupTimer
+	{
+		get { return _activePowerupTimer; }
+	}
+
+	/// <summary>
+	/// Adds coins to the run, doubled while the coin multiplier runs.
+	/// </summary>
+	public void CollectCoins(int count)
+	{
+		if (_activePowerupType == PowerupType.CoinMultiplier)
+			count *= kCoinMultiplierValue;
+
+		GameData.Instance.AddCoins(count);
+	}
+
+	/// <summary>
+	/// A collectable of the given type was touched: a scare card is won, a big coin or a time bonus
+	/// is given at once, any other power-up starts for its boost level's duration.
+	/// </summary>
+	public void CollectPowerup(CollectableType type)
+	{
+		if (type == CollectableType.ScareCard)
+		{
+			GameData.Instance.AddRandomScareCard();
+			return;
+		}
+
+		PowerupType powerup;
+		if (!Enum.TryParse(type.ToString(), out powerup) || powerup == PowerupType.None)
+			return;
+
+		switch (powerup)
+		{
+			case PowerupType.BigCoin:
+				CollectCoins(kBigCoinValue);
+				return;
+
+			case PowerupType.TimeBonus:
+				if (ToxicityChallengeGameManager.Instance != null)
+					ToxicityChallengeGameManager.Instance.AddTime(kTimeBonusSeconds);
+				else if (ChaseArchieGameManager.Instance != null)
+					ChaseArchieGameManager.Instance.AddTime(kTimeBonusSeconds);
+				return;
+		}
+
+		if (_activePowerupType != PowerupType.None)
+			EndPowerup(_activePowerupType);
+
+		int level = 0;
+		int index = (int)type;
+		if (index < GameData.Instance.CurrentPlayerData.BoostUnlockLevel.Count)
+			level = Mathf.Max(GameData.Instance.CurrentPlayerData.BoostUnlockLevel[index], 0);
+
+		_activePowerupType = powerup;
+		_activePowerupTimer.Restart(kPowerupBaseDuration + kPowerupDurationPerLevel * level);
+	}
+
+	/// <summary>
+	/// Stops the given power-up if it is the one running.
+	/// </summary>
+	public void EndPowerup(PowerupType type)
+	{
+		if (_activePowerupType != type || type == PowerupType.None)
+			return;
+
+		_activePowerupType = PowerupType.None;
+	}
+
+	private void Update()
+	{
+		if (GameFlowManager.IsPaused() || IsPaused || _activePowerupType == PowerupType.None)
+			return;
+
+		if (_activePowerupTimer.UpdateTimer(Time.deltaTime))
+			EndPowerup(_activePowerupType);
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A plain pooled object spawned by SimpleObjectSpawner and MultiSimpleObjectSpawner.
+/// </summary>
+public class SimpleObjectSpawnable : Spawnable
+{
+}

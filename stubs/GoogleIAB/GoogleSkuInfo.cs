@@ -1,0 +1,10 @@
+// Stand-in for the Google Play billing plug-in's product data (the store never returns one here).
+
+/// <summary>
+/// A Google Play product's store data.
+/// </summary>
+public class GoogleSkuInfo
+{
+	public string productId;
+	public string price;
+}

@@ -1,0 +1,306 @@
+// Stand-in for the NGUI widget kit (2.x names): the tweeners. They really run over their duration
+// in Update, on the frame loop's unscaled time (so they also play while the game is paused), and a
+// tween played once disables itself at its end, which the game's windows wait on.
+using UnityEngine;
+
+/// <summary>
+/// Base of the tweeners: moves a factor from 0 to 1 (forward) or back over <see cref="duration"/>
+/// seconds after <see cref="delay"/>, and applies it through <see cref="OnUpdate"/>.
+/// </summary>
+public class UITweener : MonoBehaviour
+{
+	/// <summary>
+	/// Easing of the factor.
+	/// </summary>
+	public enum Method
+	{
+		Linear,
+		EaseIn,
+		EaseOut,
+		EaseInOut,
+	}
+
+	/// <summary>
+	/// What happens at the end.
+	/// </summary>
+	public enum Style
+	{
+		Once,
+		Loop,
+		PingPong,
+	}
+
+	private const float kMaxFrameTime = 1f;
+
+	/// <summary>
+	/// Easing of the factor.
+	/// </summary>
+	public Method method = Method.Linear;
+
+	/// <summary>
+	/// Once stops (and disables the tween) at the end; Loop starts over; PingPong turns back.
+	/// </summary>
+	public Style style = Style.Once;
+
+	/// <summary>
+	/// Seconds of the tween from one end to the other.
+	/// </summary>
+	public float duration = 1f;
+
+	/// <summary>
+	/// Seconds waited before the tween starts moving.
+	/// </summary>
+	public float delay = 0f;
+
+	/// <summary>
+	/// Run on the unscaled frame time, so that the tween also plays while time is stopped.
+	/// </summary>
+	public bool ignoreTimeScale = true;
+
+	private float _factor;
+	private float _amountPerDelta = 1f;
+	private bool _started;
+	private float _delayLeft;
+	private float _lastRealTime;
+
+	/// <summary>
+	/// Progress of the tween, 0 at the start and 1 at the end.
+	/// </summary>
+	public float tweenFactor
+	{
+		get { return _factor; }
+		set { _factor = Mathf.Clamp01(value); }
+	}
+
+	private float AmountPerDelta
+	{
+		get
+		{
+			float amount = duration > 0f ? 1f / duration : 1000f;
+			return _amountPerDelta < 0f ? -amount : amount;
+		}
+	}
+
+	/// <summary>
+	/// Starts the frame clock afresh, so that the time spent disabled is not played.
+	/// </summary>
+	protected virtual void OnEnable()
+	{
+		_lastRealTime = Time.realtimeSinceStartup;
+	}
+
+	private void Update()
+	{
+		float now = Time.realtimeSinceStartup;
+		float delta = ignoreTimeScale ? Mathf.Clamp(now - _lastRealTime, 0f, kMaxFrameTime) : Time.deltaTime;
+		_lastRealTime = now;
+
+		if (!_started)
+		{
+			_started = true;
+			_delayLeft = delay;
+		}
+		if (_delayLeft > 0f)
+		{
+			_delayLeft -= delta;
+			return;
+		}
+
+		_factor += AmountPerDelta * delta;
+		if (style == Style.Loop)
+		{
+			if (_factor > 1f)
+				_factor -= Mathf.Floor(_factor);
+		}
+		else if (style == Style.PingPong)
+		{
+			if (_factor > 1f)
+			{
+				_factor = 1f - (_factor - Mathf.Floor(_factor));
+				_amountPerDelta = -_amountPerDelta;
+			}
+			else if (_factor < 0f)
+			{
+				_factor = -_factor;
+				_factor -= Mathf.Floor(_factor);
+				_amountPerDelta = -_amountPerDelta;
+			}
+		}
+
+		if (style == Style.Once && (_factor > 1f || _factor < 0f))
+		{
+			_factor = Mathf.Clamp01(_factor);
+			Sample(_factor, true);
+			enabled = false;
+		}
+		else
+		{
+			Sample(_factor, false);
+		}
+	}
+
+	/// <summary>
+	/// Applies the eased factor.
+	/// </summary>
+	public void Sample(float factor, bool isFinished)
+	{
+		float val = Mathf.Clamp01(factor);
+		if (method == Method.EaseIn)
+		{
+			val = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - val));
+		}
+		else if (method == Method.EaseOut)
+		{
+			val = Mathf.Sin(0.5f * Mathf.PI * val);
+		}
+		else if (method == Method.EaseInOut)
+		{
+			val = val - Mathf.Sin(val * 2f * Mathf.PI) / (2f * Mathf.PI);
+		}
+		OnUpdate(val, isFinished);
+	}
+
+	/// <summary>
+	/// Plays the tween forward (towards 1) or backward (towards 0) from where it is, and enables it.
+	/// </summary>
+	public void Play(bool forward)
+	{
+		_amountPerDelta = forward ? 1f : -1f;
+		enabled = true;
+		Update();
+	}
+
+	/// <summary>
+	/// Puts the tween back at the start of its current direction, delay included.
+	/// </summary>
+	public void Reset()
+	{
+		_started = false;
+		_factor = _amountPerDelta < 0f ? 1f : 0f;
+		Sample(_factor, false);
+	}
+
+	/// <summary>
+	/// Applies the eased factor to what the tween drives; the base drives nothing.
+	/// </summary>
+	protected virtual void OnUpdate(float factor, bool isFinished)
+	{
+	}
+
+	/// <summary>
+	/// Puts the tween of type T on the object (adding it when missing) and starts it forward from 0.
+	/// </summary>
+	public static T Begin<T>(GameObject go, float duration) where T : UITweener
+	{
+		T comp = go.GetComponent<T>();
+		if (comp == null)
+			comp = go.AddComponent<T>();
+		comp._started = false;
+		comp.duration = duration;
+		comp._factor = 0f;
+		comp._amountPerDelta = 1f;
+		comp.style = Style.Once;
+		comp.enabled = true;
+		return comp;
+	}
+}
+
+/// <summary>
+/// Moves its object's local position from <see cref="from"/> to <see cref="to"/>.
+/// </summary>
+public class TweenPosition : UITweener
+{
+	/// <summary>
+	/// Local position at the start.
+	/// </summary>
+	public Vector3 from;
+
+	/// <summary>
+	/// Local position at the end.
+	/// </summary>
+	public Vector3 to;
+
+	/// <summary>
+	/// The object's transform.
+	/// </summary>
+	public Transform cachedTransform
+	{
+		get { return transform; }
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		cachedTransform.localPosition = from * (1f - factor) + to * factor;
+	}
+}
+
+/// <summary>
+/// Changes the colour of the object's widget (or of its renderer's material) from
+/// <see cref="from"/> to <see cref="to"/>.
+/// </summary>
+public class TweenColor : UITweener
+{
+	/// <summary>
+	/// Colour at the start.
+	/// </summary>
+	public Color from = Color.white;
+
+	/// <summary>
+	/// Colour at the end.
+	/// </summary>
+	public Color to = Color.white;
+
+	private Color _color = Color.white;
+
+	/// <summary>
+	/// Colour now shown.
+	/// </summary>
+	public Color color
+	{
+		get
+		{
+			UIWidget widget = GetComponentInChildren<UIWidget>();
+			if (widget != null)
+				return widget.color;
+			Renderer ren = renderer;
+			if (ren != null)
+				return ren.material.color;
+			return _color;
+		}
+		set
+		{
+			_color = value;
+			UIWidget widget = GetComponentInChildren<UIWidget>();
+			if (widget != null)
+			{
+				widget.color = value;
+				return;
+			}
+			Renderer ren = renderer;
+			if (ren != null)
+				ren.material.color = value;
+		}
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		color = Color.Lerp(from, to, factor);
+	}
+
+	/// <summary>
+	/// Starts a colour tween from the present colour to <paramref name="color"/>; with no duration
+	/// the colour is set at once and the tween stays off.
+	/// </summary>
+	public static TweenColor Begin(GameObject go, float duration, Color color)
+	{
+		TweenColor comp = UITweener.Begin<TweenColor>(go, duration);
+		comp.from = comp.color;
+		comp.to = color;
+		if (duration <= 0f)
+		{
+			comp.Sample(1f, true);
+			comp.enabled = false;
+		}
+		return comp;
+	}
+}

@@ -1,0 +1,137 @@
+// Stand-in for the Unity engine: EngineHost, the face the Host program and the tests use to play the engine's part.
+//
+//   RegisterScene(name, build)        a scene for Application.LoadLevel; build() creates its objects (index = order registered)
+//   RegisterPrefab(path, build)       a prefab for Resources.Load(path) when no file has that path; built once, stays a template
+//   ResourcesRoot                     folder read by Resources.Load (default: 001_ListExtension/Resources, found by walking up)
+//   PersistentDataPath                Application.persistentDataPath (PlayerPrefs.json lives there)
+//   InternetReachability, Platform    what Application reports
+//   LoadScene(name)                   Application.LoadLevel, at once
+//   Step(dt) / Run(seconds)           run one frame (default 1/30 s) / frames for some game time
+//   Reset()                           destroys every object, clears the engine's state (time, input, coroutines, caches);
+//                                     registered scenes and prefabs and the paths stay
+//   KeyDown/KeyUp/Key, SetAxis        keys go down next frame (Key: up again a frame later); axes are held until set to 0
+//   TouchBegin/TouchMove/TouchEnd     a finger (id 0 unless given) at a screen point; MouseMove/MouseDown/MouseUp
+//   RootObjects()                         the live root objects of the scene, in creation order (for the Host's show)
+//   Find(nameOrPath)                  GameObject.Find
+//   IsPlaceholder(go)                 true for a blank placeholder made for a null reference
+//   QuitRequested                     true once Application.Quit was called
+//   Log, Exceptions                   where Debug's lines go (default: standard error), the exceptions scripts threw
+// During a scene or prefab build Awake waits; after build() returns, each null serialized reference (public or
+// [SerializeField] field of a UnityEngine.Object type) of the built components gets a blank placeholder: a new child
+// GameObject named after the field, carrying the field's type; then Awake/OnEnable run; Start comes before the first Update.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static class EngineHost
+	{
+		public const float kDefaultFrameTime = 1f / 30f;
+		private static string s_resourcesRoot;
+
+		/// <summary>Where Debug writes; set to null to silence.</summary>
+		public static Action<string> Log = line => Console.Error.WriteLine(line);
+
+		/// <summary>Exceptions thrown by scripts (messages, coroutines), logged and kept, as Unity goes on after them.</summary>
+		public static readonly List<Exception> Exceptions = new List<Exception>();
+
+		public static void RegisterScene(string name, Action build)
+		{
+			int i = Engine.Scenes.FindIndex(s => s.Key == name);
+			if (i >= 0) Engine.Scenes[i] = new KeyValuePair<string, Action>(name, build);
+			else Engine.Scenes.Add(new KeyValuePair<string, Action>(name, build));
+		}
+
+		public static void RegisterPrefab(string resourcePath, Func<GameObject> build)
+		{
+			Engine.Prefabs[resourcePath] = build;
+			Engine.PrefabCache.Remove(resourcePath);
+		}
+
+
+		public static string ResourcesRoot
+		{
+			get { return s_resourcesRoot ?? (s_resourcesRoot = FindResources(Directory.GetCurrentDirectory()) ?? FindResources(AppContext.BaseDirectory)); }
+			set { s_resourcesRoot = value; Resources.Reset(); }
+		}
+
+		private static string FindResources(string start)
+		{
+			for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+			{
+				string candidate = Path.Combine(d.FullName, "001_ListExtension", "Resources");
+				if (Directory.Exists(candidate)) return candidate;
+			}
+			return null;
+		}
+
+		public static string PersistentDataPath
+		{
+			get { return Application.persistentDataPath; }
+			set { Application.persistentDataPath = value; PlayerPrefs.Reset(); }
+		}
+		public static NetworkReachability InternetReachability { get { return Application.internetReachability; } set { Application.internetReachability = value; } }
+		public static RuntimePlatform Platform { get { return Application.platform; } set { Application.platform = value; } }
+
+		public static void LoadScene(string name) { Application.LoadLevel(name); }
+
+		public static void Step() { Step(kDefaultFrameTime); }
+		public static void Step(float dt) { Engine.Step(dt); }
+		public static void Run(float seconds, float dt = kDefaultFrameTime)
+		{
+			for (float t = 0f; t < seconds - dt * 0.5f && !Application.HasQuit; t += dt) Step(dt);
+		}
+
+		public static void Reset()
+		{
+			Engine.Reset();
+			Resources.Reset();
+			Exceptions.Clear();
+		}
+
+		public static void KeyDown(KeyCode key) { Input.QueueKeyDown(key); }
+		public static void KeyUp(KeyCode key) { Input.QueueKeyUp(key); }
+		/// <summary>The key goes down at the next frame and up a frame later.</summary>
+		public static void Key(KeyCode key) { Input.QueueKeyDown(key); Input.QueueKeyUp(key); }
+		public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
+		/// <summary>A finger goes down at the next frame; finger 0 also moves the mouse and presses its left button.</summary>
+		public static void TouchBegin(Vector2 position, int fingerId = 0)
+		{
+			Input.QueueTouch(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Began });
+			if (fingerId == 0) { Input.QueueMouse(position); Input.QueueKeyDown(KeyCode.Mouse0); }
+		}
+		public static void TouchMove(Vector2 position, int fingerId = 0)
+		{
+			Input.QueueTouch(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Moved });
+			if (fingerId == 0) Input.QueueMouse(position);
+		}
+		public static void TouchEnd(Vector2 position, int fingerId = 0)
+		{
+			Input.QueueTouch(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Ended });
+			if (fingerId == 0) { Input.QueueMouse(position); Input.QueueKeyUp(KeyCode.Mouse0); }
+		}
+		public static void MouseMove(Vector2 position) { Input.QueueMouse(position); }
+		public static void MouseDown(int button = 0) { Input.QueueKeyDown(KeyCode.Mouse0 + button); }
+		public static void MouseUp(int button = 0) { Input.QueueKeyUp(KeyCode.Mouse0 + button); }
+		public static Vector3 Acceleration { get { return Input.acceleration; } set { Input.acceleration = value; } }
+
+		/// <summary>OnApplicationPause(paused) to every script, as when the app goes to the background and back.</summary>
+		public static void Pause(bool paused) { Engine.SendToAll("OnApplicationPause", paused); }
+
+		public static GameObject[] RootObjects() { return Engine.Roots().ToArray(); }
+		/// <summary>True once Application.Quit was called.</summary>
+		public static bool QuitRequested { get { return Application.HasQuit; } }
+		public static GameObject Find(string nameOrPath) { return GameObject.Find(nameOrPath); }
+		/// <summary>True for the blank placeholders made for null references (the Host's show may skip them).</summary>
+		public static bool IsPlaceholder(GameObject go) { return go != null && go._ePlaceholder; }
+
+		internal static void ReportException(Exception e)
+		{
+			if (Exceptions.Count >= 1000) Exceptions.RemoveAt(0);
+			Exceptions.Add(e);
+			Debug.LogException(e);
+		}
+	}
+}

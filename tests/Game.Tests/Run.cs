@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the Host does, on a fresh data folder, and runs the Host's commands.
+/// </summary>
+public abstract class Run : IDisposable
+{
+	protected readonly string DataFolder;
+
+	protected Run()
+	{
+		DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		EngineHost.Reset();
+		EngineHost.Exceptions.Clear();
+	}
+
+	protected void Start(string scene = "DevSplash", bool offline = false)
+	{
+		Program.Start(DataFolder, offline, scene);
+	}
+
+	protected static void Do(string commands)
+	{
+		foreach (string line in commands.Split('\n'))
+			Commands.Run(line.Trim(), TextWriter.Null);
+	}
+
+	protected static string Show()
+	{
+		return Commands.Show();
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		if (Directory.Exists(DataFolder))
+			Directory.Delete(DataFolder, true);
+	}
+}
