@@ -15,22 +15,29 @@ public static partial class SceneTable
 		EngineHost.RegisterScene("DevSplash", DevSplash);
 		EngineHost.RegisterScene("MainMenu", MainMenu);
 		EngineHost.RegisterScene("DownloadScene", () => Window<DownloadingScreen>("DownloadingScreen", SplashPanel));
-		EngineHost.RegisterScene("Settings", () => Window<SettingsMenu>("Settings"));
-		EngineHost.RegisterScene("About", () => Window<AboutMenu>("About", root => Obj("Button_Back", root)));
-		EngineHost.RegisterScene("GameSelection", () => Window<GameSelection>("GameSelection", root => Obj("Button_MainMenu", root)));
-		EngineHost.RegisterScene("LevelSelection", () => Window<LevelSelect>("LevelSelection", root => { Obj("Info", root); Obj("Button_MainMenu", root); }));
-		EngineHost.RegisterScene("CharacterSelect", () => Window<CharacterSelection>("CharacterSelect", root => Obj("Button_MainMenu", root)));
-		EngineHost.RegisterScene("Store", () => Window<StoreMenu>("Store", root => Obj("Button_MainMenu", root)));
-		EngineHost.RegisterScene("ScareCards", () => Window<ScareCardsSelection>("ScareCards"));
-		EngineHost.RegisterScene("PreTutorialMovie", () => Window<PreTutorialMovieMenu>("PreTutorialMovie"));
+		EngineHost.RegisterScene("Settings", Settings);
+		EngineHost.RegisterScene("About", About);
+
+		RegisterMinigames();
+		RegisterChoosing();
+		RegisterStore();
 
 		EngineHost.RegisterPrefab("LoadingScreen_Black", () => FadingLoadingScreen("LoadingScreen_Black"));
 		EngineHost.RegisterPrefab("LoadingScreen_ChaseArchie", () => NGUILoadingScreen("LoadingScreen_ChaseArchie"));
 		EngineHost.RegisterPrefab("LoadingScreen_ToxicityChallenge", () => NGUILoadingScreen("LoadingScreen_ToxicityChallenge"));
 		EngineHost.RegisterPrefab("UIWindow/PopupDialog", PopupDialog);
+		for (GameManager.Characters c = GameManager.Characters.Mike; c < GameManager.Characters.Count; c++)
+		{
+			string name = c.ToString();
+			EngineHost.RegisterPrefab("Characters/" + name, () => Add<Animator>(name).gameObject);
+		}
 		EngineHost.RegisterPrefab("AudioData/AudioManagerConfig", AudioManagerConfig);
 		EngineHost.RegisterPrefab("Services/QualitySettings", QualitySettings);
 	}
+
+	static partial void RegisterMinigames();
+	static partial void RegisterChoosing();
+	static partial void RegisterStore();
 
 	// ---- building blocks ----
 
@@ -99,8 +106,7 @@ public static partial class SceneTable
 		{
 			MainMenu.CharacterType type = new MainMenu.CharacterType();
 			type.Character = c;
-			type.Animator = Add<Animator>("Character_" + c, menu.gameObject);
-			type.Animator.gameObject.SetActive(false);
+			type.Animator = ((GameObject)Resources.Load("Characters/" + c)).GetComponent<Animator>();
 			menu.Characters.Add(type);
 		}
 		menu.CharacterParent = Obj("CharacterParent", menu.gameObject).transform;
@@ -109,6 +115,32 @@ public static partial class SceneTable
 		menu.LittleCard.CardSprite = Add<UISprite>("CardSprite", menu.LittleCard.gameObject);
 		menu.ShopNewRibbon = Add<UISprite>("ShopNewRibbon", menu.gameObject).transform;
 		menu.ScareCardNewRibbon = Add<UISprite>("ScareCardNewRibbon", menu.gameObject).transform;
+	}
+
+	// ---- settings and about ----
+
+	static void Settings()
+	{
+		SettingsMenu menu = Window<SettingsMenu>("Settings", root => Obj("Button_Back", root));
+		GameObject go = menu.gameObject;
+		menu.SliderMusic = Add<UISlider>("SliderMusic", go);
+		menu.SliderSound = Add<UISlider>("SliderSound", go);
+		menu.SliderSubtitles = Add<UISlider>("SliderSubtitles", go);
+		menu.SliderAccelerometerEnable = Add<UISlider>("SliderAccelerometerEnable", go);
+		menu.SliderAccelerometerSensitivity = Add<UISlider>("SliderAccelerometerSensitivity", go);
+		menu.SliderDownSoundPath = "SFX.UI.Slider.Down";
+		menu.SliderUpSoundPath = "SFX.UI.Slider.Up";
+		menu.SliderSlideSoundPath = "SFX.UI.Slider.Slide";
+		SetField(menu, "_facebookLoggedInButtonVisuals", Obj("FacebookLoggedIn", go));
+		SetField(menu, "_facebookLoggedOutButtonVisuals", Obj("FacebookLoggedOut", go));
+		SetField(menu, "_twitterLoggedInButtonVisuals", Obj("TwitterLoggedIn", go));
+		SetField(menu, "_twitterLoggedOutButtonVisuals", Obj("TwitterLoggedOut", go));
+	}
+
+	static void About()
+	{
+		AboutMenu menu = Window<AboutMenu>("About", root => Obj("Button_Back", root));
+		menu.createdWithUnityText = Label("VersionLabel", menu.gameObject, "About_CreatedWithUnity").GetComponent<SellariaLocalize>();
 	}
 
 	// ---- prefabs ----
@@ -174,7 +206,14 @@ public static partial class SceneTable
 			}
 			Transform sources = group.transform.Find("Sources");
 			AudioDataSampleBehaviour sample = group.AddComponent<AudioDataSampleBehaviour>();
-			sample.AudioSourceRef = Add<AudioSource>(sampleName, sources != null ? sources.gameObject : Obj("Sources", group));
+			if (sources == null)
+			{
+				sources = Obj("Sources", group).transform;
+				sources.gameObject.SetActive(false);
+			}
+			sample.AudioSourceRef = Add<AudioSource>(sampleName, sources.gameObject);
+			// A blank clip: a minute of silence for a music, a second for a sound.
+			sample.AudioSourceRef.clip = AudioClip.Create(sampleName, path.StartsWith("Music") ? 60 * 22050 : 22050, 1, 22050, false, false);
 		}
 		return root;
 	}

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class AssetsSceneManager : ManagerSingleton<AssetsSceneManager> 
 {
     /// <summary>
-    /// Cleared by Load and Unload; set true only at the end of Unload.
+    /// Cleared by Load and Unload; set true at the end of each.
     /// </summary>
     public bool IsFinished = false;
     
@@ -207,6 +207,7 @@ public class AssetsSceneManager : ManagerSingleton<AssetsSceneManager>
                 );
             }
         }
+        IsFinished = true;
         yield break;
     }
 }

@@ -128,7 +128,7 @@ public class AudioSamplePlayer
 		{
 			// For example, a 0.5 s fade and a 0.1 s frame move the fade by 0.2.
 			this._fadeVolume += this._fadeSpeed * dt;
-			if (this._fadeVolume >= 1f)
+			if (this._fadeSpeed > 0f && this._fadeVolume >= 1f)
 			{
 				this._fadeVolume = 1f;
 				this._fadeSpeed = 0f;

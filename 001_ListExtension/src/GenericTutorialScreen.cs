@@ -63,6 +63,7 @@ public abstract class GenericTutorialScreen : MonoBehaviour
 
 		_isShown = false;
 		_isDone = true;
+		gameObject.SetActive(false);
 		ProcessOnExit();
 	}
 

@@ -10,14 +10,9 @@ public class ManagerSingletonPlugins<T> : MonoBehaviour where T : Component
 	protected static T _instance;
 	public bool IsTheSingleton = true;
 
-	public static string SingletonName
+	private static string SingletonName
 	{
 		get { return typeof(T).ToString(); }
-	}
-
-	public static bool IsValid()
-	{
-		return _instance != null;
 	}
 
 	public static T Instance

@@ -1,13 +1,9 @@
 /// <summary>
-/// The splines a track block (PathComponent) can carry: the target line that Chase Archie runs on,
-/// and the five lanes of the Toxicity Challenge, lane 3 in the middle.
+/// The splines a track block (PathComponent) can carry: the target line that Chase Archie runs on
+/// and the middle lane of the Toxicity Challenge (the other lanes are side offsets from it).
 /// </summary>
 public enum SplineType
 {
 	eTarget = 0,
-	eToxicityChallengeLane_01,
-	eToxicityChallengeLane_02,
-	eToxicityChallengeLane_03,
-	eToxicityChallengeLane_04,
-	eToxicityChallengeLane_05
+	eToxicityChallengeLane_03
 }

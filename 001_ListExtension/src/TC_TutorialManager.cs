@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The Toxicity Challenge tutorial (difficulty 0): its screens open one after the other as the run's
-/// track progress reaches each one's trigger (the last ones confirm the tutorial's end).
+/// track progress reaches each one's trigger; once the run is over, the screens left open in turn
+/// (the last ones confirm the tutorial's end).
 /// </summary>
 public class TC_TutorialManager : ManagerSingleton<TC_TutorialManager>
 {
@@ -38,7 +39,8 @@ public class TC_TutorialManager : ManagerSingleton<TC_TutorialManager>
 			return;
 		}
 
-		if (!screen.IsShown && !GameFlowManager.IsPaused() && ManagerSingleton<TC_HUDData>.Instance.TrackProgressionRatio >= screen.TriggerProgress)
+		bool reached = ManagerSingleton<TC_HUDData>.Instance.TrackProgressionRatio >= screen.TriggerProgress || ManagerSingleton<GameManager>.Instance.IsGameEnd;
+		if (!screen.IsShown && !GameFlowManager.IsPaused() && reached)
 			screen.Show();
 	}
 }

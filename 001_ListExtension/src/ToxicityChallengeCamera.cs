@@ -21,9 +21,28 @@ public class ToxicityChallengeCamera : MonoBehaviour
 
 	private static ToxicityChallengeCamera sInstance;
 
-	public Transform Target;
-	public ToxicityChallengeMC MC;
+	private Transform _target;
+	private ToxicityChallengeMC _mc;
+
 	public CameraStates CameraState = CameraStates.Follow;
+
+	/// <summary>
+	/// What the camera looks at (the hero's model).
+	/// </summary>
+	public Transform Target
+	{
+		get { return _target; }
+		set { _target = value; }
+	}
+
+	/// <summary>
+	/// The hero, whose facing orients the camera.
+	/// </summary>
+	public ToxicityChallengeMC MC
+	{
+		get { return _mc; }
+		set { _mc = value; }
+	}
 
 	/// <summary>
 	/// The scene's camera; one is made when the scene has none.

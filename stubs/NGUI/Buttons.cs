@@ -115,30 +115,3 @@ public class UIButtonSound : MonoBehaviour
 	/// </summary>
 	public float volume = 1f;
 }
-
-/// <summary>
-/// Sends the message <see cref="functionName"/> to <see cref="target"/> (or its own object) when
-/// the button is clicked.
-/// </summary>
-public class UIButtonMessage : MonoBehaviour
-{
-	/// <summary>
-	/// Object that gets the message; its own object when none. Not serialized, so that the engine
-	/// stand-in leaves it empty rather than filling it with a blank placeholder.
-	/// </summary>
-	[System.NonSerialized]
-	public GameObject target;
-
-	/// <summary>
-	/// Name of the method called, with this button's object as argument when it takes one.
-	/// </summary>
-	public string functionName;
-
-	private void OnClick()
-	{
-		if (string.IsNullOrEmpty(functionName))
-			return;
-		GameObject receiver = target != null ? target : gameObject;
-		receiver.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-	}
-}

@@ -58,26 +58,18 @@ public class UITweener : MonoBehaviour
 	public bool ignoreTimeScale = true;
 
 	private float _factor;
-	private float _amountPerDelta = 1f;
+	// 1 when playing forward, -1 when playing backward.
+	private float _direction = 1f;
 	private bool _started;
 	private float _delayLeft;
 	private float _lastRealTime;
-
-	/// <summary>
-	/// Progress of the tween, 0 at the start and 1 at the end.
-	/// </summary>
-	public float tweenFactor
-	{
-		get { return _factor; }
-		set { _factor = Mathf.Clamp01(value); }
-	}
 
 	private float AmountPerDelta
 	{
 		get
 		{
 			float amount = duration > 0f ? 1f / duration : 1000f;
-			return _amountPerDelta < 0f ? -amount : amount;
+			return amount * _direction;
 		}
 	}
 
@@ -117,13 +109,13 @@ public class UITweener : MonoBehaviour
 			if (_factor > 1f)
 			{
 				_factor = 1f - (_factor - Mathf.Floor(_factor));
-				_amountPerDelta = -_amountPerDelta;
+				_direction = -_direction;
 			}
 			else if (_factor < 0f)
 			{
 				_factor = -_factor;
 				_factor -= Mathf.Floor(_factor);
-				_amountPerDelta = -_amountPerDelta;
+				_direction = -_direction;
 			}
 		}
 
@@ -165,7 +157,7 @@ public class UITweener : MonoBehaviour
 	/// </summary>
 	public void Play(bool forward)
 	{
-		_amountPerDelta = forward ? 1f : -1f;
+		_direction = forward ? 1f : -1f;
 		enabled = true;
 		Update();
 	}
@@ -176,7 +168,7 @@ public class UITweener : MonoBehaviour
 	public void Reset()
 	{
 		_started = false;
-		_factor = _amountPerDelta < 0f ? 1f : 0f;
+		_factor = _direction < 0f ? 1f : 0f;
 		Sample(_factor, false);
 	}
 
@@ -198,7 +190,7 @@ public class UITweener : MonoBehaviour
 		comp._started = false;
 		comp.duration = duration;
 		comp._factor = 0f;
-		comp._amountPerDelta = 1f;
+		comp._direction = 1f;
 		comp.style = Style.Once;
 		comp.enabled = true;
 		return comp;

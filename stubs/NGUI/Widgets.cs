@@ -62,15 +62,10 @@ public class UILabel : UIWidget
 }
 
 /// <summary>
-/// A widget showing one sprite of an atlas.
+/// A widget showing one sprite of an atlas, by name.
 /// </summary>
 public class UISprite : UIWidget
 {
-	/// <summary>
-	/// Atlas the sprite is taken from.
-	/// </summary>
-	public UIAtlas atlas;
-
 	/// <summary>
 	/// Name of the sprite shown.
 	/// </summary>

@@ -34,16 +34,15 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static bool isLoadingLevel { get { return Engine.PendingLevel != null; } }
-		public static int loadedLevel { get; private set; } = -1;
+		internal static int loadedLevel { get; private set; } = -1;
 		public static string loadedLevelName { get; private set; } = "";
-		public static int levelCount { get { return Engine.Scenes.Count; } }
 		public static bool isPlaying { get { return true; } }
 		/// <summary>True once Quit was called; the host ends its loop.</summary>
-		public static bool HasQuit { get; private set; }
+		internal static bool HasQuit { get; private set; }
 
 		public static void Quit() { HasQuit = true; }
-		public static void LoadLevel(string name) { Engine.LoadLevel(name); }
-		public static void LoadLevel(int index) { Engine.LoadLevel(index >= 0 && index < Engine.Scenes.Count ? Engine.Scenes[index].Key : "#" + index); }
+		/// <summary>The level loads at the end of the frame.</summary>
+		public static void LoadLevel(string name) { Engine.PendingLevel = name; }
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			AsyncOperation op = new AsyncOperation();
@@ -51,7 +50,6 @@ namespace UnityEngine
 			Engine.PendingLevel = name;
 			return op;
 		}
-		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(index >= 0 && index < Engine.Scenes.Count ? Engine.Scenes[index].Key : "#" + index); }
 
 		internal static void SetLoaded(int index, string name) { loadedLevel = index; loadedLevelName = name; }
 		internal static void Reset() { loadedLevel = -1; loadedLevelName = ""; HasQuit = false; targetFrameRate = 30; }
@@ -64,7 +62,7 @@ namespace UnityEngine
 		public static float deltaTime { get { return InFixedStep ? fixedDeltaTime : s_deltaTime; } }
 		internal static bool InFixedStep;
 		private static float s_deltaTime;
-		public static float unscaledDeltaTime { get; private set; }
+		internal static float unscaledDeltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static float realtimeSinceStartup { get; private set; }

@@ -13,7 +13,7 @@ namespace UnityEngine
 	{
 		private const BindingFlags kFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
+		internal static Object Clone(Object original)
 		{
 			if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -30,8 +30,6 @@ namespace UnityEngine
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject root = CloneTree(source, null, map, pairs);
 			root.name = source.name + "(Clone)";
-			if (position.HasValue) root.transform.localPosition = position.Value;
-			if (rotation.HasValue) root.transform.localRotation = rotation.Value;
 			foreach (KeyValuePair<Component, Component> p in pairs) CopyFields(p.Key, p.Value, map, 0);
 			foreach (KeyValuePair<Component, Component> p in pairs) Engine.ComponentAdded(p.Value);
 			return (Object)map[original];

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: coroutines, yield instructions and delayed Invoke calls.
+// Stand-in for the Unity engine: coroutines and yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,14 +16,10 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
 	/// <summary>A running coroutine; yielding it waits until it ends.</summary>
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour _eOwner;
-		internal string _eMethodName;
-		internal IEnumerator _eRoutine;
 		internal readonly Stack<IEnumerator> _eStack = new Stack<IEnumerator>();
 		internal object _eWait;
 		internal float _eResumeAt;
@@ -31,25 +27,16 @@ namespace UnityEngine
 		internal bool _eDone;
 	}
 
-	/// <summary>The coroutine scheduler and the Invoke timers.</summary>
+	/// <summary>The coroutine scheduler.</summary>
 	internal static class Coroutines
 	{
-		internal enum Phase { Fixed, Update, EndOfFrame }
-
-		private sealed class Timer
-		{
-			public MonoBehaviour Owner;
-			public string Method;
-			public float At;
-			public float Repeat;
-		}
+		internal enum Phase { Update, EndOfFrame }
 
 		private static readonly List<Coroutine> s_running = new List<Coroutine>();
-		private static readonly List<Timer> s_timers = new List<Timer>();
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
-			Coroutine co = new Coroutine { _eOwner = owner, _eMethodName = methodName, _eRoutine = routine };
+			Coroutine co = new Coroutine { _eOwner = owner };
 			if (routine == null) { co._eDone = true; return co; }
 			if (owner._eGameObject == null || !owner._eGameObject.activeInHierarchy)
 			{
@@ -72,6 +59,7 @@ namespace UnityEngine
 				bool more;
 				try { more = top.MoveNext(); }
 				catch (Exception e) { EngineHost.ReportException(e); Finish(co); return; }
+				if (co._eDone) return;
 				if (!more)
 				{
 					co._eStack.Pop();
@@ -98,7 +86,6 @@ namespace UnityEngine
 		{
 			object w = co._eWait;
 			if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
-			if (w is WaitForFixedUpdate) return phase == Phase.Fixed;
 			if (phase != Phase.Update || co._eYieldFrame >= Time.frameCount) return false;
 			if (w is WaitForSeconds) return Time.time >= co._eResumeAt;
 			if (w is Coroutine other) return other._eDone;
@@ -113,48 +100,14 @@ namespace UnityEngine
 				if (!co._eDone && s_running.Contains(co) && Ready(co, phase)) Advance(co);
 		}
 
-		internal static void Stop(MonoBehaviour owner, string methodName)
-		{
-			foreach (Coroutine co in s_running.Where(c => c._eOwner == (object)owner && c._eMethodName == methodName).ToArray()) Finish(co);
-		}
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine co in s_running.Where(c => c._eOwner == (object)owner && c._eRoutine == routine).ToArray()) Finish(co);
-		}
-		internal static void Stop(MonoBehaviour owner, Coroutine routine) { if (routine != null && routine._eOwner == (object)owner) Finish(routine); }
 		internal static void StopAll(MonoBehaviour owner)
 		{
 			foreach (Coroutine co in s_running.Where(c => c._eOwner == (object)owner).ToArray()) Finish(co);
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
-		{
-			s_timers.Add(new Timer { Owner = owner, Method = method, At = Time.time + delay, Repeat = repeat });
-		}
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			s_timers.RemoveAll(t => t.Owner == (object)owner && (method == null || t.Method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_timers.Any(t => t.Owner == (object)owner && (method == null || t.Method == method));
-		}
-
-		internal static void RunInvokes()
-		{
-			foreach (Timer t in s_timers.ToArray())
-			{
-				if (t.At > Time.time || !s_timers.Contains(t)) continue;
-				if (Object.IsNull(t.Owner)) { s_timers.Remove(t); continue; }
-				if (t.Repeat > 0f) t.At += t.Repeat; else s_timers.Remove(t);
-				Messages.Call(t.Owner, t.Method, null);
-			}
-		}
-
 		internal static void Clear()
 		{
 			s_running.Clear();
-			s_timers.Clear();
 		}
 	}
 }

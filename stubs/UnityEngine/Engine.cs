@@ -127,7 +127,7 @@ namespace UnityEngine
 			finally { s_builds.Pop(); }
 			if (s_builds.Count > 0)
 			{
-				s_builds.Peek().Created.AddRange(frame.Created);
+				if (!frame.Prefab) s_builds.Peek().Created.AddRange(frame.Created);
 				s_builds.Peek().Pending.AddRange(frame.Pending);
 				return result;
 			}
@@ -175,7 +175,7 @@ namespace UnityEngine
 
 		private static void Kill(Component c)
 		{
-			if (c is MonoBehaviour mb) { Coroutines.StopAll(mb); Coroutines.CancelInvoke(mb, null); }
+			if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
 			c._eDestroyed = true;
 		}
 
@@ -210,14 +210,12 @@ namespace UnityEngine
 					{
 						ForEachBehaviour(b => { if (b._eStarted) Messages.Call(b, "FixedUpdate", null); });
 						Physics.Simulate();
-						Coroutines.Resume(Coroutines.Phase.Fixed);
 					}
 					finally { Time.InFixedStep = false; }
 				}
 				if (guard >= 10) s_fixedAccumulator = 0f;
 				ForEachBehaviour(StartIfNeeded);
 				ForEachBehaviour(b => { if (b._eStarted) Messages.Call(b, "Update", null); });
-				Coroutines.RunInvokes();
 				Coroutines.Resume(Coroutines.Phase.Update);
 				ForEachBehaviour(b => { if (b._eStarted) Messages.Call(b, "LateUpdate", null); });
 				Coroutines.Resume(Coroutines.Phase.EndOfFrame);
@@ -344,16 +342,8 @@ namespace UnityEngine
 		{
 			MethodInfo[] ms = Find(target.GetType(), name);
 			if (ms.Length == 0) return false;
-			if (Invoke(target, ms, arg, true) is System.Collections.IEnumerator routine && target is MonoBehaviour mb) Coroutines.Start(mb, routine, null);
+			if (Invoke(target, ms, arg, true) is System.Collections.IEnumerator routine && target is MonoBehaviour mb) Coroutines.Start(mb, routine);
 			return true;
-		}
-
-		/// <summary>Calls the method by name and gives back its result (exceptions go to the log).</summary>
-		internal static object Invoke(Object target, string name, object arg)
-		{
-			MethodInfo[] ms = Find(target.GetType(), name);
-			if (ms.Length == 0) { Debug.LogError("Coroutine '" + name + "' couldn't be started!"); return null; }
-			return Invoke(target, ms, arg, true);
 		}
 
 		private static object Invoke(Object target, MethodInfo[] ms, object arg, bool log)

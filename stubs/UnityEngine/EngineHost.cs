@@ -5,20 +5,23 @@
 //   ResourcesRoot                     folder read by Resources.Load (default: 001_ListExtension/Resources, found by walking up)
 //   PersistentDataPath                Application.persistentDataPath (PlayerPrefs.json lives there)
 //   InternetReachability, Platform    what Application reports
-//   LoadScene(name)                   Application.LoadLevel, at once
+//   LoadScene(name)                   loads the scene at once (Application.LoadLevel waits for the end of the frame)
 //   Step(dt) / Run(seconds)           run one frame (default 1/30 s) / frames for some game time
 //   Reset()                           destroys every object, clears the engine's state (time, input, coroutines, caches);
 //                                     registered scenes and prefabs and the paths stay
 //   KeyDown/KeyUp/Key, SetAxis        keys go down next frame (Key: up again a frame later); axes are held until set to 0
-//   TouchBegin/TouchMove/TouchEnd     a finger (id 0 unless given) at a screen point; MouseMove/MouseDown/MouseUp
-//   RootObjects()                         the live root objects of the scene, in creation order (for the Host's show)
+//   TouchBegin/TouchMove/TouchEnd     a finger (id 0 unless given) at a screen point; finger 0 also drives the mouse
+//   Acceleration                      Input.acceleration
+//   Pause(paused)                     OnApplicationPause(paused) to every script
+//   RootObjects()                     the live root objects of the scene, in creation order (for the Host's show)
 //   Find(nameOrPath)                  GameObject.Find
 //   IsPlaceholder(go)                 true for a blank placeholder made for a null reference
 //   QuitRequested                     true once Application.Quit was called
 //   Log, Exceptions                   where Debug's lines go (default: standard error), the exceptions scripts threw
 // During a scene or prefab build Awake waits; after build() returns, each null serialized reference (public or
 // [SerializeField] field of a UnityEngine.Object type) of the built components gets a blank placeholder: a new child
-// GameObject named after the field, carrying the field's type; then Awake/OnEnable run; Start comes before the first Update.
+// GameObject named after the field, carrying the field's type (another engine object type: a new one named after the
+// field); then Awake/OnEnable run; Start comes before the first Update. Strings, value types and collections stay as built.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,7 +78,7 @@ namespace UnityEngine
 		public static NetworkReachability InternetReachability { get { return Application.internetReachability; } set { Application.internetReachability = value; } }
 		public static RuntimePlatform Platform { get { return Application.platform; } set { Application.platform = value; } }
 
-		public static void LoadScene(string name) { Application.LoadLevel(name); }
+		public static void LoadScene(string name) { Engine.LoadLevel(name); }
 
 		public static void Step() { Step(kDefaultFrameTime); }
 		public static void Step(float dt) { Engine.Step(dt); }
@@ -112,9 +115,6 @@ namespace UnityEngine
 			Input.QueueTouch(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Ended });
 			if (fingerId == 0) { Input.QueueMouse(position); Input.QueueKeyUp(KeyCode.Mouse0); }
 		}
-		public static void MouseMove(Vector2 position) { Input.QueueMouse(position); }
-		public static void MouseDown(int button = 0) { Input.QueueKeyDown(KeyCode.Mouse0 + button); }
-		public static void MouseUp(int button = 0) { Input.QueueKeyUp(KeyCode.Mouse0 + button); }
 		public static Vector3 Acceleration { get { return Input.acceleration; } set { Input.acceleration = value; } }
 
 		/// <summary>OnApplicationPause(paused) to every script, as when the app goes to the background and back.</summary>

@@ -37,8 +37,6 @@ namespace UnityEngine
 		{
 			get { return _eActiveSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); }
 		}
-		/// <summary>Unity 4's old flag: reading tells activeInHierarchy, writing sets the whole subtree.</summary>
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		public void SetActive(bool value)
 		{
@@ -58,7 +56,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
 
 		public Component GetComponent(Type type) { return _eComponents.FirstOrDefault(c => !IsNull(c) && type.IsInstanceOfType(c)); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -96,16 +93,12 @@ namespace UnityEngine
 			foreach (Transform child in go._transform._eChildren.ToArray()) Collect(child.gameObject, type, includeInactive, found);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Messages.SendTo(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				throw new MissingMethodException("SendMessage " + methodName + " has no receiver on " + name + "!");
 		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
 		{

@@ -11,8 +11,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -63,7 +61,7 @@ namespace UnityEngine
 		/// <summary>Virtual buttons: "Joystick A" is joystick button 0; any other name may be held as an axis.</summary>
 		public static bool GetButtonDown(string name) { return s_buttons.TryGetValue(name, out KeyCode k) && GetKeyDown(k); }
 		public static float GetAxis(string name) { return GetAxisRaw(name); }
-		public static float GetAxisRaw(string name)
+		private static float GetAxisRaw(string name)
 		{
 			if (s_axesReset) return 0f;
 			if (s_axes.TryGetValue(name, out float v)) return v;
@@ -99,8 +97,6 @@ namespace UnityEngine
 				if (frame.Any(x => x.fingerId == t.fingerId)) continue;
 				Touch prev = s_touches.FirstOrDefault(x => x.fingerId == t.fingerId);
 				Touch n = t;
-				n.deltaPosition = t.phase == TouchPhase.Began ? Vector2.zero : t.position - prev.position;
-				n.deltaTime = Time.deltaTime;
 				frame.Add(n);
 				s_queuedTouches.Remove(t);
 			}
@@ -109,7 +105,6 @@ namespace UnityEngine
 				{
 					Touch n = t;
 					n.phase = TouchPhase.Stationary;
-					n.deltaPosition = Vector2.zero;
 					frame.Add(n);
 				}
 			s_touches = frame.ToArray();

@@ -77,20 +77,19 @@ namespace UnityEngine
 	{
 		public float length { get; private set; }
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
 
 		/// <summary>A silent clip of lengthSamples / frequency seconds.</summary>
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+			return new AudioClip { name = name, samples = lengthSamples, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
 		}
 	}
 
 	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
 	public enum AudioVelocityUpdateMode { Auto = 0, Fixed = 1, Dynamic = 2 }
 
-	/// <summary>Plays nothing, but keeps time: a source without loop stops once it has played its clip's length (not while AudioListener.pause).</summary>
+	/// <summary>Plays nothing, but keeps time: a source without loop stops once it has played its clip's length (not while AudioListener.pause); playOnAwake plays it when enabled.</summary>
 	public class AudioSource : Behaviour
 	{
 		private static readonly List<AudioSource> s_playing = new List<AudioSource>();
@@ -103,7 +102,6 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public bool bypassEffects { get; set; }
 		public bool ignoreListenerVolume { get; set; }
-		public bool ignoreListenerPause { get; set; }
 		public float dopplerLevel { get; set; } = 1f;
 		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
@@ -123,18 +121,16 @@ namespace UnityEngine
 			_playing = clip != null && clip.length > 0f;
 			if (_playing && !s_playing.Contains(this)) s_playing.Add(this);
 		}
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { _playing = false; s_playing.Remove(this); }
-		public void Pause() { Stop(); }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
+		private void OnEnable() { if (playOnAwake && clip != null) Play(); }
+		private void OnDisable() { Stop(); }
 
 		internal static void Tick(float dt)
 		{
 			foreach (AudioSource s in s_playing.ToArray())
 			{
 				if (Object.IsNull(s) || !s._playing) { s_playing.Remove(s); continue; }
-				if (AudioListener.pause && !s.ignoreListenerPause) continue;
+				if (AudioListener.pause) continue;
 				s.time += dt * Math.Abs(s.pitch);
 				if (s.clip == null || s.clip.length <= 0f) s.Stop();
 				else if (s.time >= s.clip.length)
@@ -186,14 +182,14 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 	}
 
-	/// <summary>A camera: Camera.main is the first enabled one tagged MainCamera; orthographic by default (size 1, as NGUI's), else a pinhole.</summary>
+	/// <summary>A camera: Camera.main is the first enabled one tagged MainCamera; projects orthographically (size 1, as NGUI's).</summary>
 	public class Camera : Behaviour
 	{
 		public static Camera main
 		{
 			get
 			{
-				foreach (Camera c in allCameras) if (c.tag == "MainCamera") return c;
+				foreach (Camera c in allCameras) if (c.gameObject.tag == "MainCamera") return c;
 				return null;
 			}
 		}
@@ -206,16 +202,12 @@ namespace UnityEngine
 				return found.ToArray();
 			}
 		}
-		public float orthographicSize { get; set; } = 1f;
-		public bool orthographic { get; set; } = true;
-		public float fieldOfView { get; set; } = 60f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 
-		private float PixelsPerUnit(float z)
-		{
-			return orthographic ? Screen.height / (2f * orthographicSize) : Screen.height / (2f * Math.Max(z, 1e-5f) * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f));
-		}
+		private const float kOrthographicSize = 1f;
+
+		private static float PixelsPerUnit(float z) { return Screen.height / (2f * kOrthographicSize); }
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
@@ -228,11 +220,7 @@ namespace UnityEngine
 			Vector3 local = new Vector3((position.x - Screen.width / 2f) / scale, (position.y - Screen.height / 2f) / scale, position.z);
 			return transform.position + transform.rotation * local;
 		}
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			if (orthographic) return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.forward);
-			return new Ray(transform.position, ScreenToWorldPoint(new Vector3(position.x, position.y, 1f)) - transform.position);
-		}
+		public Ray ScreenPointToRay(Vector3 position) { return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.forward); }
 	}
 
 	public struct Ray

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: WWW (file:// and loopback http:// only), AsyncOperation and AssetBundle.
+// Stand-in for the Unity engine: WWW (file:// and loopback http:// only), AsyncOperation and AssetBundle (a text list of resources).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,36 +60,16 @@ namespace UnityEngine
 		public AssetBundle assetBundle { get; internal set; }
 	}
 
-	public class AssetBundleRequest : AsyncOperation
-	{
-		public Object asset { get; internal set; }
-	}
-
 	/// <summary>
-	/// A bundle of assets, in a plain format: either a folder (each file an asset named after the file, read as
-	/// Resources reads it), or a UTF-8 text with one asset a line, "name" or "name=ResourcePath", resolved through
-	/// Resources.Load (files or the prefab table). The first asset is the mainAsset.
+	/// A bundle of assets, in a plain format: a UTF-8 text with one asset a line, "name" or "name=ResourcePath"
+	/// ("#" starts a comment), each resolved through Resources.Load (files or the prefab table). The first asset is
+	/// the mainAsset.
 	/// </summary>
 	public class AssetBundle : Object
 	{
 		private readonly List<KeyValuePair<string, Func<Type, Object>>> _entries = new List<KeyValuePair<string, Func<Type, Object>>>();
 
 		public Object mainAsset { get { return _entries.Count == 0 ? null : _entries[0].Value(typeof(Object)); } }
-
-		public static AssetBundle CreateFromFile(string path)
-		{
-			if (Directory.Exists(path))
-			{
-				AssetBundle folder = new AssetBundle { name = Path.GetFileName(path) };
-				foreach (string file in Directory.GetFiles(path).OrderBy(f => f))
-				{
-					string f = file;
-					folder._entries.Add(new KeyValuePair<string, Func<Type, Object>>(Path.GetFileNameWithoutExtension(f), t => Resources.LoadAsset(f, t)));
-				}
-				return folder;
-			}
-			return File.Exists(path) ? FromText(File.ReadAllText(path), Path.GetFileNameWithoutExtension(path)) : null;
-		}
 
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
 		{
@@ -118,12 +98,6 @@ namespace UnityEngine
 			if (_eDestroyed) return null;
 			KeyValuePair<string, Func<Type, Object>> e = _entries.FirstOrDefault(x => x.Key == name);
 			return e.Value == null ? null : e.Value(type);
-		}
-		public AssetBundleRequest LoadAsync(string name, Type type)
-		{
-			AssetBundleRequest request = new AssetBundleRequest { asset = Load(name, type) };
-			request.Finish();
-			return request;
 		}
 		public Object[] LoadAll() { return LoadAll(typeof(Object)); }
 		public Object[] LoadAll(Type type) { return _entries.Select(e => e.Value(type)).Where(o => o != null).ToArray(); }

@@ -40,7 +40,6 @@ namespace UnityEngine
 		{
 			foreach (string key in s_cache.Where(kv => kv.Value == (object)assetToUnload).Select(kv => kv.Key).ToArray()) s_cache.Remove(key);
 		}
-		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.Finish(); return op; }
 
 		internal static void Reset() { s_cache.Clear(); }
 

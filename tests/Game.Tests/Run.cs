@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -15,8 +16,17 @@ public abstract class Run : IDisposable
 	protected Run()
 	{
 		DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		NewProcess();
+	}
+
+	/// <summary>
+	/// What a new process of the game starts without: the engine's objects and the save loaded in memory.
+	/// </summary>
+	protected static void NewProcess()
+	{
 		EngineHost.Reset();
 		EngineHost.Exceptions.Clear();
+		typeof(GameData).GetField("_sInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	protected void Start(string scene = "DevSplash", bool offline = false)
