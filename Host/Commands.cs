@@ -175,15 +175,29 @@ public static class Commands
 		return text.ToString();
 	}
 
-	static string Describe(object value)
+	/// <summary>
+	/// A value as one line; an object of the game's own classes shows its fields, one level deep.
+	/// </summary>
+	static string Describe(object value, bool expand = true)
 	{
 		if (value is UnityEngine.Object)
-			return (UnityEngine.Object)value == null ? "null" : ((UnityEngine.Object)value).name;
-		if (value is string || value == null || !(value is IEnumerable))
-			return value == null ? "null" : Convert.ToString(value, CultureInfo.InvariantCulture);
-		StringBuilder items = new StringBuilder("[");
-		foreach (object item in (IEnumerable)value)
-			items.Append(items.Length > 1 ? ", " : "").Append(Describe(item));
-		return items.Append("]").ToString();
+			return (UnityEngine.Object)value == null ? "null" : ((UnityEngine.Object)value).name + (value is Component ? " (" + value.GetType().Name + ")" : "");
+		if (value == null)
+			return "null";
+		StringBuilder items = new StringBuilder();
+		if (value is IEnumerable && !(value is string))
+		{
+			foreach (object item in (IEnumerable)value)
+				items.Append(items.Length > 0 ? ", " : "").Append(Describe(item, false));
+			return "[" + items + "]";
+		}
+		if (!expand || value.GetType().Assembly != typeof(GameData).Assembly || value.GetType().IsEnum)
+			return Convert.ToString(value, CultureInfo.InvariantCulture);
+		foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			if (!field.Name.Contains("<"))
+				items.Append(items.Length > 0 ? ", " : "").Append(field.Name).Append("=").Append(Describe(field.GetValue(value), false));
+		}
+		return value.GetType().Name + " {" + items + "}";
 	}
 }

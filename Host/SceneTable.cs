@@ -111,6 +111,7 @@ public static partial class SceneTable
 		}
 		menu.CharacterParent = Obj("CharacterParent", menu.gameObject).transform;
 		menu.CyteraBanner = Add<UITexture>("CyteraBanner", menu.gameObject).gameObject.AddComponent<CyteraBanner>();
+		Add<CyteraBannerButton>("CyteraBannerButton", menu.CyteraBanner.gameObject);
 		menu.LittleCard = Add<LittleCard>("LittleCard", menu.gameObject);
 		menu.LittleCard.CardSprite = Add<UISprite>("CardSprite", menu.LittleCard.gameObject);
 		menu.ShopNewRibbon = Add<UISprite>("ShopNewRibbon", menu.gameObject).transform;
@@ -131,9 +132,14 @@ public static partial class SceneTable
 		menu.SliderDownSoundPath = "SFX.UI.Slider.Down";
 		menu.SliderUpSoundPath = "SFX.UI.Slider.Up";
 		menu.SliderSlideSoundPath = "SFX.UI.Slider.Slide";
-		SetField(menu, "_facebookLoggedInButtonVisuals", Obj("FacebookLoggedIn", go));
+		GameObject facebookIn = Obj("FacebookLoggedIn", go);
+		GameObject twitterIn = Obj("TwitterLoggedIn", go);
+		// Signed out at first: the signed-in visuals start hidden.
+		facebookIn.SetActive(false);
+		twitterIn.SetActive(false);
+		SetField(menu, "_facebookLoggedInButtonVisuals", facebookIn);
 		SetField(menu, "_facebookLoggedOutButtonVisuals", Obj("FacebookLoggedOut", go));
-		SetField(menu, "_twitterLoggedInButtonVisuals", Obj("TwitterLoggedIn", go));
+		SetField(menu, "_twitterLoggedInButtonVisuals", twitterIn);
 		SetField(menu, "_twitterLoggedOutButtonVisuals", Obj("TwitterLoggedOut", go));
 	}
 
@@ -212,8 +218,11 @@ public static partial class SceneTable
 				sources.gameObject.SetActive(false);
 			}
 			sample.AudioSourceRef = Add<AudioSource>(sampleName, sources.gameObject);
-			// A blank clip: a minute of silence for a music, a second for a sound.
-			sample.AudioSourceRef.clip = AudioClip.Create(sampleName, path.StartsWith("Music") ? 60 * 22050 : 22050, 1, 22050, false, false);
+			// A blank clip: a minute for a music (a jingle: 3 s), a second for a sound; musics loop, and so do the
+			// sounds that the code stops itself.
+			bool jingle = path.EndsWith("_Jingle");
+			sample.AudioSourceRef.clip = AudioClip.Create(sampleName, (path.StartsWith("Music") && !jingle ? 60 : jingle ? 3 : 1) * 22050, 1, 22050, false, false);
+			sample.AudioSourceRef.loop = (path.StartsWith("Music") && !jingle) || Array.IndexOf(LoopingSounds, path) >= 0;
 		}
 		return root;
 	}
@@ -230,6 +239,8 @@ public static partial class SceneTable
 		"SFX.Game.Archie.RidingArchieScoreEffect", "SFX.Game.Voices.StartToxicity.VO_GVPL_08_Toxicity_Getset",
 		"SFX.Game.Mike.VO.Select", "SFX.Game.Sulley.VO.Select", "SFX.Game.Squishie.VO.Select", "SFX.Game.Don.VO.Select",
 	};
+
+	static readonly string[] LoopingSounds = { "SFX.UI.Tally.NumberFlip", "SFX.UI.Tally.XPBar", "SFX.Game.Archie.RidingArchieScoreEffect" };
 
 	/// <summary>
 	/// Sets a serialized private field, as the inspector does.

@@ -57,10 +57,5 @@ namespace P31.ThePit
 		{
 			_animator.SetBool("Highlighted", highlighted);
 		}
-
-		public void SetRotation(Quaternion rotation)
-		{
-			transform.rotation = rotation;
-		}
 	}
 }

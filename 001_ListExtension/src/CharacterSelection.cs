@@ -79,15 +79,15 @@ public class CharacterSelection : UIWindow
         {
             if (value != _wantedSelection)
             {
-                _wantedSelection = Mathf.Clamp(value, 0, CharacterDataList.Count - 1);
+                _wantedSelection = Mathf.Clamp(value, 0, _characterTransforms.Count - 1);
                 // Needs a transform at the clamped index.
                 _wantedX = -_characterTransforms[_wantedSelection].localPosition.x;
             }
         }
     }
-    List<Transform> _characterTransforms;
-    List<CharacterCapsule> _capsules;
-    List<GameSelectionSelectDot> _selectDots;
+    List<Transform> _characterTransforms = new List<Transform>();
+    List<CharacterCapsule> _capsules = new List<CharacterCapsule>();
+    List<GameSelectionSelectDot> _selectDots = new List<GameSelectionSelectDot>();
     float _wantedX;
     Vector3 _capsulesSpeed;
     Transform _capsulesCachedTransform;

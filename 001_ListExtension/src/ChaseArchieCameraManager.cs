@@ -24,11 +24,6 @@ namespace P31.ThePit
 
 		private eCameraState _state = eCameraState.ke_Run;
 
-		public eCameraState CameraState
-		{
-			get { return _state; }
-		}
-
 		public bool IsRidingState()
 		{
 			return _state == eCameraState.ke_Ride;

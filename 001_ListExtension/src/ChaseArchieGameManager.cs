@@ -93,11 +93,6 @@ public class ChaseArchieGameManager : GameManager
 		get { return _archieControl; }
 	}
 
-	public GameState CurrentGameState
-	{
-		get { return _gameState; }
-	}
-
 	/// <summary>
 	/// True while the chase is on (after the countdown, before the end).
 	/// </summary>
@@ -450,11 +445,6 @@ public class ChaseArchieGameManager : GameManager
 	public void AddTime(float time)
 	{
 		_gameTimer.AddTime(time);
-	}
-
-	public void RemoveTime(float time)
-	{
-		_gameTimer.RemoveTime(time);
 	}
 
 	public override void RestartLevel(bool mustReload = false)

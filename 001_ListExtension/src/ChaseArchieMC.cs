@@ -60,7 +60,6 @@ namespace P31.ThePit
 		public SplineFollowerData po_SplineFollowerData	{ get { return _splineFollowerData; } }
 		public SplineFollowerPhysic SplineFollowerPhysic	{ get { return _splineFollowerPhysic; } }
 		public Collector CachedCollector			{ get { return _collector; } }
-		public eColliderType ColliderType			{ get { return _colliderType; } }
 
 		/// <summary>
 		/// The game locks the hero's input (tutorial steps).

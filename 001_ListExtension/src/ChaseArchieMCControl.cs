@@ -29,6 +29,9 @@ namespace P31.ThePit
 		private ParticleDictionary mo_ParticleDictionary;
 		private StatusFlags<eStatusFlags> mo_StatusFlags = new StatusFlags<eStatusFlags>();
 		private Timer mo_SlideTimer = new Timer();
+		/// <summary>
+		/// Strafe lane: -1 left, 0 middle, 1 right.
+		/// </summary>
 		private int mi_Lane;
 		private float mf_LateralOffset;
 
@@ -48,11 +51,6 @@ namespace P31.ThePit
 		public StatusFlags<eStatusFlags> StatusFlags			{ get { return mo_StatusFlags; } }
 		public ParticleDictionary ParticleDictionary			{ get { return mo_ParticleDictionary; } }
 		public SplineFollowerData SplineFollowerData			{ get { return mo_ControlledObject.po_SplineFollowerData; } }
-
-		/// <summary>
-		/// Strafe lane: -1 left, 0 middle, 1 right.
-		/// </summary>
-		public int Lane											{ get { return mi_Lane; } }
 
 		protected override void Awake()
 		{
@@ -269,7 +267,7 @@ namespace P31.ThePit
 				mo_ControlledObject.po_RigidBody, true, mf_LateralOffset);
 		}
 
-		public void EndSlide()
+		private void EndSlide()
 		{
 			mo_StatusFlags.ClearFlag(eStatusFlags.ke_Sliding);
 			mo_ControlledObject.SetColliderType(ChaseArchieMC.eColliderType.ke_Normal);

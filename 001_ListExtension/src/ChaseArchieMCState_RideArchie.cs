@@ -5,15 +5,17 @@ namespace P31.ThePit
 {
 	/// <summary>
 	/// On Archie's back: the hero sits at Archie's snap point while Archie keeps running. The balance
-	/// (RideLean) drifts to one side, changing side now and then; taps on the other side (or the tilt
-	/// in analog mode) push it back. At -1 or 1 the hero falls off; the game manager's ride timer
-	/// decides the win.
+	/// (RideLean) drifts to one side, changing side now and then, and the further it leans the faster
+	/// it tips; taps on the other side (or the tilt in analog mode) push it back. At -1 or 1 the hero
+	/// falls off; the game manager's ride timer decides the win.
 	/// </summary>
 	public class ChaseArchieMCState_RideArchie : State
 	{
 		private const uint ku32_Transitions = (1u << (int)eMCStates.ke_Win) | (1u << (int)eMCStates.ke_Fail) | (1u << (int)eMCStates.ke_FallOffArchie);
 		private const float kf_LeanButtonThreshold = 0.25f;
 		private const float kf_AnalogLeanFactor = 4.0f;
+		/// <summary>Tipping speed added per unit of lean, per second.</summary>
+		private const float kf_LeanInstability = 0.6f;
 		private const float kf_MinDriftTime = 1.0f;
 		private const float kf_MaxDriftTime = 2.5f;
 
@@ -65,7 +67,7 @@ namespace P31.ThePit
 				mf_DriftDirection = -mf_DriftDirection;
 				mo_DriftTimer.Start( Random.Range( kf_MinDriftTime, kf_MaxDriftTime ) );
 			}
-			mo_Control.RideLean += mf_DriftDirection * ChaseArchieGameManager.Instance.CurrentLevelData.RideDriftSpeed * dt;
+			mo_Control.RideLean += ( mf_DriftDirection * ChaseArchieGameManager.Instance.CurrentLevelData.RideDriftSpeed + mo_Control.RideLean * kf_LeanInstability ) * dt;
 
 			if( mo_Control.pb_RideModeAnalog )
 			{

@@ -83,7 +83,7 @@ public class GameSelection : UIWindow
 		{
 			if (value != _wantedSelection)
 			{
-				_wantedSelection = Mathf.Clamp (value, 0, MinigameDataList.Count - 1);
+				_wantedSelection = Mathf.Clamp (value, 0, _minigameTransforms.Count - 1);
 				// The strip's target x is the negative of the capsule's local x, so capsule 2 at
 				// 1600 puts the strip at -1600.
 				_wantedX = - _minigameTransforms [_wantedSelection].localPosition.x;

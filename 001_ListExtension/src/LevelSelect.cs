@@ -407,8 +407,8 @@ public class LevelSelect : UIWindow {
         UpdateSelectionInterface();
 
         // This relies on child order matching capsule order.
-        InputController.tweenOnSelect(_capsulesCachedTransform.GetChild(lastOpenLevel - 1).gameObject, true);
-        _currentFocusedCapsule = lastOpenLevel - 1;
+        InputController.tweenOnSelect(_capsulesCachedTransform.GetChild(Mathf.Max(lastOpenLevel - 1, 0)).gameObject, true);
+        _currentFocusedCapsule = Mathf.Max(lastOpenLevel - 1, 0);
     }
 
     void OnCapsuleClick(LevelCapsule capsule)

@@ -131,11 +131,12 @@ public class PopupInfo : UIWindow
 
     private void OnDestroy()
 	{
-		// Only the current singleton clears the static reference, so destroying another copy does
-		// not reset it.
+		// Only the current singleton clears the static reference and the open flag (a scene change
+		// destroys an open popup), so destroying another copy does not reset them.
 		if (_instance == this)
 		{
 			_instance = null;
+			_popupActive = false;
 		}
 	}
 

@@ -124,7 +124,7 @@ public class PopupSaveMe : UIWindow
 
                 // The label keeps DefaultPrice until OnGetItemsSucceeded swaps in the store's
                 // formatted price and sets _readyToBuy.
-                ManagerSingleton<InAppPurchasesManager>.Instance.GetItemInfo(_firstCoinPackData.StoreId);
+                ManagerSingleton<InAppPurchasesManager>.Instance.UpdateItemsInfo(new List<string> { _firstCoinPackData.StoreId });
             }
             break;
 

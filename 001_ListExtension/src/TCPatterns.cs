@@ -56,12 +56,10 @@ public class TCPatterns : MonoBehaviour
 	public class Pattern
 	{
 		public string Name;
-		public PatternDesc Description;
 
 		public Pattern(TCPatterns library, PatternDesc description)
 		{
 			Name = description.Name;
-			Description = description;
 		}
 	}
 

@@ -50,7 +50,6 @@ public class ToxicityChallengeMC : Sellaria_GameObject
 	public StatusFlags<eStatusFlags> StatusFlags	{ get { return _statusFlags; } }
 	public Collector CachedCollector				{ get { return _collector; } }
 	public EventReceiver EventReceiver				{ get { return _eventReceiver; } }
-	public ColliderType CurrentColliderType			{ get { return _colliderType; } }
 
 	protected virtual void Awake()
 	{

@@ -34,6 +34,9 @@ public class ToxicityChallengeMCControl : StateMachine
 	private Timer mo_HitTimer = new Timer();
 	private float mf_Height;
 
+	/// <summary>
+	/// Urchins hit since the run started or the last second chance.
+	/// </summary>
 	private int mi_UrchinGauge;
 	private int mi_TotalNumUrchins;
 	private bool mb_FailHandled;
@@ -57,14 +60,6 @@ public class ToxicityChallengeMCControl : StateMachine
 	public int TotalNumUrchins
 	{
 		get { return mi_TotalNumUrchins; }
-	}
-
-	/// <summary>
-	/// Urchins hit since the run started or the last second chance.
-	/// </summary>
-	public int UrchinGauge
-	{
-		get { return mi_UrchinGauge; }
 	}
 
 	protected override void Awake()
@@ -161,7 +156,7 @@ public class ToxicityChallengeMCControl : StateMachine
 	/// <summary>
 	/// Side offset of a lane from the middle lane spline (ke_Lane2 is the middle).
 	/// </summary>
-	public static float LaneOffset(ToxicityChallengeMCController.eLanes lane)
+	private static float LaneOffset(ToxicityChallengeMCController.eLanes lane)
 	{
 		return ((int)lane - (int)ToxicityChallengeMCController.eLanes.ke_Lane2) * AssetBundleJSONDataLoader<ToxicityGameManager_Data>.Instance.LaneWidth;
 	}

@@ -82,11 +82,6 @@ public class TrackGenerator : ManagerSingleton<TrackGenerator>
 		return mb_Finished;
 	}
 
-	protected override void Awake()
-	{
-		base.Awake();
-	}
-
 	/// <summary>
 	/// Checks the level's block lists, one list a frame, dropping missing entries; then, when
 	/// ab_InitLevel is set, lays the first zone's starting blocks.
@@ -113,8 +108,8 @@ public class TrackGenerator : ManagerSingleton<TrackGenerator>
 	}
 
 	/// <summary>
-	/// Clears the track and lays it again for the zone (id counted from 1): the start block of the
-	/// given index, then blocks of that zone up to NumberOfStartingBlocks.
+	/// Clears the track and lays it again for the zone (id counted from 1): the zone's start block of
+	/// the given index, then blocks of that zone up to NumberOfStartingBlocks.
 	/// </summary>
 	public void InitLevel( int ai_Environment, int ai_StartBlockIndex )
 	{
@@ -122,10 +117,15 @@ public class TrackGenerator : ManagerSingleton<TrackGenerator>
 
 		mi_WantedEnvironment = ai_Environment > 0 ? 1 << ( ai_Environment - 1 ) : ~0;
 
-		if ( StartPathComponentPrefabs.Count > 0 )
+		List<PathComponent> startBlocks = StartPathComponentPrefabs.FindAll( p => ( p.EnvironmentMask & mi_WantedEnvironment ) != 0 );
+		if ( startBlocks.Count == 0 )
 		{
-			int index = Mathf.Clamp( ai_StartBlockIndex, 0, StartPathComponentPrefabs.Count - 1 );
-			AddBlock( new NextBlockInfo( StartPathComponentPrefabs[index], Vector3.zero ) );
+			startBlocks = StartPathComponentPrefabs;
+		}
+		if ( startBlocks.Count > 0 )
+		{
+			int index = Mathf.Clamp( ai_StartBlockIndex, 0, startBlocks.Count - 1 );
+			AddBlock( new NextBlockInfo( startBlocks[index], Vector3.zero ) );
 		}
 
 		while ( mto_PathElementsObjects.Count < NumberOfStartingBlocks && PathComponentPrefabs.Count > 0 )
