@@ -34,7 +34,8 @@ public static class Commands
 				Frames(1);
 				break;
 			case "axis":
-				EngineHost.SetAxis(words[1], float.Parse(words[2], CultureInfo.InvariantCulture));
+				// An axis name may hold spaces ("Dpad Horizontal"): the value is the last word.
+				EngineHost.SetAxis(string.Join(" ", words, 1, words.Length - 2), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture));
 				Frames(1);
 				break;
 			case "touch":

@@ -48,7 +48,7 @@ public static partial class SceneTable
 	}
 
 	/// <summary>
-	/// A button that key and pad navigation can select.
+	/// A button that key and pad navigation can select (its links point at itself: the screens move the selection).
 	/// </summary>
 	static GameObject NavButton(string name, GameObject parent)
 	{

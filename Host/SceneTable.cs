@@ -174,10 +174,10 @@ public static partial class SceneTable
 		SetField(popup, "_titleLabel", Label("Title", go).gameObject.AddComponent<SellariaLocalize>());
 		SetField(popup, "_contentLabel", Label("Content", go).gameObject.AddComponent<SellariaLocalize>());
 		GameObject two = Obj("TwoButtons", go);
-		Obj("ButtonYes", two);
-		Obj("ButtonNo", two);
+		Add<UIButtonKeys>("ButtonYes", two);
+		Add<UIButtonKeys>("ButtonNo", two);
 		GameObject one = Obj("OneButton", go);
-		Label("ButtonOk", one, "Popup_ButtonOk");
+		Label("ButtonOk", one, "Popup_ButtonOk").gameObject.AddComponent<UIButtonKeys>();
 		SetField(popup, "_twoButtonParent", two);
 		SetField(popup, "_oneButtonParent", one);
 		return go;

@@ -76,12 +76,12 @@ public class Array2D<T>
 
 	public void AddVerticalTitle(string title)
 	{
-		mto_HorizontalTitle.Add(title);
+		mto_VerticalTitle.Add(title);
 	}
 
 	public void AddHorizontalTitle(string title)
 	{
-		mto_VerticalTitle.Add(title);
+		mto_HorizontalTitle.Add(title);
 	}
 
 	public string GetHorizontalTitle(int index)

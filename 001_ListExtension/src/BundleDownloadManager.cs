@@ -123,8 +123,8 @@ public class BundleDownloadManager : UnityService<BundleDownloadManager>
         {
             _errorCount++;
 
-            // Report failure on first request
-            if (_errorCount == 1 && TotalCompleted == 1)
+            // Report failure on the first failed member, even when others succeeded before it
+            if (_errorCount == 1)
             {
                 if (_onBundleLoadFailed != null)
                 {
@@ -285,10 +285,7 @@ public class BundleDownloadManager : UnityService<BundleDownloadManager>
 
             // While the status is Paused, BundleProcess coroutines wait before claiming a new
             // download slot. Downloads that have already started are not affected.
-            if (_paused)
-            {
-                _downloadStatus = DownloadStatus.Paused;
-            }
+            _downloadStatus = _paused ? DownloadStatus.Paused : DownloadStatus.Idle;
         }
     }
 

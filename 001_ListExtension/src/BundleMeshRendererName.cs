@@ -9,6 +9,7 @@ public class BundleMeshRendererName : MonoBehaviour
 	void Awake()
     {
         MeshRenderer meshRenderer = gameObject.GetComponent<MeshRenderer>();
+        Material[] materials = meshRenderer.materials;
         // The list position matches the material slot. A missing name only logs a warning and
         // leaves that slot unchanged.
         for(int index = 0; index < BundleNames.Count; index++)
@@ -19,7 +20,7 @@ public class BundleMeshRendererName : MonoBehaviour
             {
                 GameObject prefab = lv_RefsName as GameObject;
                 BundleMaterialReference mftns = prefab.GetComponent<BundleMaterialReference>();
-                meshRenderer.materials[index] = mftns.MaterialRef;
+                materials[index] = mftns.MaterialRef;
                 if (index == 0)
                 {
                     // Slot 0 is also set as the renderer's shared material.
@@ -31,5 +32,6 @@ public class BundleMeshRendererName : MonoBehaviour
                 Debug.LogWarning("BundleMeshRendererName - error loading materialName :" + materialName + " - index :" + index);
             }
         }
+        meshRenderer.materials = materials;
 	}
 }

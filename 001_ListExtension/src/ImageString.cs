@@ -66,7 +66,7 @@ public class ImageString : MonoBehaviour
 			string back = backOrg;
 
 			// The length of our spaces to fit a sprite
-			back = new string(' ', Mathf.CeilToInt((sprites[0].transform.localScale.x / spaceWidth)) + spacePadding) + back;
+			back = new string(' ', Mathf.CeilToInt((sprites[_symbols[i]].transform.localScale.x / spaceWidth)) + spacePadding) + back;
 
 			// Set the now updated label to our label with the string holding the spaces back in it
 			_label.text = front + back;

@@ -51,6 +51,7 @@ public class Star : MonoBehaviour
 			}
 
 			_shownProgression = progression;
+			Slider.sliderValue = progression;
 			_initialized = true;
 		}
 	}

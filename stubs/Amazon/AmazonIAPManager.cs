@@ -1,6 +1,7 @@
 // Stand-in for the Amazon in-app purchasing plug-in's callback receiver (the MonoBehaviour the
 // native side messages). It delivers AmazonIAP's answers on the next frame. Billing answers
-// unpaid; only a test may make a purchase succeed, through SimulatePurchaseSucceeded.
+// unpaid: nothing is for sale (item data requests fail) and purchases fail. Only a test's own
+// call gives it items (SimulateItems) or makes a purchase succeed (SimulatePurchaseSucceeded).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,15 +21,31 @@ public class AmazonIAPManager : MonoBehaviour
 	public static event Action<string> onGetUserIdResponseEvent;
 
 	private static AmazonIAPManager s_receiver;
+	private static readonly Dictionary<string, AmazonItem> s_testItems = new Dictionary<string, AmazonItem>();
 	private readonly Queue<Action> _answers = new Queue<Action>();
 
+	// Answers item data: the items a test gave for the asked skus, else the request fails.
 	internal static void AnswerItemDataRequest(string[] skus)
 	{
-		List<string> unavailable = new List<string>(skus ?? new string[0]);
+		List<string> unavailable = new List<string>();
+		List<AmazonItem> items = new List<AmazonItem>();
+		foreach (string sku in skus ?? new string[0])
+		{
+			AmazonItem item;
+			if (s_testItems.TryGetValue(sku, out item))
+				items.Add(item);
+			else
+				unavailable.Add(sku);
+		}
 		Answer(() =>
 		{
-			if (itemDataRequestFinishedEvent != null)
-				itemDataRequestFinishedEvent(unavailable, new List<AmazonItem>());
+			if (items.Count == 0)
+			{
+				if (itemDataRequestFailedEvent != null)
+					itemDataRequestFailedEvent();
+			}
+			else if (itemDataRequestFinishedEvent != null)
+				itemDataRequestFinishedEvent(unavailable, items);
 		});
 	}
 
@@ -46,6 +63,24 @@ public class AmazonIAPManager : MonoBehaviour
 	{
 		if (s_receiver != null)
 			s_receiver._answers.Enqueue(answer);
+	}
+
+	/// <summary>
+	/// For tests only (no start, setting or game code calls it): later item data requests for
+	/// these items' skus answer them (price e.g. "$0.99") instead of failing.
+	/// </summary>
+	public static void SimulateItems(params AmazonItem[] items)
+	{
+		foreach (AmazonItem item in items)
+			s_testItems[item.sku] = item;
+	}
+
+	/// <summary>
+	/// For tests only: forgets the items given by SimulateItems.
+	/// </summary>
+	public static void ClearSimulated()
+	{
+		s_testItems.Clear();
 	}
 
 	/// <summary>

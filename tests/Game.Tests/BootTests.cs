@@ -11,4 +11,12 @@ public class BootTests : Run
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.Contains("CardSprite [sprite card_mike]", Show());
 	}
+
+	[Fact]
+	public void EscapeOnTheSplashEndsTheProgram()
+	{
+		Start();
+		Do("key Escape");
+		Assert.True(EngineHost.QuitRequested);
+	}
 }

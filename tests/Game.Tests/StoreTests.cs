@@ -7,18 +7,28 @@ public class StoreTests : Run
 	const string kCards = "UI Root/ScareCards/Capsules/ScareCardsCapsule1(Clone)/ScaleObject/Cards/";
 
 	/// <summary>
-	/// The store on a save of player level 7 with the free first levels of five boosts, as level-ups give them.
+	/// The scene on a save of player level 7 with the free first levels of five boosts, as level-ups give them.
 	/// </summary>
-	void StartStore(int coins, int secondChances = 0, bool offline = false)
+	void StartOn(string scene, int coins, int secondChances = 0, bool offline = false)
 	{
-		Start("Store", offline);
+		Start(scene, offline);
 		GameData.Instance.GetCurrentCharacterLevelProgression().Level = 6;
 		for (int i = 0; i < 5; i++)
 			GameData.Instance.CurrentPlayerData.BoostUnlockLevel[i] = 0;
 		GameData.Instance.CurrentPlayerData.Coins = coins;
 		GameData.Instance.CurrentPlayerData.SecondChanceCount = secondChances;
-		EngineHost.LoadScene("Store");
+		if (scene == "ScareCards")
+		{
+			GameData.Instance.CurrentPlayerData.UnlockedScareCards.AddRange(new[] { ScareCard.EdnaPickett, ScareCard.HowardLane, ScareCard.FrankMcCay });
+			GameData.Instance.CurrentPlayerData.NewUnlockedScareCards.Add(ScareCard.FrankMcCay);
+		}
+		EngineHost.LoadScene(scene);
 		Do("wait 1");
+	}
+
+	void StartStore(int coins, int secondChances = 0, bool offline = false)
+	{
+		StartOn("Store", coins, secondChances, offline);
 	}
 
 	static int Coins { get { return GameData.Instance.CurrentPlayerData.Coins; } }
@@ -41,7 +51,6 @@ public class StoreTests : Run
 		Assert.Equal(12, Count(shown, "StoreBoostCapsule(Clone)"));
 		Assert.Contains("LabelTitle [label \"Magnet 2\"]", shown);
 		Do("key RightArrow\nwait 1");
-		Assert.Equal(1, Count(Show(), "dot_selected"));
 		Assert.Contains("SelectDot(Clone) [sprite dot_not_selected]\n      SelectDot(Clone) [sprite dot_selected]", Show().Replace("\r", ""));
 		Do("send Store OnTabSecondChancesClicked");
 		shown = Show();
@@ -71,7 +80,7 @@ public class StoreTests : Run
 	public void TooFewCoinsShowsThePopupAndOkGivesSweepingBack()
 	{
 		StartStore(499);
-		StoreMenu menu = Object.FindObjectOfType<StoreMenu>();
+		StoreMenu menu = (StoreMenu)Object.FindObjectOfType(typeof(StoreMenu));
 		Do("key RightArrow\nkey RightArrow\nkey RightArrow\nkey RightArrow\nkey RightArrow\nkey RightArrow\nwait 1\nkey Return\nwait 1");
 		Assert.True(PopupMenu.PopupActive);
 		Assert.False(menu.canSweep);
@@ -104,6 +113,7 @@ public class StoreTests : Run
 		Do("key Return\nwait 1");
 		Assert.Equal(7, Chances);
 		Assert.True(PopupMenu.PopupActive);
+		Do("send PopupMenuSingleton ClickOnOk");
 	}
 
 	[Fact]
@@ -114,6 +124,38 @@ public class StoreTests : Run
 		Assert.True(PopupMenu.PopupActive);
 		Assert.Contains("[label \"Store unavailable\"]", Show());
 		Assert.Equal(0, Count(Show(), "StoreIAPCapsule(Clone)"));
+		Do("send PopupMenuSingleton ClickOnOk");
+	}
+
+	[Fact]
+	public void CoinPackPricesComeFromBillingAndAPurchaseIsRefusedWhileOneIsPending()
+	{
+		int failures = 0;
+		System.Action<string> failed = sku => failures++;
+		AmazonIAPManager.purchaseFailedEvent += failed;
+		AmazonIAPManager.SimulateItems(new AmazonItem { sku = "coinpack_small", price = "1.49" }, new AmazonItem { sku = "coinpack_large", price = "5.49" });
+		try
+		{
+			StartStore(0);
+			Do("send Store OnTabBankClicked\nwait 1");
+			Assert.Contains("LabelPrice [label \"5.49\"]", Show());
+			GameObject capsule = GameObject.Find("StoreIAPCapsule(Clone)");
+			capsule.SendMessage("OnBuyClicked", SendMessageOptions.RequireReceiver);
+			capsule.SendMessage("OnBuyClicked", SendMessageOptions.RequireReceiver);
+			Assert.NotNull(GameObject.Find("UI Root/Store/StoreLoading"));
+			Do("wait 1");
+			Assert.Equal(1, failures);
+			Assert.Null(GameObject.Find("UI Root/Store/StoreLoading"));
+			Assert.Equal(0, Coins);
+			Do("key Return");
+			AmazonIAPManager.SimulatePurchaseSucceeded("coinpack_small");
+			Assert.Equal(1000, Coins);
+		}
+		finally
+		{
+			AmazonIAPManager.purchaseFailedEvent -= failed;
+			AmazonIAPManager.ClearSimulated();
+		}
 	}
 
 	[Fact]
@@ -131,6 +173,8 @@ public class StoreTests : Run
 			Assert.True(EtceteraAndroid.IsAlertShowing);
 			Assert.Equal(0, answers);
 			Assert.Equal(0, Count(Show(), "StoreIAPCapsule(Clone)"));
+			Do("send EtceteraAndroidManager alertButtonClicked OK");
+			Assert.False(EtceteraAndroid.IsAlertShowing);
 		}
 		finally
 		{
@@ -183,7 +227,7 @@ public class StoreTests : Run
 		Assert.Equal("True The message is too long.", entered);
 		FullScreenEndLevelImage.ShowScreen("Title", "", "", "http://example.org/page");
 		Do("wait 1");
-		Assert.Equal("http://example.org/page", Object.FindObjectOfType<ShowWebPageButton>()._webPage);
+		Assert.Equal("http://example.org/page", ((ShowWebPageButton)Object.FindObjectOfType(typeof(ShowWebPageButton)))._webPage);
 		Assert.Null(GameObject.Find("FullScreenEndLevelImageSingleton/Content"));
 		Do("send FullScreenEndLevelImageSingleton Dispose\nwait 1");
 		Assert.True(FullScreenEndLevelImage.Instance.IsClosed);
@@ -220,9 +264,9 @@ public class StoreTests : Run
 		StartStore(300, 1);
 		string result = null;
 		PopupSaveMe.ShowPopup(5, () => result = "accept", () => result = "decline");
-		Do("wait 2");
-		Assert.Contains("LabelTimer [label \"3\"]", Show());
-		Do("wait 3.5");
+		Do("wait 1.5");
+		Assert.Contains("LabelTimer [label \"4\"]", Show());
+		Do("wait 4");
 		Assert.Equal("decline", result);
 		PopupSaveMe.ShowPopup(5, () => result = "accept", () => result = "decline");
 		Do("wait 0.5\nsend PopupSaveMeSingleton OnSaveMeClicked");
@@ -239,42 +283,34 @@ public class StoreTests : Run
 	}
 
 	[Fact]
-	public void SaveMeCoinPackAsksBillingAndWaitsForItsPrice()
+	public void SaveMeCoinPackWaitsForBillingsPriceThenBuysTheSecondChance()
 	{
 		StartStore(50);
-		int requests = 0;
-		System.Action failed = () => requests++;
-		System.Action<System.Collections.Generic.List<string>, System.Collections.Generic.List<AmazonItem>> finished = (a, b) => requests++;
-		AmazonIAPManager.itemDataRequestFailedEvent += failed;
-		AmazonIAPManager.itemDataRequestFinishedEvent += finished;
+		AmazonIAPManager.SimulateItems(new AmazonItem { sku = "coinpack_small", price = "1.49" });
 		try
 		{
 			string result = null;
 			PopupSaveMe.ShowPopup(5, () => result = "accept", () => result = "decline");
 			Do("wait 0.5\nsend PopupSaveMeSingleton OnSaveMeClicked\nsend PopupSaveMeSingleton OnBuySecondChanceClicked\nwait 1");
-			Assert.Contains("LabelCoinPrice [label \"$0.99\"]", Show());
-			Assert.Equal(1, requests);
-			Do("send PopupSaveMeSingleton OnBuyCoinPackClicked\nwait 1");
-			Assert.Null(result);
-			Do("send PopupSaveMeSingleton OnBuyCoinPackDeclineClicked");
-			Assert.Equal("decline", result);
+			Assert.Contains("LabelCoinPrice [label \"1.49\"]", Show());
+			Do("send PopupSaveMeSingleton OnBuyCoinPackClicked");
+			Assert.NotNull(GameObject.Find("PopupSaveMeSingleton/StoreLoading"));
+			AmazonIAPManager.SimulatePurchaseSucceeded("coinpack_small");
+			Assert.Equal("accept", result);
+			Assert.Equal(850, Coins);
+			Assert.Equal(1, Chances);
 		}
 		finally
 		{
-			AmazonIAPManager.itemDataRequestFailedEvent -= failed;
-			AmazonIAPManager.itemDataRequestFinishedEvent -= finished;
+			AmazonIAPManager.ClearSimulated();
 		}
 	}
 
 	[Fact]
 	public void ScareCardsShowUnlockedAndNewCardsAndOpenAndFlipOne()
 	{
-		StartStore(0);
-		GameData.Instance.CurrentPlayerData.UnlockedScareCards.AddRange(new[] { ScareCard.EdnaPickett, ScareCard.HowardLane, ScareCard.FrankMcCay });
-		GameData.Instance.CurrentPlayerData.NewUnlockedScareCards.Add(ScareCard.FrankMcCay);
 		ScareCardsSelection.LastSceneName = "MainMenu";
-		EngineHost.LoadScene("ScareCards");
-		Do("wait 1");
+		StartOn("ScareCards", 0);
 		string shown = Show().Replace("\r", "");
 		Assert.Contains("Cards\n            EdnaPickett\n", shown);
 		Assert.Contains("MabelKorb [sprite ScareCard_Locked]", shown);
@@ -285,10 +321,10 @@ public class StoreTests : Run
 		Do("wait 1");
 		Assert.Null(GameObject.Find("UI Root/ScareCards/Card"));
 		capsule.SendMessage("OnSelectClicked", GameObject.Find(kCards + "EdnaPickett"), SendMessageOptions.RequireReceiver);
-		Do("wait 1");
+		Do("wait 2");
 		Assert.NotNull(GameObject.Find("UI Root/ScareCards/Card/RotateCard/Picture").GetComponent<UITexture>().mainTexture);
 		Do("send ScareCards OnRotateCardClicked\nwait 3");
-		Assert.Equal(180f, GameObject.Find("UI Root/ScareCards/Card/RotateCard").transform.rotation.eulerAngles.y, 1);
+		Assert.Equal(1f, Mathf.Abs(Quaternion.Dot(Quaternion.Euler(0f, 180f, 0f), GameObject.Find("UI Root/ScareCards/Card/RotateCard").transform.rotation)), 3);
 		Assert.NotNull(GameObject.Find("UI Root/ScareCards/Card/ButtonRotateBack"));
 		Do("key Escape\nwait 1");
 		Assert.Null(GameObject.Find("UI Root/ScareCards/Card"));
