@@ -1,6 +1,5 @@
 // The two mini-games in the Host's table (written by the minigames helper): their scenes, their UI prefabs (HUD, pause menu,
-// tally screen), one track generator per difficulty with its blocks (splines as points, models blank), and the popups
-// that the runs open.
+// tally screen), one track generator per difficulty with its blocks (splines as points, models blank).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,15 +14,6 @@ public static partial class SceneTable
 		EngineHost.RegisterPrefab("Minigames/TC_MC", () => Add<ToxicityChallengeMC>("ToxicityChallengeMC").gameObject);
 		EngineHost.RegisterPrefab("Minigames/TC_MCControl", () => Add<ToxicityChallengeMCControl>("TC_MCControl").gameObject);
 		EngineHost.RegisterPrefab("Minigames/TC_MCController", () => Add<ToxicityChallengeMCController>("TC_MCController").gameObject);
-		// The stage message both runs show (MessagePopup); drop this line if the table already has it.
-		EngineHost.RegisterPrefab("UIWindow/MessageDialog", () => Add<MessagePopup>("MessageDialog").gameObject);
-		// The second-chance popup of a failed Toxicity run (drop it if the table already has it).
-		EngineHost.RegisterPrefab("UIWindow/PopupSaveMe", () =>
-		{
-			GameObject popup = Add<PopupSaveMe>("PopupSaveMe").gameObject;
-			popup.SetActive(false);
-			return popup;
-		});
 		foreach (string prefix in new[] { "CA", "TC" })
 		{
 			string p = prefix;

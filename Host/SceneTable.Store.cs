@@ -1,7 +1,6 @@
 // The Host's table for the store, the popups and the scare cards (jobs E1-E9): the scenes Store and ScareCards, the
-// capsule, page-dot and scare-card capsule prefabs they copy, and the UIWindow/* popups (PopupDialog is in
-// SceneTable.cs). A button is an object named as in the game; its handler is reached with the Host's send.
-using System.Collections.Generic;
+// capsule and scare-card capsule prefabs they copy (the page dot is Choosing/SelectDot), and the UIWindow/* popups
+// (PopupDialog is in SceneTable.cs). A button is an object named as in the game; its handler is reached with send.
 using UnityEngine;
 
 public static partial class SceneTable
@@ -14,7 +13,6 @@ public static partial class SceneTable
 		EngineHost.RegisterPrefab("Store/StoreBoostCapsule", StoreBoostCapsule);
 		EngineHost.RegisterPrefab("Store/StoreItemCapsule", () => StoreGenericCapsule<StoreItemCapsule>("StoreItemCapsule"));
 		EngineHost.RegisterPrefab("Store/StoreIAPCapsule", () => StoreGenericCapsule<StoreIAPCapsule>("StoreIAPCapsule"));
-		EngineHost.RegisterPrefab("Store/SelectDot", () => Add<UISprite>("SelectDot").gameObject.AddComponent<GameSelectionSelectDot>().gameObject);
 		EngineHost.RegisterPrefab("ScareCards/ScareCardsCapsule1", () => ScareCardsCapsule("ScareCardsCapsule1", 0));
 		EngineHost.RegisterPrefab("ScareCards/ScareCardsCapsule2", () => ScareCardsCapsule("ScareCardsCapsule2", 10));
 
@@ -57,7 +55,7 @@ public static partial class SceneTable
 		menu.CapsulePrefabs.Add((GameObject)Resources.Load("Store/StoreIAPCapsule"));
 		SetField(menu, "_capsuleXSpacingOffset", 20f);
 		menu.SelectDotObject = Obj("SelectDots", go);
-		menu.SelectDotPrefab = (GameObject)Resources.Load("Store/SelectDot");
+		menu.SelectDotPrefab = (GameObject)Resources.Load("Choosing/SelectDot");
 		// The busy overlay of a purchase, hidden until a purchase asks the store.
 		menu.StoreLoading = Add<StoreLoading>("StoreLoading", go);
 		menu.StoreLoading.gameObject.SetActive(false);
@@ -112,7 +110,7 @@ public static partial class SceneTable
 		menu.CapsuleObject = Obj("Capsules", go);
 		menu.CapsulePrefabs = new[] { (GameObject)Resources.Load("ScareCards/ScareCardsCapsule1"), (GameObject)Resources.Load("ScareCards/ScareCardsCapsule2") };
 		menu.SelectDotObject = Obj("SelectDots", go);
-		menu.SelectDotPrefab = (GameObject)Resources.Load("Store/SelectDot");
+		menu.SelectDotPrefab = (GameObject)Resources.Load("Choosing/SelectDot");
 		// The opened card: hidden until a card is opened; the picture turns on RotateCard, front and back.
 		menu.CardTransform = Obj("Card", go).transform;
 		menu.RotateCardObject = Obj("RotateCard", menu.CardTransform.gameObject).transform;

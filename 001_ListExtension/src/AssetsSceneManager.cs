@@ -162,8 +162,8 @@ public class AssetsSceneManager : ManagerSingleton<AssetsSceneManager>
     bool _isBundleLoaded;
     bool _blockLoadingFinished = false;
     /// <summary>
-    /// Starts every sample load in a single pass and does not wait between them. Each callback sets
-    /// _isBundleLoaded whether it succeeded or not.
+    /// Starts every sample and atlas load in a single pass and does not wait between them. Each
+    /// callback sets _isBundleLoaded whether it succeeded or not.
     /// </summary>
     IEnumerator LoadRoutine()
     {
@@ -206,6 +206,11 @@ public class AssetsSceneManager : ManagerSingleton<AssetsSceneManager>
                     }
                 );
             }
+        }
+        // Each atlas reference is handed its bundle through OnAtlasLoaded, as customData.
+        foreach (CDNAtlasRef atlasRef in AtlasRefs)
+        {
+            UnityService<BundleDownloadManager>.Instance.LoadBundle(atlasRef.AssetName, false, OnAtlasLoaded, OnAtlasLoadFailed, atlasRef);
         }
         IsFinished = true;
         yield break;

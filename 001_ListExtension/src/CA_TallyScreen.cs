@@ -375,6 +375,7 @@ public class CA_TallyScreen : UIWindow
 		SaveGameData();
 		// Opens the store on the boost unlocked in this tally, or None if there was none.
 		StoreMenu.StartBoostToShow = _newUnlocked;
+		StoreMenu.StartBoostToShowLevel = _newUnlockLevel;
 		ManagerSingleton<GameManager>.Instance.ReturnToStore();
 	}
 
@@ -584,7 +585,7 @@ public class CA_TallyScreen : UIWindow
 
 		SaveGameData();
 
-		StartCoroutine( StoreRoutine() );
+		StartCoroutine( GoToStoreRoutine() );
 	}
 
 	private IEnumerator StoreRoutine()
@@ -1022,9 +1023,7 @@ public class CA_TallyScreen : UIWindow
 					_previousSelectedObject = UICamera.selectedObject;
 					UICamera.selectedObject = null;
 					PopupDialogBuy.ShowPopup(title, _newUnlocked, message , delegate(bool isYes) {		
-						if (isYes) {
-							SetState(State.FinalResult);
-						}
+						SetState(State.FinalResult);
 						UICamera.selectedObject = _previousSelectedObject;
 					});
 				} 

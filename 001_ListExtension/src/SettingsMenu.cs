@@ -215,6 +215,11 @@ public class SettingsMenu : UIWindow
     void UpdateInterfaceValues()
     {
         _currentSettings = (GameSettings)ManagerSingleton<SettingsManager>.Instance.GameSettings.Clone();
+        SliderMusic.sliderValue = _currentSettings.MusicVolume;
+        SliderSound.sliderValue = _currentSettings.SFXVolume;
+        SliderSubtitles.sliderValue = _currentSettings.EnableSubtitles ? 1f : 0f;
+        SliderAccelerometerEnable.sliderValue = _currentSettings.UseAccelerometer ? 1f : 0f;
+        SliderAccelerometerSensitivity.sliderValue = _currentSettings.AccelerometerSensitivity;
         UpdateTwitterButtonVisuals();
     }
 

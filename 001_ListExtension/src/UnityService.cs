@@ -17,12 +17,8 @@ public class UnityService<T> : IUnityService where T : UnityService<T>, new()
 			if (_instance == null)
 			{
 				_instance = new T();
-				UnityServiceRunner.Register(_instance);
 			}
-			else
-			{
-				UnityServiceRunner.Register(_instance);
-			}
+			UnityServiceRunner.Register(_instance);
 			return _instance;
 		}
 	}

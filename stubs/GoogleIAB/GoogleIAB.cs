@@ -1,9 +1,9 @@
-// Stand-in for the Google Play billing plug-in. This machine has no store: a purchase is refused
+// Stand-in for the Google billing plug-in. This machine has no store: a purchase is refused
 // (unpaid) and no callback reports it paid.
 using UnityEngine;
 
 /// <summary>
-/// Google Play billing requests.
+/// Google billing requests.
 /// </summary>
 public static class GoogleIAB
 {

@@ -1,7 +1,7 @@
-// Stand-in for the Google Play billing plug-in's purchase record (the store never returns one here).
+// Stand-in for the Google billing plug-in's purchase record (the store never returns one here).
 
 /// <summary>
-/// A Google Play purchase.
+/// A Google billing purchase.
 /// </summary>
 public class GooglePurchase
 {

@@ -1,7 +1,7 @@
-// Stand-in for the Google Play billing plug-in's product data (the store never returns one here).
+// Stand-in for the Google billing plug-in's product data (the store never returns one here).
 
 /// <summary>
-/// A Google Play product's store data.
+/// A Google billing product's store data.
 /// </summary>
 public class GoogleSkuInfo
 {

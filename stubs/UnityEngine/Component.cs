@@ -18,23 +18,17 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return _eGameObject.GetComponent(type); }
 		public T GetComponent<T>() { return _eGameObject.GetComponent<T>(); }
-		public Component GetComponent(string type) { return _eGameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return _eGameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return _eGameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return _eGameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _eGameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return _eGameObject.GetComponentInParent<T>(); }
 
-		public void SendMessage(string methodName, SendMessageOptions options) { _eGameObject.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { _eGameObject.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { _eGameObject.BroadcastMessage(methodName, options); }
 
 		// Unity 4 shortcuts
 		public Renderer renderer { get { return _eGameObject.renderer; } }
 		public Collider collider { get { return _eGameObject.collider; } }
 		public AudioSource audio { get { return _eGameObject.audio; } }
-		public Rigidbody rigidbody { get { return _eGameObject.rigidbody; } }
-		public Camera camera { get { return _eGameObject.camera; } }
 	}
 
 	/// <summary>A component that can be enabled and disabled.</summary>

@@ -335,7 +335,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static bool Has(Object target, string name) { return Find(target.GetType(), name).Length > 0; }
 
 		/// <summary>Calls the message (one that returns IEnumerator runs as a coroutine); false when the target has no such method.</summary>
 		internal static bool Call(Object target, string name, object arg)
@@ -361,15 +360,22 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { EngineHost.ReportException(e.InnerException ?? e); return null; }
 		}
 
+		/// <summary>A string fits a GameObject or component parameter: it names an active object (name or path).</summary>
 		private static bool Fits(Type p, object arg)
 		{
 			if (p.IsInstanceOfType(arg)) return true;
+			if (arg is string && (p == typeof(GameObject) || typeof(Component).IsAssignableFrom(p))) return true;
 			return arg is IConvertible && (p.IsPrimitive || p.IsEnum) && !(arg is string);
 		}
 
 		private static object Convert(Type p, object arg)
 		{
 			if (p.IsInstanceOfType(arg)) return arg;
+			if (arg is string path && (p == typeof(GameObject) || typeof(Component).IsAssignableFrom(p)))
+			{
+				GameObject go = GameObject.Find(path);
+				return go == null || p == typeof(GameObject) ? go : (object)go.GetComponent(p);
+			}
 			try { return p.IsEnum ? Enum.ToObject(p, arg) : System.Convert.ChangeType(arg, p, System.Globalization.CultureInfo.InvariantCulture); }
 			catch (Exception) { return p.IsValueType ? Activator.CreateInstance(p) : null; }
 		}

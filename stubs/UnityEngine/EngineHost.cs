@@ -4,18 +4,14 @@
 //   RegisterPrefab(path, build)       a prefab for Resources.Load(path) when no file has that path; built once, stays a template
 //   ResourcesRoot                     folder read by Resources.Load (default: 001_ListExtension/Resources, found by walking up)
 //   PersistentDataPath                Application.persistentDataPath (PlayerPrefs.json lives there)
-//   InternetReachability, Platform    what Application reports
+//   InternetReachability              what Application.internetReachability reports
 //   LoadScene(name)                   loads the scene at once (Application.LoadLevel waits for the end of the frame)
-//   Step(dt) / Run(seconds)           run one frame (default 1/30 s) / frames for some game time
+//   Step(dt)                          run one frame of dt seconds
 //   Reset()                           destroys every object, clears the engine's state (time, input, coroutines, caches);
 //                                     registered scenes and prefabs and the paths stay
-//   KeyDown/KeyUp/Key, SetAxis        keys go down next frame (Key: up again a frame later); axes are held until set to 0
+//   KeyDown/KeyUp, SetAxis            a key goes down/up at the next frame; an axis is held until set to 0
 //   TouchBegin/TouchMove/TouchEnd     a finger (id 0 unless given) at a screen point; finger 0 also drives the mouse
-//   Acceleration                      Input.acceleration
-//   Pause(paused)                     OnApplicationPause(paused) to every script
 //   RootObjects()                     the live root objects of the scene, in creation order (for the Host's show)
-//   Find(nameOrPath)                  GameObject.Find
-//   IsPlaceholder(go)                 true for a blank placeholder made for a null reference
 //   QuitRequested                     true once Application.Quit was called
 //   Log, Exceptions                   where Debug's lines go (default: standard error), the exceptions scripts threw
 // During a scene or prefab build Awake waits; after build() returns, each null serialized reference (public or
@@ -76,17 +72,10 @@ namespace UnityEngine
 			set { Application.persistentDataPath = value; PlayerPrefs.Reset(); }
 		}
 		public static NetworkReachability InternetReachability { get { return Application.internetReachability; } set { Application.internetReachability = value; } }
-		public static RuntimePlatform Platform { get { return Application.platform; } set { Application.platform = value; } }
 
 		public static void LoadScene(string name) { Engine.LoadLevel(name); }
 
-		public static void Step() { Step(kDefaultFrameTime); }
 		public static void Step(float dt) { Engine.Step(dt); }
-		public static void Run(float seconds, float dt = kDefaultFrameTime)
-		{
-			for (float t = 0f; t < seconds - dt * 0.5f && !Application.HasQuit; t += dt) Step(dt);
-		}
-
 		public static void Reset()
 		{
 			Engine.Reset();
@@ -96,8 +85,6 @@ namespace UnityEngine
 
 		public static void KeyDown(KeyCode key) { Input.QueueKeyDown(key); }
 		public static void KeyUp(KeyCode key) { Input.QueueKeyUp(key); }
-		/// <summary>The key goes down at the next frame and up a frame later.</summary>
-		public static void Key(KeyCode key) { Input.QueueKeyDown(key); Input.QueueKeyUp(key); }
 		public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
 		/// <summary>A finger goes down at the next frame; finger 0 also moves the mouse and presses its left button.</summary>
 		public static void TouchBegin(Vector2 position, int fingerId = 0)
@@ -115,21 +102,14 @@ namespace UnityEngine
 			Input.QueueTouch(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Ended });
 			if (fingerId == 0) { Input.QueueMouse(position); Input.QueueKeyUp(KeyCode.Mouse0); }
 		}
-		public static Vector3 Acceleration { get { return Input.acceleration; } set { Input.acceleration = value; } }
 
-		/// <summary>OnApplicationPause(paused) to every script, as when the app goes to the background and back.</summary>
-		public static void Pause(bool paused) { Engine.SendToAll("OnApplicationPause", paused); }
 
 		public static GameObject[] RootObjects() { return Engine.Roots().ToArray(); }
 		/// <summary>True once Application.Quit was called.</summary>
 		public static bool QuitRequested { get { return Application.HasQuit; } }
-		public static GameObject Find(string nameOrPath) { return GameObject.Find(nameOrPath); }
-		/// <summary>True for the blank placeholders made for null references (the Host's show may skip them).</summary>
-		public static bool IsPlaceholder(GameObject go) { return go != null && go._ePlaceholder; }
 
 		internal static void ReportException(Exception e)
 		{
-			if (Exceptions.Count >= 1000) Exceptions.RemoveAt(0);
 			Exceptions.Add(e);
 			Debug.LogException(e);
 		}

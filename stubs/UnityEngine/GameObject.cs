@@ -60,13 +60,12 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return _eComponents.FirstOrDefault(c => !IsNull(c) && type.IsInstanceOfType(c)); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(string type) { return _eComponents.FirstOrDefault(c => !IsNull(c) && c.GetType().Name == type); }
-		public Component[] GetComponents(Type type) { return Engine.Typed<Component>(type, _eComponents.Where(c => !IsNull(c) && type.IsInstanceOfType(c))); }
+		private Component[] GetComponents(Type type) { return Engine.Typed<Component>(type, _eComponents.Where(c => !IsNull(c) && type.IsInstanceOfType(c))); }
 		public T[] GetComponents<T>() { return _eComponents.Where(c => !IsNull(c) && c is T).Cast<T>().ToArray(); }
 
 		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		private Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> found = new List<Component>();
 			Collect(this, type, includeInactive, found);
@@ -137,8 +136,6 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 	}
 
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }

@@ -16,14 +16,11 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Menu = 319,
-		Mouse0 = 323, Mouse1, Mouse2,
-		JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4, JoystickButton5,
-		JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9, JoystickButton10, JoystickButton11
+		None = 0, Return = 13, Escape = 27, Space = 32,
+		A = 97, D = 100, H = 104, I = 105, S = 115, W = 119,
+		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
+		JoystickButton0 = 330, JoystickButton1 = 331
 	}
 
 	/// <summary>Input state for the current frame. The host feeds it through EngineHost.</summary>
@@ -37,7 +34,7 @@ namespace UnityEngine
 		private static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 		private static readonly Dictionary<string, KeyCode> s_buttons = new Dictionary<string, KeyCode>
 		{
-			{ "Joystick A", KeyCode.JoystickButton0 }, { "Submit", KeyCode.Return }, { "Cancel", KeyCode.Escape }, { "Fire1", KeyCode.Mouse0 }
+			{ "Joystick A", KeyCode.JoystickButton0 }
 		};
 		private static readonly List<Touch> s_queuedTouches = new List<Touch>();
 		private static Touch[] s_touches = new Touch[0];
@@ -58,17 +55,10 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-		/// <summary>Virtual buttons: "Joystick A" is joystick button 0; any other name may be held as an axis.</summary>
+		/// <summary>The virtual button "Joystick A" is joystick button 0.</summary>
 		public static bool GetButtonDown(string name) { return s_buttons.TryGetValue(name, out KeyCode k) && GetKeyDown(k); }
-		public static float GetAxis(string name) { return GetAxisRaw(name); }
-		private static float GetAxisRaw(string name)
-		{
-			if (s_axesReset) return 0f;
-			if (s_axes.TryGetValue(name, out float v)) return v;
-			if (name == "Horizontal") return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1f : 0f);
-			if (name == "Vertical") return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1f : 0f);
-			return 0f;
-		}
+		/// <summary>An axis is what the host holds it at (EngineHost.SetAxis).</summary>
+		public static float GetAxis(string name) { return !s_axesReset && s_axes.TryGetValue(name, out float v) ? v : 0f; }
 		/// <summary>Axes read zero until the host feeds new input.</summary>
 		public static void ResetInputAxes() { s_axesReset = true; s_held.Clear(); s_down.Clear(); s_up.Clear(); }
 

@@ -6,7 +6,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public class Texture : Object
 	{
@@ -34,7 +34,6 @@ namespace UnityEngine
 			}
 			return _data.Length > 0;
 		}
-		public void Apply() { }
 
 		internal static Texture2D FromFile(string file)
 		{
@@ -50,14 +49,10 @@ namespace UnityEngine
 		public Texture mainTexture { get; set; }
 	}
 
-	public class Mesh : Object
-	{
-		public Bounds bounds { get; set; }
-	}
+	public class Mesh : Object { }
 
 	public class MeshFilter : Component
 	{
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 		public Mesh sharedMesh { get; set; }
 	}
 
@@ -68,7 +63,6 @@ namespace UnityEngine
 		public Material sharedMaterial { get { return _materials[0]; } set { _materials[0] = value; } }
 		public Material material { get { return _materials[0] ?? (_materials[0] = new Material()); } set { _materials[0] = value; } }
 		public Material[] materials { get { return _materials; } set { _materials = value == null || value.Length == 0 ? new Material[] { null } : value; } }
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -147,14 +141,12 @@ namespace UnityEngine
 	public static class AudioListener
 	{
 		public static bool pause { get; set; }
-		public static float volume { get; set; } = 1f;
 	}
 
 	/// <summary>Keeps its parameters and the last state asked for.</summary>
 	public class Animator : Behaviour
 	{
 		private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
-		public float speed { get; set; } = 1f;
 		public void SetBool(string name, bool value) { _parameters[name] = value; }
 		public bool GetBool(string name) { return _parameters.TryGetValue(name, out object v) && v is bool b && b; }
 		public void SetFloat(string name, float value) { _parameters[name] = value; }
@@ -168,18 +160,14 @@ namespace UnityEngine
 	{
 		private bool _playing;
 		public bool isPlaying { get { return _playing; } }
-		public bool loop { get; set; }
-		public float duration { get; set; }
 		public void Play() { _playing = true; }
 		public void Stop() { _playing = false; }
-		public void Clear() { }
 	}
 
 	/// <summary>Unity 4's legacy particle emitter.</summary>
 	public class ParticleEmitter : Component
 	{
 		public bool emit { get; set; }
-		public bool enabled { get; set; } = true;
 	}
 
 	/// <summary>A camera: Camera.main is the first enabled one tagged MainCamera; projects orthographically (size 1, as NGUI's).</summary>
@@ -237,13 +225,11 @@ namespace UnityEngine
 		public Vector3 point { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public class TextMesh : Component
 	{
 		public string text { get; set; }
-		public Color color { get; set; } = Color.white;
 	}
 
 	public class Font : Object { }
@@ -257,8 +243,6 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static GUISkin skin { get; set; } = new GUISkin();
-		public static Color color { get; set; } = Color.white;
 		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
 	}
 }

@@ -50,8 +50,6 @@ namespace UnityEngine
 		public string error { get; private set; }
 		public byte[] bytes { get { return _bytes; } }
 		public string text { get { return Encoding.UTF8.GetString(_bytes); } }
-		public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(_bytes); return t; } }
-		public AssetBundle assetBundle { get { return _assetBundle ?? (_assetBundle = error == null ? AssetBundle.FromText(Encoding.UTF8.GetString(_bytes), null) : null); } }
 		public void Dispose() { }
 	}
 

@@ -18,9 +18,7 @@ namespace UnityEngine
 			{
 				if (s_ints == null)
 				{
-					try { s_ints = File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(FilePath)) : null; }
-					catch (JsonException) { s_ints = null; }
-					if (s_ints == null) s_ints = new Dictionary<string, int>();
+					s_ints = File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(FilePath)) : new Dictionary<string, int>();
 				}
 				return s_ints;
 			}

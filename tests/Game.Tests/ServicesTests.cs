@@ -19,6 +19,7 @@ public class ServicesTests : Run
 		GameSettings settings = ManagerSingleton<SettingsManager>.Instance.GameSettings;
 		Assert.Equal(new object[] { 0.3f, 0.6f, false, true, 0.25f }, new object[] { settings.MusicVolume, settings.SFXVolume, settings.EnableSubtitles, settings.UseAccelerometer, settings.AccelerometerSensitivity });
 		Assert.Equal(0.3f, AudioManager.Instance.GetAudioNode("Music").Volume, 3);
+		Assert.Contains("SliderMusic [slider 0.3]", Show());
 		Do("send Settings OnResetClicked");
 		Assert.Equal(1f, ManagerSingleton<SettingsManager>.Instance.GameSettings.MusicVolume);
 	}
@@ -162,6 +163,9 @@ public class ServicesTests : Run
 		Assert.True(visible);
 		Assert.True(QualityManager.IsValid());
 		Assert.False(QualityManager.Instance.IsDisabledOnDevice("Shadows"));
+		Assert.True(new GameObject("Shadow").AddComponent<DisableOnDevice>().gameObject.activeSelf);
+		QualityManager.Instance.TestAllSettingsDisabled = true;
+		Assert.False(new GameObject("Shadow").AddComponent<DisableOnDevice>().gameObject.activeSelf);
 	}
 
 	[Fact]

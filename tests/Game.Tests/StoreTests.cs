@@ -286,6 +286,9 @@ public class StoreTests : Run
 	public void SaveMeCoinPackWaitsForBillingsPriceThenBuysTheSecondChance()
 	{
 		StartStore(50);
+		int failures = 0;
+		System.Action<string> failed = sku => failures++;
+		AmazonIAPManager.purchaseFailedEvent += failed;
 		AmazonIAPManager.SimulateItems(new AmazonItem { sku = "coinpack_small", price = "1.49" });
 		try
 		{
@@ -293,8 +296,10 @@ public class StoreTests : Run
 			PopupSaveMe.ShowPopup(5, () => result = "accept", () => result = "decline");
 			Do("wait 0.5\nsend PopupSaveMeSingleton OnSaveMeClicked\nsend PopupSaveMeSingleton OnBuySecondChanceClicked\nwait 1");
 			Assert.Contains("LabelCoinPrice [label \"1.49\"]", Show());
-			Do("send PopupSaveMeSingleton OnBuyCoinPackClicked");
-			Assert.NotNull(GameObject.Find("PopupSaveMeSingleton/StoreLoading"));
+			Do("send PopupSaveMeSingleton OnBuyCoinPackClicked\nwait 1");
+			// Billing answers unpaid: the popup goes on waiting.
+			Assert.Equal(1, failures);
+			Assert.Null(result);
 			AmazonIAPManager.SimulatePurchaseSucceeded("coinpack_small");
 			Assert.Equal("accept", result);
 			Assert.Equal(850, Coins);
@@ -302,6 +307,7 @@ public class StoreTests : Run
 		}
 		finally
 		{
+			AmazonIAPManager.purchaseFailedEvent -= failed;
 			AmazonIAPManager.ClearSimulated();
 		}
 	}
@@ -316,12 +322,9 @@ public class StoreTests : Run
 		Assert.Contains("MabelKorb [sprite ScareCard_Locked]", shown);
 		Assert.Equal(1, Count(shown, "NewBanner"));
 		Assert.Empty(GameData.Instance.CurrentPlayerData.NewUnlockedScareCards);
-		GameObject capsule = GameObject.Find("ScareCardsCapsule1(Clone)");
-		capsule.SendMessage("OnSelectClicked", GameObject.Find(kCards + "MabelKorb"), SendMessageOptions.RequireReceiver);
-		Do("wait 1");
+		Do("send ScareCardsCapsule1(Clone) OnSelectClicked " + kCards + "MabelKorb\nwait 1");
 		Assert.Null(GameObject.Find("UI Root/ScareCards/Card"));
-		capsule.SendMessage("OnSelectClicked", GameObject.Find(kCards + "EdnaPickett"), SendMessageOptions.RequireReceiver);
-		Do("wait 2");
+		Do("send ScareCardsCapsule1(Clone) OnSelectClicked " + kCards + "EdnaPickett\nwait 2");
 		Assert.NotNull(GameObject.Find("UI Root/ScareCards/Card/RotateCard/Picture").GetComponent<UITexture>().mainTexture);
 		Do("send ScareCards OnRotateCardClicked\nwait 3");
 		Assert.Equal(1f, Mathf.Abs(Quaternion.Dot(Quaternion.Euler(0f, 180f, 0f), GameObject.Find("UI Root/ScareCards/Card/RotateCard").transform.rotation)), 3);
