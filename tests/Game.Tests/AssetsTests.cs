@@ -17,7 +17,6 @@ public class AssetsTests : Run, IDisposable
 	public AssetsTests()
 	{
 		_cdn = Path.Combine(DataFolder + "-cdn");
-		NewServices();
 	}
 
 	/// <summary>

@@ -375,6 +375,8 @@ public class PartsTests : Run
 		Do("wait 1");
 		UISlider subtitles = GameObject.Find("UI Root/Settings/SliderSubtitles").GetComponent<UISlider>();
 		UILabel label = GameObject.Find("UI Root/Settings/SliderSubtitles/OnOffLabel").GetComponent<UILabel>();
+		subtitles.sliderValue = 1f;
+		Do("wait 0.1");
 		Assert.Equal("On", label.text);
 		Assert.NotNull(GameObject.Find("UI Root/Settings/SliderSubtitles/SpriteOn"));
 		Assert.Null(GameObject.Find("UI Root/Settings/SliderSubtitles/SpriteOff"));

@@ -27,6 +27,11 @@ public abstract class Run : IDisposable
 		EngineHost.Reset();
 		EngineHost.Exceptions.Clear();
 		typeof(GameData).GetField("_sInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		foreach (Type type in typeof(GameData).Assembly.GetTypes())
+		{
+			if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(UnityService<>))
+				type.BaseType.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
 	}
 
 	protected void Start(string scene = "DevSplash", bool offline = false)
