@@ -141,6 +141,7 @@ public static partial class SceneTable
 		menu.SelectDotPrefab = LoadTemplate("Choosing/SelectDot");
 		menu.LabelLevel = Label("LabelLevel", go);
 		menu.LabelTitle = Label("LabelTitle", go);
+		LevelDebugMenu(menu);
 		menu.LittleCard = Add<LittleCard>("LittleCard", go);
 	}
 

@@ -34,7 +34,9 @@ public static partial class SceneTable
 
 	static void ChaseArchieScene()
 	{
-		Add<Camera>("Main Camera").gameObject.AddComponent<P31.ThePit.ChaseArchieCameraManager>();
+		Camera camera = Add<Camera>("Main Camera");
+		camera.gameObject.AddComponent<P31.ThePit.ChaseArchieCameraManager>();
+		TouchMarkers(camera);
 		ChaseArchieGameManager manager = Add<ChaseArchieGameManager>("GameManager");
 		P31.ThePit.Archie archie = Add<P31.ThePit.Archie>("Archie");
 		SetField(manager, "_archie", archie);
@@ -179,7 +181,8 @@ public static partial class SceneTable
 	}
 
 	/// <summary>
-	/// A run block with coins in the middle and an obstacle on the left at 30 (an urchin for Toxicity).
+	/// A run block with coins in the middle and an obstacle on the left at 30 (an urchin for Toxicity, with a magnet
+	/// power-up in the middle at 35).
 	/// </summary>
 	static GameObject TrackRunBlock(string name, bool toxicity)
 	{
@@ -189,6 +192,8 @@ public static partial class SceneTable
 		TriggerAt(coin.gameObject, new Vector3(0f, 1f, 20f));
 		GameObject obstacle = toxicity ? Add<Urchin>("Urchin", run.gameObject).gameObject : Add<Obstacle>("Obstacle", run.gameObject).gameObject;
 		TriggerAt(obstacle, new Vector3(toxicity ? -2f : -1.5f, 0.5f, 30f));
+		if (toxicity)
+			TriggerAt(Add<Collectable>("Magnet", run.gameObject).gameObject, new Vector3(0f, 1f, 35f));
 		return run.gameObject;
 	}
 

@@ -141,6 +141,7 @@ public static partial class SceneTable
 		SetField(menu, "_facebookLoggedOutButtonVisuals", Obj("FacebookLoggedOut", go));
 		SetField(menu, "_twitterLoggedInButtonVisuals", twitterIn);
 		SetField(menu, "_twitterLoggedOutButtonVisuals", Obj("TwitterLoggedOut", go));
+		SettingsSwitches(menu);
 	}
 
 	static void About()

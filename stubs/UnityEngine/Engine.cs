@@ -295,7 +295,13 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (GameObject root in Roots().ToArray()) DestroyNow(root);
+			for (int pass = 0; pass < 5 && s_objects.Count > 0; pass++)
+				foreach (GameObject root in Roots().ToArray()) DestroyNow(root);
+			foreach (GameObject left in s_objects)
+			{
+				left._eDestroyed = true;
+				foreach (Component c in left._eComponents) c._eDestroyed = true;
+			}
 			s_objects.Clear();
 			s_builds.Clear();
 			s_destroyQueue.Clear();

@@ -142,6 +142,8 @@ public class MinigameTests : Run
 		Assert.Equal(ToxicityChallengeMCController.eLanes.ke_Lane2, Racer.pe_CurrentLane);
 		Do("key UpArrow\nwait 0.2");
 		Assert.True(Racer.ControlledObject.GetPosition().y > 0.5f);
+		WaitFor(() => Racer.ControlledObject.CachedCollector.ActivePowerupType == PowerupType.Magnet, 10f);
+		Assert.Equal(PowerupType.Magnet, TC_HUDData.Instance.CurrentPowerup);
 
 		WaitFor(() => Shown("TallyScreen"));
 		Assert.True(Racer.ControlledObject.StatusFlags.GetFlag(ToxicityChallengeMC.eStatusFlags.Win));

@@ -30,20 +30,14 @@ public class PartsTests : Run
 		return touch;
 	}
 
-	ChaseArchieMCControl StartChaseArchieRun()
-	{
-		Start("ChaseArchie_GameplaySetup");
-		Do("wait 8");
-		Assert.True(ChaseArchieGameManager.Instance.IsRunning);
-		return (ChaseArchieMCControl)UnityEngine.Object.FindObjectOfType(typeof(ChaseArchieMCControl));
-	}
-
 	// ---- I1 touch input ----
 
 	[Fact]
 	public void TapInARunIsSeenPressedThenTappedUnderItsMarker()
 	{
-		StartChaseArchieRun();
+		Start("ChaseArchie_GameplaySetup");
+		Do("wait 8");
+		Assert.True(ChaseArchieGameManager.Instance.IsRunning);
 		ParticleEmitter marker = GameObject.Find("TouchMarker0").GetComponent<ParticleEmitter>();
 		EngineHost.TouchBegin(new Vector2(100, 100));
 		Commands.Frames(1);
