@@ -71,25 +71,12 @@ namespace P31.ThePit
 
 		protected virtual void Awake()
 		{
+			_collector = Collector.AddHeroBody(gameObject);
 			_rigidBody = GetComponent<Rigidbody>();
-			if (_rigidBody == null)
-				_rigidBody = gameObject.AddComponent<Rigidbody>();
-
-			// The body that touches obstacles and pick-ups.
-			if (GetComponent<Collider>() == null)
-			{
-				CapsuleCollider body = gameObject.AddComponent<CapsuleCollider>();
-				body.isTrigger = true;
-				body.center = Vector3.up;
-			}
 
 			_rigidBodyFollower = GetComponent<RigidBodyFollower>();
 			if (_rigidBodyFollower == null)
 				_rigidBodyFollower = gameObject.AddComponent<RigidBodyFollower>();
-
-			_collector = GetComponent<Collector>();
-			if (_collector == null)
-				_collector = gameObject.AddComponent<Collector>();
 
 			if (GetComponent<ChaseArchieMCEventList>() == null)
 				gameObject.AddComponent<ChaseArchieMCEventList>();

@@ -32,6 +32,24 @@ public class Collector : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Gives a hero what it is missing of its body (a rigidbody and a trigger capsule that touches obstacles and
+	/// pick-ups) and of its collector, which it returns.
+	/// </summary>
+	public static Collector AddHeroBody(GameObject hero)
+	{
+		if (hero.GetComponent<Rigidbody>() == null)
+			hero.AddComponent<Rigidbody>();
+		if (hero.GetComponent<Collider>() == null)
+		{
+			CapsuleCollider body = hero.AddComponent<CapsuleCollider>();
+			body.isTrigger = true;
+			body.center = Vector3.up;
+		}
+		Collector collector = hero.GetComponent<Collector>();
+		return collector != null ? collector : hero.AddComponent<Collector>();
+	}
+
+	/// <summary>
 	/// Adds coins to the run, doubled while the coin multiplier runs.
 	/// </summary>
 	public void CollectCoins(int count)

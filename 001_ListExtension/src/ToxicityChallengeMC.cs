@@ -53,21 +53,8 @@ public class ToxicityChallengeMC : Sellaria_GameObject
 
 	protected virtual void Awake()
 	{
+		_collector = Collector.AddHeroBody(gameObject);
 		_rigidBody = GetComponent<Rigidbody>();
-		if (_rigidBody == null)
-			_rigidBody = gameObject.AddComponent<Rigidbody>();
-
-		// The body that touches obstacles and pick-ups.
-		if (GetComponent<Collider>() == null)
-		{
-			CapsuleCollider body = gameObject.AddComponent<CapsuleCollider>();
-			body.isTrigger = true;
-			body.center = Vector3.up;
-		}
-
-		_collector = GetComponent<Collector>();
-		if (_collector == null)
-			_collector = gameObject.AddComponent<Collector>();
 
 		if (GetComponent<ToxicityChallengeMCEventList>() == null)
 			gameObject.AddComponent<ToxicityChallengeMCEventList>();

@@ -24,7 +24,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _eGameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return _eGameObject.GetComponentInParent<T>(); }
 
-
 		// Unity 4 shortcuts
 		public Renderer renderer { get { return _eGameObject.renderer; } }
 		public Collider collider { get { return _eGameObject.collider; } }

@@ -341,7 +341,6 @@ namespace UnityEngine
 			return found;
 		}
 
-
 		/// <summary>Calls the message (one that returns IEnumerator runs as a coroutine); false when the target has no such method.</summary>
 		internal static bool Call(Object target, string name, object arg)
 		{

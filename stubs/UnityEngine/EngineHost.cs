@@ -49,7 +49,6 @@ namespace UnityEngine
 			Engine.PrefabCache.Remove(resourcePath);
 		}
 
-
 		public static string ResourcesRoot
 		{
 			get { return s_resourcesRoot ?? (s_resourcesRoot = FindResources(Directory.GetCurrentDirectory()) ?? FindResources(AppContext.BaseDirectory)); }
@@ -102,7 +101,6 @@ namespace UnityEngine
 			Input.QueueTouch(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Ended });
 			if (fingerId == 0) { Input.QueueMouse(position); Input.QueueKeyUp(KeyCode.Mouse0); }
 		}
-
 
 		public static GameObject[] RootObjects() { return Engine.Roots().ToArray(); }
 		/// <summary>True once Application.Quit was called.</summary>

@@ -14,12 +14,6 @@ public class MinigameTests : Run
 	const int kCA = (int)GameManager.Minigame.ChaseArchie;
 	const int kTC = (int)GameManager.Minigame.ToxicityChallenge;
 
-	public MinigameTests()
-	{
-		// A new process starts unpaused.
-		GameFlowManager.SetPause(false);
-	}
-
 	static GameData.PlayerData Player { get { return GameData.Instance.CurrentPlayerData; } }
 	static GameData.RunData RunData { get { return GameData.Instance.CurrentRunData; } }
 	static ChaseArchieMCControl Hero { get { return ChaseArchieGameManager.Instance.GetMainCharacterControl(); } }
@@ -210,6 +204,7 @@ public class MinigameTests : Run
 		Do("key Escape\nwait 2");
 		Assert.False(Shown("PopupMenuBuySingleton"));
 		Assert.True(Shown("Button_Home"));
+		Assert.Contains("0_0", Player.NewUnlockedBoostLevel);
 		int total = RunData.TotalScore;
 		Do("send TallyScreen Store\nwait 5");
 		Assert.Equal("Store", Application.loadedLevelName);
@@ -295,6 +290,9 @@ public class MinigameTests : Run
 	public void CollectablePickGivesTheFirstScareCardThenOnlyUnlockedBoostsAfterTheSharedCooldown()
 	{
 		StartLevel(GameManager.Minigame.ToxicityChallenge, 1);
+		// The right lane holds no magnet: no boost runs.
+		WaitFor(() => TC_HUDData.Instance.ClockStarted, 5f);
+		Do("key RightArrow");
 		List<CollectableType> spawner = new List<CollectableType> { CollectableType.Magnet, CollectableType.Invulnerability };
 		Player.BoostUnlockLevel[(int)CollectableType.Magnet] = 0;
 		CollectableType picked = CollectableType.Count;

@@ -27,6 +27,8 @@ public abstract class Run : IDisposable
 		EngineHost.Reset();
 		EngineHost.Exceptions.Clear();
 		typeof(GameData).GetField("_sInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		GameFlowManager.LoadingComplete();
+		GameFlowManager.SetPause(false);
 		foreach (Type type in typeof(GameData).Assembly.GetTypes())
 		{
 			if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(UnityService<>))
