@@ -176,7 +176,7 @@ public class ChoosingTests : Run
 		Do("wait 1");
 		string screen = Show();
 		Assert.Equal(new[] { "2000", "Download", "6000" }, Texts(screen, "SelectButtonLabel"));
-		Assert.Equal(new[] { "Student", "Level 4", "Level 7", "Level 10" }, Texts(screen, "LabelStudent"));
+		Assert.Equal(new[] { "Student", "Level 20", "Level 23", "Level 26" }, Texts(screen, "LabelStudent"));
 		Assert.Single(Regex.Matches(screen, "SelectedButton"));
 		Do("key RightArrow\nwait 1\nkey RightArrow\nwait 1\nkey Return\nwait 1");
 		Assert.Contains("This monster must be downloaded first", Show());
