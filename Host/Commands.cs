@@ -15,7 +15,7 @@ public static class Commands
 	/// </summary>
 	public static bool Run(string line, TextWriter output)
 	{
-		string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		string[] words = Words(line);
 		if (words.Length == 0 || words[0].StartsWith("#"))
 			return true;
 		switch (words[0])
@@ -58,6 +58,17 @@ public static class Commands
 		}
 		output.Flush();
 		return !EngineHost.QuitRequested;
+	}
+
+	/// <summary>
+	/// The words of a command; a name with spaces goes in double quotes ("UI Root/MainMenu").
+	/// </summary>
+	static string[] Words(string line)
+	{
+		System.Collections.Generic.List<string> words = new System.Collections.Generic.List<string>();
+		foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(line, "\"([^\"]*)\"|\\S+"))
+			words.Add(m.Groups[1].Success ? m.Groups[1].Value : m.Value);
+		return words.ToArray();
 	}
 
 	public static void Wait(float seconds)

@@ -116,6 +116,8 @@ public static partial class SceneTable
 		menu.LittleCard.CardSprite = Add<UISprite>("CardSprite", menu.LittleCard.gameObject);
 		menu.ShopNewRibbon = Add<UISprite>("ShopNewRibbon", menu.gameObject).transform;
 		menu.ScareCardNewRibbon = Add<UISprite>("ScareCardNewRibbon", menu.gameObject).transform;
+		menu.inputBlocker = Obj("inputBlocker", menu.gameObject);
+		menu.inputBlocker.SetActive(false);
 	}
 
 	// ---- settings and about ----

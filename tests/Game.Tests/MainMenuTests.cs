@@ -85,7 +85,8 @@ public class MainMenuTests : Run
 	public void MoreCyteraBlocksTheMenuUntilTheStoreIsDismissed()
 	{
 		StartOnMainMenu();
-		Do("send MainMenu OnClickMoreCytera\nwait 0.5\nsend MainMenu OnSettingsClicked\nwait 3");
+		Assert.Null(GameObject.Find("UI Root/MainMenu/inputBlocker"));
+		Do("send \"UI Root/MainMenu\" OnClickMoreCytera\nwait 0.5\nsend MainMenu OnSettingsClicked\nwait 3");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.NotNull(GameObject.Find("UI Root/MainMenu/inputBlocker"));
 		Do("send ReferralStorePlugin DismissMoreGames x");

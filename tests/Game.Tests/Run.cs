@@ -29,6 +29,7 @@ public abstract class Run : IDisposable
 		typeof(GameData).GetField("_sInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		GameFlowManager.LoadingComplete();
 		GameFlowManager.SetPause(false);
+		GameManager.CurrentMinigame = GameManager.Minigame.ChaseArchie;
 		foreach (Type type in typeof(GameData).Assembly.GetTypes())
 		{
 			if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(UnityService<>))
