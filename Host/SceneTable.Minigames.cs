@@ -14,6 +14,11 @@ public static partial class SceneTable
 		EngineHost.RegisterPrefab("Minigames/TC_MC", () => Add<ToxicityChallengeMC>("ToxicityChallengeMC").gameObject);
 		EngineHost.RegisterPrefab("Minigames/TC_MCControl", () => Add<ToxicityChallengeMCControl>("TC_MCControl").gameObject);
 		EngineHost.RegisterPrefab("Minigames/TC_MCController", () => Add<ToxicityChallengeMCController>("TC_MCController").gameObject);
+		for (CollectableType type = 0; type < CollectableType.Count; type++)
+		{
+			CollectableType t = type;
+			EngineHost.RegisterPrefab("Minigames/TC_Collectable_" + t, () => CollectablePrefab(t));
+		}
 		foreach (string prefix in new[] { "CA", "TC" })
 		{
 			string p = prefix;
@@ -128,6 +133,11 @@ public static partial class SceneTable
 		}
 		SetField(tally, "_unlockTextLabels", unlockLabels);
 		SetField(tally, "_unlockIconSprites", unlockIcons);
+		// The scare card won: its texture (where it comes to rest) and the point it slides in from.
+		SetField(tally, "_scareCardUITexture", Add<UITexture>("ScareCard", go));
+		Transform cardStart = Obj("ScareCardStart", go).transform;
+		cardStart.localPosition = new Vector3(800f, 0f, 0f);
+		SetField(tally, "_scareCardGotoTransform", cardStart);
 		// Buttons with their key navigation (the tally links them through UIButtonKeys).
 		SetField(tally, "_nextLevelButton", TallyButton("Button_PlayNext", go).gameObject);
 		SetField(tally, "_flipToLevelUpButton", TallyButton("Button_FlipToLevelUp", go));
@@ -182,7 +192,8 @@ public static partial class SceneTable
 
 	/// <summary>
 	/// A run block with coins in the middle and an obstacle on the left at 30 (an urchin for Toxicity, with a magnet
-	/// power-up in the middle at 35).
+	/// power-up in the middle at 35 and a collectable spawner on the right at 10: a boost or a scare card, as the
+	/// game manager decides).
 	/// </summary>
 	static GameObject TrackRunBlock(string name, bool toxicity)
 	{
@@ -193,8 +204,33 @@ public static partial class SceneTable
 		GameObject obstacle = toxicity ? Add<Urchin>("Urchin", run.gameObject).gameObject : Add<Obstacle>("Obstacle", run.gameObject).gameObject;
 		TriggerAt(obstacle, new Vector3(toxicity ? -2f : -1.5f, 0.5f, 30f));
 		if (toxicity)
+		{
 			TriggerAt(Add<Collectable>("Magnet", run.gameObject).gameObject, new Vector3(0f, 1f, 35f));
+			MultiCollectableSpawner spawner = Add<MultiCollectableSpawner>("CollectableSpawner", run.gameObject);
+			spawner.transform.localPosition = new Vector3(2f, 1f, 10f);
+			List<CollectableType> types = new List<CollectableType>();
+			List<Collectable> prefabs = new List<Collectable>();
+			for (CollectableType type = 0; type < CollectableType.Count; type++)
+			{
+				types.Add(type);
+				prefabs.Add((Collectable)Resources.Load("Minigames/TC_Collectable_" + type, typeof(Collectable)));
+			}
+			SetField(spawner, "_collectableTypes", types);
+			SetField(spawner, "_collectablePrefabs", prefabs);
+			spawner.Prefab = prefabs[0];
+		}
 		return run.gameObject;
+	}
+
+	/// <summary>
+	/// A collectable of one type, to be spawned by a MultiCollectableSpawner (at the spawner's place).
+	/// </summary>
+	static GameObject CollectablePrefab(CollectableType type)
+	{
+		Collectable collectable = Add<Collectable>("Collectable_" + type);
+		collectable.Type = type;
+		TriggerAt(collectable.gameObject, Vector3.zero);
+		return collectable.gameObject;
 	}
 
 	static PathComponent TrackBlock(string name, float length)

@@ -25,6 +25,18 @@ public class MultiCollectableSpawner : Spawner<Collectable>
 
 	private CollectableType _chosenType = CollectableType.Count;
 
+	/// <summary>
+	/// The collectable spawned sits at the spawner (the pool hands it out wherever it was).
+	/// </summary>
+	public override void EnableSpawner()
+	{
+		base.EnableSpawner();
+		if ( mo_SpawnedObject != null )
+		{
+			mo_SpawnedObject.transform.localPosition = Vector3.zero;
+		}
+	}
+
 	protected override bool MustSpawn()
 	{
 		_chosenType = CollectableType.Count;

@@ -347,4 +347,20 @@ public class MinigameTests : Run
 		tally.ShowBurstlyInterstitial();
 		Assert.Equal(4, AdsManager.Instance.BurstlyPostGameInterstitialShowAttemptCount);
 	}
+
+	[Fact]
+	public void AScareCardPickedUpOnTheRightLaneIsWonAndSlidesInOnTheTally()
+	{
+		StartLevel(GameManager.Minigame.ToxicityChallenge, 1);
+		WaitFor(() => TC_HUDData.Instance.ClockStarted, 5f);
+		// A boost unlocked lets the right lane's spawners deal; a save with no card gets a scare card first.
+		Player.BoostUnlockLevel[(int)CollectableType.Magnet] = 0;
+		Do("key RightArrow");
+		WaitFor(() => Player.UnlockedScareCards.Count == 1);
+		Assert.Equal(Player.UnlockedScareCards[0], RunData.ScareCardWon);
+		WaitFor(() => Shown("TallyScreen"));
+		WaitFor(() => Shown("ScareCard"), 30f);
+		Assert.Contains("ScareCard [texture", Show());
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
