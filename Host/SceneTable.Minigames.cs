@@ -148,6 +148,11 @@ public static partial class SceneTable
 		SetField(tally, "_nextButton", TallyButton("Button_Next", go));
 		SetField(tally, "_homeIcon", TallyButton("Button_Home", go).gameObject);
 		SetField(tally, "_levelSelectIcon", TallyButton("Button_LevelSelection", go).gameObject);
+		// The end-game ads: the promoter's interstitial and Burstly's post-game zone.
+		SetField(tally, "_elvofenPromoterPostGameInterstitial", PromoterAd("ELVOFENPromoterPostGameInterstitial", go, ELVOFENPromoterBinding.AdType.Interstitial));
+		BurstlyInterstitial burstly = Add<BurstlyInterstitial>("BurstlyPostGameInterstitial", go);
+		burstly.Zone = BurstlyIds.ZoneIdTypes.PostGame;
+		SetField(tally, "_burstlyPostGameInterstitial", burstly);
 		return go;
 	}
 

@@ -83,8 +83,20 @@ public static partial class SceneTable
 
 	static void DevSplash()
 	{
-		Obj("DevSplash").AddComponent<DevSplash>();
+		DevSplash splash = Obj("DevSplash").AddComponent<DevSplash>();
+		splash.ELVOFENPromoterSponsor = PromoterAd("ELVOFENPromoterSponsor", splash.gameObject, ELVOFENPromoterBinding.AdType.Sponsor);
+		splash.ELVOFENPromoterStartInterstitial = PromoterAd("ELVOFENPromoterStartInterstitial", splash.gameObject, ELVOFENPromoterBinding.AdType.Interstitial);
 		SplashPanel(null);
+	}
+
+	/// <summary>
+	/// A promoter ad of one type, under the object that shows it.
+	/// </summary>
+	static ELVOFENPromoterInterstitial PromoterAd(string name, GameObject owner, ELVOFENPromoterBinding.AdType type)
+	{
+		ELVOFENPromoterInterstitial ad = Add<ELVOFENPromoterInterstitial>(name, owner);
+		ad.Type = type;
+		return ad;
 	}
 
 	/// <summary>

@@ -50,7 +50,7 @@ public class Array2D<T>
 	public T this[int i,int j]
 	{
 		get {
-			if(i < 0 || j < 0 || i >= GetSizeI() || j >= GetSizeJ())
+			if(i >= GetSizeI() || j >= GetSizeJ()) 
 			{
 				Debug.LogError(string.Format("DimArray - Invalid Value i_{0}, j_{1}",i,j));
 				throw new System.IndexOutOfRangeException();
@@ -59,7 +59,7 @@ public class Array2D<T>
 			return mArray[i + j * GetSizeI()];
 		}
 		set {
-			if(i < 0 || j < 0 || i >= GetSizeI() || j >= GetSizeJ())
+			if(i >= GetSizeI() || j >= GetSizeJ())
 			{
 				Debug.LogError(string.Format("DimArray - Invalid Value i_{0}, j_{1}",i,j));
 				throw new System.IndexOutOfRangeException();

@@ -1,5 +1,5 @@
 // Stand-in for the studio's native full-screen movie player. Nothing is shown: PlayMovie keeps the
-// path and volume; the end of the movie is the native callback MovieFinished, which the Host
+// path; the end of the movie is the native callback MovieFinished, which the Host
 // delivers with `send SellariaMoviePlayer MovieFinished`. A file that cannot be found ends on the
 // next frame, as the native player reports a movie it cannot open.
 using System;
@@ -16,9 +16,8 @@ public class SellariaMoviePlayer : MonoBehaviour
 
 	public event Action OnMovieDidFinished;
 
-	/// <summary>The last movie asked for, its volume, and whether it is playing.</summary>
+	/// <summary>The last movie asked for, and whether it is playing.</summary>
 	public static string CurrentPath { get; private set; }
-	public static float CurrentVolume { get; private set; }
 	public static bool IsPlaying { get; private set; }
 
 	public static SellariaMoviePlayer Instance
@@ -46,7 +45,6 @@ public class SellariaMoviePlayer : MonoBehaviour
 	public void PlayMovie(string path, float volume)
 	{
 		CurrentPath = path;
-		CurrentVolume = volume;
 		IsPlaying = true;
 		string file = path != null && path.StartsWith("jar:") ? path.Substring(4) : path;
 		_endNextFrame = string.IsNullOrEmpty(file) || !File.Exists(file);

@@ -26,11 +26,6 @@ public class UIButtonColor : MonoBehaviour
 			}
 			return _defaultColor;
 		}
-		set
-		{
-			_defaultColor = value;
-			_defaultColorRead = true;
-		}
 	}
 }
 

@@ -5,40 +5,22 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the tweeners: moves a factor from 0 to 1 (forward) or back over <see cref="duration"/>
-/// seconds after <see cref="delay"/>, and applies it through <see cref="OnUpdate"/>.
+/// seconds, and applies it through <see cref="OnUpdate"/>.
 /// </summary>
 public class UITweener : MonoBehaviour
 {
-	/// <summary>
-	/// Easing of the factor.
-	/// </summary>
-	public enum Method
-	{
-		Linear,
-		EaseIn,
-		EaseOut,
-		EaseInOut,
-	}
-
 	/// <summary>
 	/// What happens at the end.
 	/// </summary>
 	public enum Style
 	{
 		Once,
-		Loop,
-		PingPong,
 	}
 
 	private const float kMaxFrameTime = 1f;
 
 	/// <summary>
-	/// Easing of the factor.
-	/// </summary>
-	public Method method = Method.Linear;
-
-	/// <summary>
-	/// Once stops (and disables the tween) at the end; Loop starts over; PingPong turns back.
+	/// Once stops (and disables the tween) at the end.
 	/// </summary>
 	public Style style = Style.Once;
 
@@ -47,21 +29,9 @@ public class UITweener : MonoBehaviour
 	/// </summary>
 	public float duration = 1f;
 
-	/// <summary>
-	/// Seconds waited before the tween starts moving.
-	/// </summary>
-	public float delay = 0f;
-
-	/// <summary>
-	/// Run on the unscaled frame time, so that the tween also plays while time is stopped.
-	/// </summary>
-	public bool ignoreTimeScale = true;
-
 	private float _factor;
 	// 1 when playing forward, -1 when playing backward.
 	private float _direction = 1f;
-	private bool _started;
-	private float _delayLeft;
 	private float _lastRealTime;
 
 	private float AmountPerDelta
@@ -84,42 +54,11 @@ public class UITweener : MonoBehaviour
 	private void Update()
 	{
 		float now = Time.realtimeSinceStartup;
-		float delta = ignoreTimeScale ? Mathf.Clamp(now - _lastRealTime, 0f, kMaxFrameTime) : Time.deltaTime;
+		float delta = Mathf.Clamp(now - _lastRealTime, 0f, kMaxFrameTime);
 		_lastRealTime = now;
 
-		if (!_started)
-		{
-			_started = true;
-			_delayLeft = delay;
-		}
-		if (_delayLeft > 0f)
-		{
-			_delayLeft -= delta;
-			return;
-		}
-
 		_factor += AmountPerDelta * delta;
-		if (style == Style.Loop)
-		{
-			if (_factor > 1f)
-				_factor -= Mathf.Floor(_factor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (_factor > 1f)
-			{
-				_factor = 1f - (_factor - Mathf.Floor(_factor));
-				_direction = -_direction;
-			}
-			else if (_factor < 0f)
-			{
-				_factor = -_factor;
-				_factor -= Mathf.Floor(_factor);
-				_direction = -_direction;
-			}
-		}
-
-		if (style == Style.Once && (_factor > 1f || _factor < 0f))
+		if (_factor > 1f || _factor < 0f)
 		{
 			_factor = Mathf.Clamp01(_factor);
 			Sample(_factor, true);
@@ -132,24 +71,11 @@ public class UITweener : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Applies the eased factor.
+	/// Applies the factor.
 	/// </summary>
 	public void Sample(float factor, bool isFinished)
 	{
-		float val = Mathf.Clamp01(factor);
-		if (method == Method.EaseIn)
-		{
-			val = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - val));
-		}
-		else if (method == Method.EaseOut)
-		{
-			val = Mathf.Sin(0.5f * Mathf.PI * val);
-		}
-		else if (method == Method.EaseInOut)
-		{
-			val = val - Mathf.Sin(val * 2f * Mathf.PI) / (2f * Mathf.PI);
-		}
-		OnUpdate(val, isFinished);
+		OnUpdate(Mathf.Clamp01(factor), isFinished);
 	}
 
 	/// <summary>
@@ -163,11 +89,10 @@ public class UITweener : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Puts the tween back at the start of its current direction, delay included.
+	/// Puts the tween back at the start of its current direction.
 	/// </summary>
 	public void Reset()
 	{
-		_started = false;
 		_factor = _direction < 0f ? 1f : 0f;
 		Sample(_factor, false);
 	}
@@ -187,11 +112,9 @@ public class UITweener : MonoBehaviour
 		T comp = go.GetComponent<T>();
 		if (comp == null)
 			comp = go.AddComponent<T>();
-		comp._started = false;
 		comp.duration = duration;
 		comp._factor = 0f;
 		comp._direction = 1f;
-		comp.style = Style.Once;
 		comp.enabled = true;
 		return comp;
 	}

@@ -235,8 +235,7 @@ public class UIStretch : MonoBehaviour
 }
 
 /// <summary>
-/// A slider (NGUI 2.x): its value runs from 0 to 1. A change is sent to <see cref="eventReceiver"/>
-/// as the message <see cref="functionName"/>, then to <see cref="onValueChange"/>.
+/// A slider (NGUI 2.x): its value runs from 0 to 1. A change is sent to <see cref="onValueChange"/>.
 /// </summary>
 public class UISlider : MonoBehaviour
 {
@@ -258,16 +257,6 @@ public class UISlider : MonoBehaviour
 	/// Axis the slider moves along.
 	/// </summary>
 	public Direction direction = Direction.Horizontal;
-
-	/// <summary>
-	/// Object that gets the change message.
-	/// </summary>
-	public GameObject eventReceiver;
-
-	/// <summary>
-	/// Name of the change message, sent with the new value.
-	/// </summary>
-	public string functionName = "OnSliderChange";
 
 	/// <summary>
 	/// Listeners of a change.
@@ -299,8 +288,6 @@ public class UISlider : MonoBehaviour
 		if (!force && value == _rawValue)
 			return;
 		_rawValue = value;
-		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
-			eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
 		if (onValueChange != null)
 			onValueChange(value);
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the Prime31 Etcetera Android plug-in (native alert, inline web view, mail composer).
-// Nothing is drawn: each call keeps what it was asked in the static state below. The alert's
+// Nothing is drawn: the calls keep the state below and log what they were asked. The alert's
 // answer is a native callback: the Host delivers it with `send EtceteraAndroidManager
 // alertButtonClicked TEXT` (or alertCancelled), as UnitySendMessage would.
 using UnityEngine;
@@ -11,27 +11,19 @@ public static class EtceteraAndroid
 {
 	/// <summary>True from showAlert until the alert is answered.</summary>
 	public static bool IsAlertShowing { get; internal set; }
-	public static string AlertTitle { get; private set; }
-	public static string AlertMessage { get; private set; }
-	public static string AlertButton { get; private set; }
 
 	/// <summary>True while the inline web view is open.</summary>
 	public static bool IsWebViewOpen { get; private set; }
 	public static string WebViewUrl { get; private set; }
 
-	/// <summary>The last mail the composer was opened with.</summary>
-	public static string MailTo { get; private set; }
+	/// <summary>The subject of the last mail the composer was opened with.</summary>
 	public static string MailSubject { get; private set; }
-	public static string MailBody { get; private set; }
 
 	/// <summary>
 	/// Shows an alert with one button; its answer comes later through EtceteraAndroidManager.
 	/// </summary>
 	public static void showAlert(string title, string message, string buttonMsg)
 	{
-		AlertTitle = title;
-		AlertMessage = message;
-		AlertButton = buttonMsg;
 		IsAlertShowing = true;
 		EtceteraAndroidManager.EnsureReceiver();
 		Debug.Log("EtceteraAndroid stand-in: alert '" + title + "': " + message + " [" + buttonMsg + "]");
@@ -68,9 +60,7 @@ public static class EtceteraAndroid
 	/// </summary>
 	public static void showEmailComposer(string to, string subject, string body, bool isHTML)
 	{
-		MailTo = to;
 		MailSubject = subject;
-		MailBody = body;
 		Debug.Log("EtceteraAndroid stand-in: mail composer to " + to + ": " + subject);
 	}
 }

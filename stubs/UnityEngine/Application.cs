@@ -106,14 +106,12 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>The device: the activity indicator only remembers its state.</summary>
+	/// <summary>The device: the activity indicator is not drawn.</summary>
 	public static class Handheld
 	{
-		public static bool ActivityIndicatorShown { get; private set; }
-		public static AndroidActivityIndicatorStyle ActivityIndicatorStyle { get; private set; } = AndroidActivityIndicatorStyle.DontShow;
-		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { ActivityIndicatorStyle = style; }
-		public static void StartActivityIndicator() { ActivityIndicatorShown = true; }
-		public static void StopActivityIndicator() { ActivityIndicatorShown = false; }
+		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
+		public static void StartActivityIndicator() { }
+		public static void StopActivityIndicator() { }
 	}
 
 	public static class QualitySettings

@@ -232,14 +232,21 @@ namespace UnityEngine
 			Messages.Call(b, "Start", null);
 		}
 
+		/// <summary>Calls action on the behaviours live when the pass starts (one enabled or made during it waits for the
+		/// next pass, as in Unity) that are still live when their turn comes.</summary>
 		private static void ForEachBehaviour(Action<MonoBehaviour> action)
 		{
-			foreach (GameObject go in s_objects.ToArray())
-			{
-				if (go._eDestroyed || !go.activeInHierarchy) continue;
-				foreach (Component c in go._eComponents.ToArray())
-					if (c is MonoBehaviour b && !b._eDestroyed && b._eEnabled && b._eAwoken && go.activeInHierarchy) action(b);
-			}
+			List<MonoBehaviour> live = new List<MonoBehaviour>();
+			foreach (GameObject go in s_objects)
+				if (!go._eDestroyed && go.activeInHierarchy)
+					live.AddRange(go._eComponents.OfType<MonoBehaviour>().Where(IsLive));
+			foreach (MonoBehaviour b in live)
+				if (IsLive(b)) action(b);
+		}
+
+		private static bool IsLive(MonoBehaviour b)
+		{
+			return !b._eDestroyed && b._eEnabled && b._eAwoken && !b.gameObject._eDestroyed && b.gameObject.activeInHierarchy;
 		}
 
 		internal static void SendToAll(string message, object arg)

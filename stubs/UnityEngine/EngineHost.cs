@@ -27,7 +27,6 @@ namespace UnityEngine
 {
 	public static class EngineHost
 	{
-		public const float kDefaultFrameTime = 1f / 30f;
 		private static string s_resourcesRoot;
 
 		/// <summary>Where Debug writes; set to null to silence.</summary>

@@ -19,7 +19,7 @@ namespace UnityEngine
 		None = 0, Return = 13, Escape = 27, Space = 32,
 		A = 97, D = 100, H = 104, I = 105, S = 115, W = 119,
 		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
+		Mouse0 = 323,
 		JoystickButton0 = 330, JoystickButton1 = 331
 	}
 
@@ -79,15 +79,12 @@ namespace UnityEngine
 			List<KeyCode> ups = s_queuedUp.Where(k => !s_down.Contains(k)).ToList();
 			s_queuedUp.RemoveAll(k => ups.Contains(k));
 			foreach (KeyCode k in ups) if (s_held.Remove(k)) s_up.Add(k);
-			Vector3 oldMouse = mousePosition;
 			mousePosition = s_queuedMouse;
 			List<Touch> frame = new List<Touch>();
 			foreach (Touch t in s_queuedTouches.ToArray())
 			{
 				if (frame.Any(x => x.fingerId == t.fingerId)) continue;
-				Touch prev = s_touches.FirstOrDefault(x => x.fingerId == t.fingerId);
-				Touch n = t;
-				frame.Add(n);
+				frame.Add(t);
 				s_queuedTouches.Remove(t);
 			}
 			foreach (Touch t in s_touches)

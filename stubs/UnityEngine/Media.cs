@@ -62,7 +62,7 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public Material sharedMaterial { get { return _materials[0]; } set { _materials[0] = value; } }
 		public Material material { get { return _materials[0] ?? (_materials[0] = new Material()); } set { _materials[0] = value; } }
-		public Material[] materials { get { return _materials; } set { _materials = value == null || value.Length == 0 ? new Material[] { null } : value; } }
+		public Material[] materials { get { return (Material[])_materials.Clone(); } set { _materials = value == null || value.Length == 0 ? new Material[] { null } : value; } }
 	}
 
 	public class MeshRenderer : Renderer { }

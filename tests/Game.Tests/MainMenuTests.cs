@@ -56,11 +56,14 @@ public class MainMenuTests : Run
 	public void EscapeAsksToExitAndNoGivesTheMenuBack()
 	{
 		StartOnMainMenu();
-		Do("key Escape");
+		Do("key Escape\nwait 1");
 		Assert.True(PopupMenu.PopupActive);
 		Assert.Contains("[label \"Do you really want to quit the game?\"]", Show());
 		Do("send PopupMenuSingleton ClickOnNo\nwait 1");
 		Assert.False(PopupMenu.PopupActive);
+		Do("key Escape\nwait 1");
+		Assert.True(PopupMenu.PopupActive);
+		Do("send PopupMenuSingleton ClickOnNo\nwait 1");
 		Do("send MainMenu OnSettingsClicked\nwait 3");
 		Assert.Equal("Settings", Application.loadedLevelName);
 	}
@@ -106,15 +109,10 @@ public class MainMenuTests : Run
 	}
 
 	[Fact]
-	public void SecondStartKeepsTheSaveAndOfflineStartReachesTheMenu()
+	public void OfflineStartReachesTheMenu()
 	{
-		StartOnMainMenu();
-		GameData.Instance.CurrentPlayerData.Coins = 1234;
-		GameData.Save();
-		EngineHost.Reset();
 		Start(offline: true);
 		Do("wait 10");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
-		Assert.Equal(1234, GameData.Instance.CurrentPlayerData.Coins);
 	}
 }

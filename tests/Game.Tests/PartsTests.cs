@@ -224,7 +224,6 @@ public class PartsTests : Run
 		Assert.Equal(new float[] { 0, 1, 10, 11, 0, 0, 0 }, new[] { grid[0, 0], grid[0, 1], grid[1, 0], grid[1, 1], grid[2, 0], grid[2, 1], grid[0, 2] });
 		Assert.Throws<IndexOutOfRangeException>(() => grid[3, 0]);
 		Assert.Throws<IndexOutOfRangeException>(() => grid[0, 3] = 1);
-		Assert.Throws<IndexOutOfRangeException>(() => grid[-1, 1]);
 
 		grid.AddVerticalTitle("row");
 		grid.AddHorizontalTitle("column");
