@@ -1,4 +1,4 @@
-// The Host's commands (wait, send, key, axis, touch, swipe, show, inspect, quit): what the device, the player's
+// The Host's commands (wait, send, key, axis, tilt, touch, swipe, show, inspect, quit): what the device, the player's
 // finger and NGUI's message dispatch would do, on the engine stand-in.
 using System;
 using System.Collections;
@@ -36,6 +36,10 @@ public static class Commands
 			case "axis":
 				// An axis name may hold spaces ("Dpad Horizontal"): the value is the last word.
 				EngineHost.SetAxis(string.Join(" ", words, 1, words.Length - 2), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture));
+				Frames(1);
+				break;
+			case "tilt":
+				EngineHost.SetAcceleration(new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)));
 				Frames(1);
 				break;
 			case "touch":

@@ -191,9 +191,10 @@ public static partial class SceneTable
 	}
 
 	/// <summary>
-	/// A run block with coins in the middle and an obstacle on the left at 30 (an urchin for Toxicity, with a magnet
-	/// power-up in the middle at 35 and a collectable spawner on the right at 10: a boost or a scare card, as the
-	/// game manager decides).
+	/// A run block with coins in the middle, an obstacle on the left at 30 and a collectable spawner on the right at
+	/// 10 (a boost or a scare card, as the game manager decides); for Toxicity the obstacle is an urchin, with a
+	/// magnet power-up in the middle at 35; for Chase Archie a high obstacle (cleared by a slide) stands on the right
+	/// at 25.
 	/// </summary>
 	static GameObject TrackRunBlock(string name, bool toxicity)
 	{
@@ -206,19 +207,26 @@ public static partial class SceneTable
 		if (toxicity)
 		{
 			TriggerAt(Add<Collectable>("Magnet", run.gameObject).gameObject, new Vector3(0f, 1f, 35f));
-			MultiCollectableSpawner spawner = Add<MultiCollectableSpawner>("CollectableSpawner", run.gameObject);
-			spawner.transform.localPosition = new Vector3(2f, 1f, 10f);
-			List<CollectableType> types = new List<CollectableType>();
-			List<Collectable> prefabs = new List<Collectable>();
-			for (CollectableType type = 0; type < CollectableType.Count; type++)
-			{
-				types.Add(type);
-				prefabs.Add((Collectable)Resources.Load("Minigames/TC_Collectable_" + type, typeof(Collectable)));
-			}
-			SetField(spawner, "_collectableTypes", types);
-			SetField(spawner, "_collectablePrefabs", prefabs);
-			spawner.Prefab = prefabs[0];
 		}
+		else
+		{
+			Obstacle high = Add<Obstacle>("HighObstacle", run.gameObject);
+			high.IsLow = false;
+			high.IsHigh = true;
+			TriggerAt(high.gameObject, new Vector3(1.5f, 1.5f, 25f));
+		}
+		MultiCollectableSpawner spawner = Add<MultiCollectableSpawner>("CollectableSpawner", run.gameObject);
+		spawner.transform.localPosition = new Vector3(toxicity ? 2f : 1.5f, 1f, 10f);
+		List<CollectableType> types = new List<CollectableType>();
+		List<Collectable> prefabs = new List<Collectable>();
+		for (CollectableType type = 0; type < CollectableType.Count; type++)
+		{
+			types.Add(type);
+			prefabs.Add((Collectable)Resources.Load("Minigames/TC_Collectable_" + type, typeof(Collectable)));
+		}
+		SetField(spawner, "_collectableTypes", types);
+		SetField(spawner, "_collectablePrefabs", prefabs);
+		spawner.Prefab = prefabs[0];
 		return run.gameObject;
 	}
 

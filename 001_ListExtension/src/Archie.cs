@@ -3,9 +3,9 @@ using UnityEngine;
 namespace P31.ThePit
 {
 	/// <summary>
-	/// Archie, the pig the hero chases: his body on his own spline follower, his tap zone (a tap on
-	/// it pounces), the point the hero snaps to when riding him, and the grab button over him.
-	/// ArchieControl runs him.
+	/// Archie, the pig the hero chases: his body (a trigger the hero runs into) on his own spline
+	/// follower, his tap zone (a tap on it pounces), the point the hero snaps to when riding him, and
+	/// the grab button over him. ArchieControl runs him.
 	/// </summary>
 	public class Archie : Sellaria_GameObject
 	{
@@ -46,8 +46,25 @@ namespace P31.ThePit
 				tapZone.transform.parent = transform;
 				_tapZone = tapZone.AddComponent<TouchPad>();
 			}
+			// The tap zone is a box around him: a zone with no collider would take taps anywhere.
+			if (_tapZone.GetComponent<Collider>() == null)
+				AddBox(_tapZone.gameObject, new Vector3(1.5f, 1.5f, 2.5f));
+			// His body: a trigger as wide as the three lanes, so the hero runs into him, not past him.
+			if (GetComponent<Collider>() == null)
+				AddBox(gameObject, new Vector3(4.0f, 1.5f, 1.5f));
 
 			_eventReceiver = new EventReceiver(gameObject);
+		}
+
+		/// <summary>
+		/// A trigger box of the given size standing on the owner's origin.
+		/// </summary>
+		private static void AddBox(GameObject owner, Vector3 size)
+		{
+			BoxCollider box = owner.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = size;
+			box.center = new Vector3(0.0f, size.y * 0.5f, 0.0f);
 		}
 
 		/// <summary>

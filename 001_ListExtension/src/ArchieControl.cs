@@ -70,7 +70,8 @@ namespace P31.ThePit
 			{
 				_speed = gameManager.CurrentLevelData.ArchieRunSpeed;
 
-				float lead = VectorTools.Vector3ToXZVector2(_archie.GetPosition() - _heroControl.ControlledObject.GetPosition()).magnitude;
+				// His lead along the track (his way), negative when the hero is ahead.
+				float lead = Vector3.Dot(_archie.GetPosition() - _heroControl.ControlledObject.GetPosition(), _archie.transform.forward);
 				if (!ridden && lead > Archie_Data.Instance.MaxLeadDistance)
 					_speed *= Archie_Data.Instance.SlowDownPercent;
 			}

@@ -33,7 +33,6 @@ namespace P31.ThePit
 		/// Strafe lane: -1 left, 0 middle, 1 right.
 		/// </summary>
 		private int mi_Lane;
-		private float mf_LateralOffset;
 
 		/// <summary>
 		/// Riding steers with the tilt (pf_AccelerometerXPercent) instead of taps.
@@ -98,12 +97,12 @@ namespace P31.ThePit
 		{
 			mo_StatusFlags.ClearAll();
 			mi_Lane = 0;
-			mf_LateralOffset = 0.0f;
 			RideLean = 0.0f;
 			mo_SlideTimer.Reset();
 			if (mo_ControlledObject != null)
 			{
 				mo_ControlledObject.SetColliderType(ChaseArchieMC.eColliderType.ke_Normal);
+				mo_ControlledObject.po_SplineFollowerData.LateralOffset = 0.0f;
 				mo_ControlledObject.ClearEvents();
 			}
 			if (mo_EventList != null)
@@ -140,8 +139,8 @@ namespace P31.ThePit
 		}
 
 		/// <summary>
-		/// A pounce needs a running game, a hero on his feet and free, and Archie within pounce
-		/// distance.
+		/// A pounce needs a running game, a hero on his feet and free, and Archie ahead within
+		/// pounce distance.
 		/// </summary>
 		public bool CanPounce()
 		{
@@ -156,8 +155,9 @@ namespace P31.ThePit
 				|| mo_StatusFlags.GetFlag(eStatusFlags.ke_Win) || mo_StatusFlags.GetFlag(eStatusFlags.ke_Fail))
 				return false;
 
-			float distance = VectorTools.Vector3ToXZVector2(mo_ControlledObject.GetPosition() - mo_Archie.GetPosition()).magnitude;
-			return distance <= AssetBundleJSONDataLoader<ChaseArchieMC_Data>.Instance.PounceDistance;
+			// Archie's lead along the track: he must be ahead, and no farther than the pounce distance.
+			float lead = Vector3.Dot(mo_Archie.GetPosition() - mo_ControlledObject.GetPosition(), mo_Archie.transform.forward);
+			return lead >= 0.0f && lead <= AssetBundleJSONDataLoader<ChaseArchieMC_Data>.Instance.PounceDistance;
 		}
 
 		public override bool CheckAndExecuteTransition(int au16_TransitionID)
@@ -255,16 +255,17 @@ namespace P31.ThePit
 
 		/// <summary>
 		/// Physics part of running: the side offset eases to the lane, and the body follows the
-		/// spline at the run speed.
+		/// spline at the run speed. The offset is the spline follower's, so it holds in the other
+		/// states that follow the spline (a hit).
 		/// </summary>
 		public void FixedUpdateRun()
 		{
 			ChaseArchieMC_Data data = AssetBundleJSONDataLoader<ChaseArchieMC_Data>.Instance;
 
-			mf_LateralOffset = Tools.MoveToTargetValue(mf_LateralOffset, mi_Lane * data.StrafeDistance, data.StrafeSpeed * Time.fixedDeltaTime);
+			SplineFollowerData.LateralOffset = Tools.MoveToTargetValue(SplineFollowerData.LateralOffset, mi_Lane * data.StrafeDistance, data.StrafeSpeed * Time.fixedDeltaTime);
 
 			mo_ControlledObject.SplineFollowerPhysic.FixedExecute(data.FollowNodeDistance, mo_ControlledObject.RunSpeed,
-				mo_ControlledObject.po_RigidBody, true, mf_LateralOffset);
+				mo_ControlledObject.po_RigidBody, true);
 		}
 
 		private void EndSlide()

@@ -21,6 +21,11 @@ public class SplineFollowerData
 	private bool mb_ForceSpline;
 	private float mf_SplineDistance;
 
+	/// <summary>
+	/// Side offset of the positions given, to the right of the spline's way (a lane beside it).
+	/// </summary>
+	public float LateralOffset;
+
 	public void Init( SplineType ae_SplineType, PathComponent ao_Path, float af_Distance )
 	{
 		me_SplineType = ae_SplineType;
@@ -96,7 +101,8 @@ public class SplineFollowerData
 		{
 			return Vector3.zero;
 		}
-		return mo_Path.GetWorldPosition( spline, mf_SplineDistance );
+		Vector3 side = VectorTools.TurnBy( mo_Path.transform.rotation * spline.GetLocalDirection( mf_SplineDistance ), Vector3.up, 90f );
+		return mo_Path.GetWorldPosition( spline, mf_SplineDistance ) + side * LateralOffset;
 	}
 
 	/// <summary>

@@ -85,6 +85,8 @@ namespace UnityEngine
 		public static void KeyDown(KeyCode key) { Input.QueueKeyDown(key); }
 		public static void KeyUp(KeyCode key) { Input.QueueKeyUp(key); }
 		public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
+		/// <summary>The device's accelerometer (Input.acceleration, in g), held until set again.</summary>
+		public static void SetAcceleration(Vector3 value) { Input.acceleration = value; }
 		/// <summary>A finger goes down at the next frame; finger 0 also moves the mouse and presses its left button.</summary>
 		public static void TouchBegin(Vector2 position, int fingerId = 0)
 		{

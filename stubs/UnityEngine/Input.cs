@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input, fed by the host (keys, axes, buttons, touches, mouse).
+// Stand-in for the Unity engine: Input, fed by the host (keys, axes, buttons, touches, mouse, accelerometer).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -103,7 +103,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			s_held.Clear(); s_down.Clear(); s_up.Clear(); s_queuedDown.Clear(); s_queuedUp.Clear(); s_axes.Clear();
-			s_queuedTouches.Clear(); s_touches = new Touch[0]; s_axesReset = false; mousePosition = s_queuedMouse = Vector3.zero;
+			s_queuedTouches.Clear(); s_touches = new Touch[0]; s_axesReset = false; mousePosition = s_queuedMouse = acceleration = Vector3.zero;
 		}
 	}
 }

@@ -84,6 +84,11 @@ public class MinigameTests : Run
 		Assert.True(Hero.StatusFlags.GetFlag(ChaseArchieMCControl.eStatusFlags.ke_Sliding));
 		WaitFor(() => RunData.Coins > 0, 5f);
 		Assert.Contains("_coinsLabel [label \"" + RunData.Coins + "\"]", Show());
+		// In reach, a tap away from Archie does not pounce; running on, the hero runs into him and rides him.
+		WaitFor(() => Hero.CanPounce(), 20f);
+		Do("touch 1000 600\nwait 0.1");
+		Assert.IsType<ChaseArchieMCState_Run>(Hero.GetCurrentState());
+		WaitFor(() => Hero.StatusFlags.GetFlag(ChaseArchieMCControl.eStatusFlags.ke_Riding), 3f);
 
 		CatchAndRideArchie();
 		WaitFor(() => Shown("TallyScreen"), 10f);
@@ -232,6 +237,28 @@ public class MinigameTests : Run
 	}
 
 	[Fact]
+	public void ReachAndLeadCountWithArchieAheadAlongTheTrackAndATapOnHimPounces()
+	{
+		StartLevel(GameManager.Minigame.ChaseArchie, 1);
+		Archie archie = Hero.po_Archie;
+		float speed = ChaseArchieGameManager.Instance.CurrentLevelData.ArchieRunSpeed;
+		// The hero put this far ahead of Archie along the track (behind him when negative).
+		System.Action<float> place = ahead => Hero.ControlledObject.SetPosition(archie.GetPosition() + archie.transform.forward * ahead);
+		place(1.2f);
+		Assert.False(Hero.CanPounce());
+		place(35f);
+		Do("wait 0.1");
+		Assert.Equal(speed, archie.RunSpeed, 3);
+		place(-35f);
+		Do("wait 0.1");
+		Assert.Equal(speed * Archie_Data.Instance.SlowDownPercent, archie.RunSpeed, 3);
+		WaitFor(() => Hero.CanPounce(), 20f);
+		Vector3 onArchie = archie.po_TapZone.GetCamera().WorldToScreenPoint(archie.GetPosition() + Vector3.up * 0.75f);
+		Do("touch " + (int)onArchie.x + " " + (int)onArchie.y + "\nwait 0.1");
+		Assert.IsType<ChaseArchieMCState_Pounce>(Hero.GetCurrentState());
+	}
+
+	[Fact]
 	public void AnObstacleStunsAndStopsTheHeroUnlessInvulnerable()
 	{
 		StartLevel(GameManager.Minigame.ChaseArchie, 1);
@@ -241,6 +268,7 @@ public class MinigameTests : Run
 		Assert.True(Hero.StatusFlags.GetFlag(ChaseArchieMCControl.eStatusFlags.ke_Stunned));
 		Do("wait 1");
 		Assert.Equal(0f, Hero.ControlledObject.RunSpeed);
+		Assert.InRange(Hero.ControlledObject.GetPosition().x, -1.6f, -1.4f);
 		WaitFor(() => Hero.GetCurrentState() is ChaseArchieMCState_Run, 3f);
 		Hero.ControlledObject.CachedCollector.CollectPowerup(CollectableType.Invulnerability);
 		float z = Hero.ControlledObject.GetPosition().z;
