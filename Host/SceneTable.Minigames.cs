@@ -1,6 +1,7 @@
 // The two mini-games in the Host's table (written by the minigames helper): their scenes, their UI prefabs (HUD, pause menu,
 // tally screen), one track generator per difficulty with its blocks (splines as points, models blank).
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class SceneTable
@@ -99,7 +100,8 @@ public static partial class SceneTable
 		}
 		else
 		{
-			Obj("HUD", root).AddComponent<UIWindow>();
+			TC_GameHUD hud = Add<TC_GameHUD>("HUD", root);
+			SetField(hud, "_PowerUpIndicators", Enumerable.Range(0, (int)PowerupType.Count).Select(i => Obj("PowerUp_" + (PowerupType)i, hud.gameObject)).ToArray());
 		}
 		Add<PauseMenu>("PauseMenu", root).gameObject.SetActive(false);
 		TallyScreenWindow(root).SetActive(false);

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The hero's pick-up side: coins and power-ups that touch the hero come here. A power-up runs on
-/// its timer until it runs out or EndPowerup stops it; one runs at a time.
+/// its timer until it runs out or EndPowerup stops it; one runs at a time. While the Magnet runs,
+/// coins near the hero are pulled in.
 /// </summary>
 public class Collector : MonoBehaviour
 {
@@ -12,6 +13,8 @@ public class Collector : MonoBehaviour
 	public const int kBigCoinValue				= 10;
 	public const float kTimeBonusSeconds		= 5.0f;
 	public const int kCoinMultiplierValue		= 2;
+	public const float kMagnetRange				= 5.0f;
+	public const float kMagnetPullSpeed			= 30.0f;
 
 	private PowerupType _activePowerupType = PowerupType.None;
 	private GameTimer _activePowerupTimer = new GameTimer(kPowerupBaseDuration);
@@ -118,7 +121,22 @@ public class Collector : MonoBehaviour
 		if (GameFlowManager.IsPaused() || IsPaused || _activePowerupType == PowerupType.None)
 			return;
 
+		if (_activePowerupType == PowerupType.Magnet)
+			PullCoins();
+
 		if (_activePowerupTimer.UpdateTimer(Time.deltaTime))
 			EndPowerup(_activePowerupType);
+	}
+
+	/// <summary>
+	/// The Magnet: coins within its range move toward the hero, whose touch collects them.
+	/// </summary>
+	private void PullCoins()
+	{
+		foreach (Collectable coin in FindObjectsOfType(typeof(Collectable)))
+		{
+			if (coin.IsCoin && Vector3.Distance(coin.transform.position, transform.position) < kMagnetRange)
+				coin.transform.position = Vector3.MoveTowards(coin.transform.position, transform.position, kMagnetPullSpeed * Time.deltaTime);
+		}
 	}
 }

@@ -130,6 +130,10 @@ public class MinigameTests : Run
 		Assert.Equal("ToxicityChallenge_GameplaySetup", Application.loadedLevelName);
 		Assert.Equal(1, GameManager.SelectedDifficulty);
 		WaitFor(() => TC_HUDData.Instance.ClockStarted, 5f);
+		// The spawnable of the pattern library came from the CDN with its dependency.
+		Assert.True(AssetsSceneManager.Instance.AssetsDatas.ContainsKey("TC_Collectable_Magnet"));
+		Assert.True(File.Exists(Path.Combine(DataFolder, "BundleCache", "DEP_TC_TEX_Magnet.unity3d")));
+		string clock = Show().Split('\n').First(l => l.Contains("_gameTimerSlider"));
 		Do("swipe 600 360 200 360\nwait 0.5");
 		Assert.Equal(ToxicityChallengeMCController.eLanes.ke_Lane1, Racer.pe_CurrentLane);
 		Do("key RightArrow\nwait 0.5");
@@ -138,6 +142,14 @@ public class MinigameTests : Run
 		Assert.True(Racer.ControlledObject.GetPosition().y > 0.5f);
 		WaitFor(() => Racer.ControlledObject.CachedCollector.ActivePowerupType == PowerupType.Magnet, 10f);
 		Assert.Equal(PowerupType.Magnet, TC_HUDData.Instance.CurrentPowerup);
+		Assert.True(Shown("PowerUp_Magnet"));
+		Assert.DoesNotContain(clock, Show());
+		Do("key Escape");
+		float z = Racer.ControlledObject.GetPosition().z;
+		Do("wait 1");
+		Assert.Equal(z, Racer.ControlledObject.GetPosition().z);
+		Assert.True(Shown("PauseMenu"));
+		Do("send PauseMenu Resume");
 
 		WaitFor(() => Shown("TallyScreen"));
 		Assert.True(Racer.ControlledObject.StatusFlags.GetFlag(ToxicityChallengeMC.eStatusFlags.Win));
@@ -178,10 +190,10 @@ public class MinigameTests : Run
 		Do("send PopupSaveMeSingleton OnSaveMeClicked\nwait 0.5");
 		Assert.Equal(0, Player.SecondChanceCount);
 		Assert.False(GameFlowManager.IsPaused());
-		// The clock was out: a quarter of the level's time (52.27 s) comes back.
-		Assert.InRange(TC_HUDData.Instance.GameTimerRatio * 52.27f, 12f, 13.1f);
+		// The clock was out: a quarter of the level's time (44.31 s) comes back.
+		Assert.InRange(TC_HUDData.Instance.GameTimerRatio * 44.31f, 10f, 11.1f);
 		WaitFor(() => Racer.ControlledObject.StatusFlags.GetFlag(ToxicityChallengeMC.eStatusFlags.Win));
-		float timeLeft = TC_HUDData.Instance.GameTimerRatio * 52.27f;
+		float timeLeft = TC_HUDData.Instance.GameTimerRatio * 44.31f;
 		// The urchin-free bonus of level 1 (20000 + 1000) and the time left, halved by the second chance.
 		Assert.InRange(RunData.TimeBonus, (int)((2000f * timeLeft + 21000) * 0.5f) - 2, (int)((2000f * timeLeft + 21000) * 0.5f) + 2);
 	}
@@ -262,6 +274,17 @@ public class MinigameTests : Run
 		Assert.Equal(0, RunData.TimeBonus + RunData.DifficultyBonus);
 		Assert.Equal((int)(RunData.DistanceScore + RunData.CoinScore), RunData.TotalScore);
 		Assert.Equal(1, Player.MiniGamesUnlockDifficultyLevel[kCA]);
+	}
+
+	[Fact]
+	public void TheMagnetPullsInTheCoinsOfTheNextLane()
+	{
+		StartLevel(GameManager.Minigame.ToxicityChallenge, 1);
+		WaitFor(() => TC_HUDData.Instance.ClockStarted, 5f);
+		// The coins stand in the middle lane, 2 units from the right one.
+		Do("key RightArrow");
+		Racer.ControlledObject.CachedCollector.CollectPowerup(CollectableType.Magnet);
+		WaitFor(() => RunData.Coins > 0, 10f);
 	}
 
 	[Fact]

@@ -161,8 +161,10 @@ public class PartsTests : Run
 		GameManager.SelectedDifficulty = 1;
 		Start("ToxicityChallenge_GameplaySetup");
 		GameData.Instance.CurrentPlayerData.BoostUnlockLevel[(int)PowerupType.Magnet] = 0;
-		// The boosts' 15 s cooldown runs from the start of the run.
+		// The boosts' 15 s cooldown runs from the start of the run; the magnet that the hero runs with from 14 s keeps
+		// the track's own spawners from dealing until it is stopped here.
 		Do("wait 24");
+		((ToxicityChallengeMC)UnityEngine.Object.FindObjectOfType(typeof(ToxicityChallengeMC))).CachedCollector.EndPowerup(PowerupType.Magnet);
 		Collectable card = new GameObject("Card").AddComponent<Collectable>();
 		card.Type = CollectableType.ScareCard;
 		Collectable magnet = new GameObject("Magnet").AddComponent<Collectable>();
