@@ -89,18 +89,11 @@ public static partial class SceneTable
 	{
 		GameObject root = Obj(name);
 		root.AddComponent<GameUIManager>();
-		if (chaseArchie)
-		{
-			CA_GameHUD hud = Add<CA_GameHUD>("HUD", root);
-			GameObject[] indicators = new GameObject[6];
-			for (int i = 0; i < indicators.Length; i++)
-				indicators[i] = Obj("PowerUp_" + (PowerupType)i, hud.gameObject);
-			SetField(hud, "_PowerUpIndicators", indicators);
-		}
-		else
-		{
-			Obj("HUD", root).AddComponent<UIWindow>();
-		}
+		UIWindow hud = chaseArchie ? (UIWindow)Add<CA_GameHUD>("HUD", root) : Add<TC_GameHUD>("HUD", root);
+		GameObject[] indicators = new GameObject[(int)PowerupType.Count];
+		for (int i = 0; i < indicators.Length; i++)
+			indicators[i] = Obj("PowerUp_" + (PowerupType)i, hud.gameObject);
+		SetField(hud, "_PowerUpIndicators", indicators);
 		Add<PauseMenu>("PauseMenu", root).gameObject.SetActive(false);
 		TallyScreenWindow(root).SetActive(false);
 		return root;
