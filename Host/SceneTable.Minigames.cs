@@ -11,6 +11,7 @@ public static partial class SceneTable
 		EngineHost.RegisterScene("ToxicityChallenge_GameplaySetup", ToxicityScene);
 		EngineHost.RegisterPrefab("UIWindow/CA_GameUI", () => MinigameUI("CA_GameUI", true));
 		EngineHost.RegisterPrefab("UIWindow/TC_GameUI", () => MinigameUI("TC_GameUI", false));
+		EngineHost.RegisterPrefab("Minigames/CA_MC", ChaseArchieHero);
 		EngineHost.RegisterPrefab("Minigames/TC_MC", () => Add<ToxicityChallengeMC>("ToxicityChallengeMC").gameObject);
 		EngineHost.RegisterPrefab("Minigames/TC_MCControl", () => Add<ToxicityChallengeMCControl>("TC_MCControl").gameObject);
 		EngineHost.RegisterPrefab("Minigames/TC_MCController", () => Add<ToxicityChallengeMCController>("TC_MCController").gameObject);
@@ -45,6 +46,26 @@ public static partial class SceneTable
 		ChaseArchieGameManager manager = Add<ChaseArchieGameManager>("GameManager");
 		P31.ThePit.Archie archie = Add<P31.ThePit.Archie>("Archie");
 		SetField(manager, "_archie", archie);
+		SetField(manager, "_MCPrefabs", new[] { (P31.ThePit.ChaseArchieMC)Resources.Load("Minigames/CA_MC", typeof(P31.ThePit.ChaseArchieMC)) });
+	}
+
+	/// <summary>
+	/// The Chase Archie hero, whose sound bank (its voice's too) holds the sounds that its states play by name: each an AudioSource with a
+	/// blank clip on a child named after it.
+	/// </summary>
+	static GameObject ChaseArchieHero()
+	{
+		P31.ThePit.ChaseArchieMC hero = Add<P31.ThePit.ChaseArchieMC>("ChaseArchieMC");
+		SoundBank bank = hero.gameObject.AddComponent<SoundBank>();
+		SetField(hero, "_soundBank", bank);
+		SetField(hero, "_voSoundBank", bank);
+		foreach (string sound in new[] { "Jump", "Impact", "Brake", "Ending", "Fall", "Tumble", "Ride", "Hurt" })
+		{
+			AudioSource source = Add<AudioSource>(sound, hero.gameObject);
+			source.playOnAwake = false;
+			source.clip = AudioClip.Create(sound, 22050, 1, 22050, false, false);
+		}
+		return hero.gameObject;
 	}
 
 	static void ToxicityScene()

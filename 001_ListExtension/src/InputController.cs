@@ -17,9 +17,14 @@ public class InputController : InputControl
 	public const float kf_AxisThreshold = 0.5f;
 
 	/// <summary>
-	/// Sideways acceleration (in g) that counts as full tilt.
+	/// Sideways acceleration (in g) that counts as full tilt at the default sensitivity.
 	/// </summary>
 	public const float kf_FullTiltAccelerationX = 0.5f;
+
+	/// <summary>
+	/// The saved accelerometer sensitivity (0 to 1) that keeps kf_FullTiltAccelerationX as it is.
+	/// </summary>
+	public const float kf_DefaultAccelerometerSensitivity = 0.5f;
 
 	public const float kf_SelectTweenDuration = 0.1f;
 	public static readonly Color kc_SelectedColor = new Color( 1f, 0.85f, 0.3f, 1f );
@@ -167,11 +172,12 @@ public class InputController : InputControl
 	}
 
 	/// <summary>
-	/// The sideways tilt, from -1 (full left) to 1 (full right).
+	/// The sideways tilt, from -1 (full left) to 1 (full right); a higher saved sensitivity leans further.
 	/// </summary>
 	public float GetAccelerometerForceX()
 	{
-		return Mathf.Clamp( Input.acceleration.x / kf_FullTiltAccelerationX, -1f, 1f );
+		float sensitivity = ManagerSingleton<SettingsManager>.Instance.GameSettings.AccelerometerSensitivity / kf_DefaultAccelerometerSensitivity;
+		return Mathf.Clamp( Input.acceleration.x * sensitivity / kf_FullTiltAccelerationX, -1f, 1f );
 	}
 
 	public void SendTouchTarget( TouchTargets.eTouchTargetID ae_TouchTargetID, Vector3 av3_Target )

@@ -122,6 +122,13 @@ public class MinigameTests : Run
 			Assert.False(GameFlowManager.IsPaused());
 			Assert.True(Hero.ControlledObject.GetPosition().z > z);
 		}
+		// The same tilt leans further at a higher saved sensitivity.
+		Do("tilt 0.1 0 0");
+		GameSettings settings = ManagerSingleton<SettingsManager>.Instance.GameSettings;
+		settings.AccelerometerSensitivity = 0.2f;
+		float low = InputController.GetInstance().GetAccelerometerForceX();
+		settings.AccelerometerSensitivity = 0.9f;
+		Assert.True(InputController.GetInstance().GetAccelerometerForceX() > low);
 	}
 
 	[Fact]
