@@ -149,10 +149,7 @@ public class ChaseArchieGameManager : GameManager
 		IsTutorialLevel = (GameManager.SelectedDifficulty == 0);
 
 		int character = (int)GameManager.SelectedCharacter;
-		if (_MCPrefabs != null && _MCPrefabs.Length > 0)
-			_mainCharacter = Instantiate(_MCPrefabs[Mathf.Min(character, _MCPrefabs.Length - 1)]) as ChaseArchieMC;
-		else
-			_mainCharacter = new GameObject("ChaseArchieMC").AddComponent<ChaseArchieMC>();
+		_mainCharacter = Instantiate(_MCPrefabs[Mathf.Min(character, _MCPrefabs.Length - 1)]) as ChaseArchieMC;
 
 		if (_archie == null)
 			_archie = new GameObject("Archie").AddComponent<Archie>();

@@ -81,17 +81,6 @@ namespace P31.ThePit
 			if (GetComponent<ChaseArchieMCEventList>() == null)
 				gameObject.AddComponent<ChaseArchieMCEventList>();
 
-			if (_animator == null)
-				_animator = gameObject.AddComponent<Animator>();
-			if (_runSample == null)
-				_runSample = gameObject.AddComponent<SoundSample>();
-			if (_soundBank == null)
-				_soundBank = gameObject.AddComponent<SoundBank>();
-			if (_voSoundBank == null)
-				_voSoundBank = _soundBank;
-			if (_model == null)
-				_model = transform;
-
 			_eventReceiver = new EventReceiver(gameObject);
 			_splineFollowerPhysic = new SplineFollowerPhysic(this, _splineFollowerData);
 		}
