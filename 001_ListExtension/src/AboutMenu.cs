@@ -70,6 +70,6 @@ public class AboutMenu : UIWindow
         if (Debug.isDebugBuild)
             Debug.Log("Visit Us");
 
-        AnalyticsEvent.showWebPage("Customer Support", "http://home.example/index");
+        AnalyticsEvent.showWebPage("Visit Us", "http://home.example/index");
     }
 }

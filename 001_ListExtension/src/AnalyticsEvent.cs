@@ -143,9 +143,7 @@ public class AnalyticsEvent : MonoBehaviour
 		elvofenParamsList.Add( new ELVOFENParams("to_location", to_location) );
 		elvofenParamsList.Add( new ELVOFENParams("target_url", target_url) );
 		
-		// Sent under the name "timing", the same name SendTimingAction uses; the two events differ
-		// only in their keys.
-		ELVOFENAnalytics.Instance.LogEvent("timing", elvofenParamsList);
+		ELVOFENAnalytics.Instance.LogEvent("navigation_option", elvofenParamsList);
 	}
 	
     /// <summary>
@@ -159,8 +157,7 @@ public class AnalyticsEvent : MonoBehaviour
 		
 		elvofenParamsList.Add( new ELVOFENParams("player_id", GetPlayerID()) );
 		elvofenParamsList.Add( new ELVOFENParams("location", location) );
-		// float.ToString uses the current culture, so 1.5 may be written as "1,5" on some devices.
-		elvofenParamsList.Add( new ELVOFENParams("elapsed_time", elapsedTime.ToString()) );
+		elvofenParamsList.Add( new ELVOFENParams("elapsed_time", elapsedTime.ToString(System.Globalization.CultureInfo.InvariantCulture)) );
 		
 		ELVOFENAnalytics.Instance.LogEvent("timing", elvofenParamsList);
 	}
@@ -200,7 +197,7 @@ public class AnalyticsEvent : MonoBehaviour
 		elvofenParamsList.Add( new ELVOFENParams("method", "payment_action") );
 		elvofenParamsList.Add( new ELVOFENParams("locale", SellariaLocalization.Instance.GetCurrentLanguageCode() + "_" + SellariaLocalization.Instance.GetLocaleCountry()) );
 		// The price is negated: 0.99 is sent as "-0.99".
-		elvofenParamsList.Add( new ELVOFENParams("amount_paid", (-price).ToString()) );
+		elvofenParamsList.Add( new ELVOFENParams("amount_paid", (-price).ToString(System.Globalization.CultureInfo.InvariantCulture)) );
 		elvofenParamsList.Add( new ELVOFENParams("player_id", GetPlayerID() ) );
 		elvofenParamsList.Add( new ELVOFENParams("currency", currencyCode  ) );
 		// item is JSON text with item_count fixed at "1", for example {"item_id":"x",

@@ -19,9 +19,12 @@ public class AudioManagerData : MonoBehaviour
 
 	private void Awake()
 	{
-		// The root group has an empty path and no parent.
-		this._rootNode = this.GetGroupFromGameObject(base.gameObject, string.Empty, null);
-		this._rootNode.TraverseInit();
+		// The root group has an empty path and no parent; a lookup before Awake has built it already.
+		if (this._rootNode == null)
+		{
+			this._rootNode = this.GetGroupFromGameObject(base.gameObject, string.Empty, null);
+			this._rootNode.TraverseInit();
+		}
 	}
 
 	private void OnDestroy()

@@ -34,9 +34,11 @@ public abstract class Interstitial : MonoBehaviour
 		}
 	}
 
-	private void Destroy ()
+	private void OnDestroy ()
 	{
-		InternalHideAd();
+		// Hides an ad that is still showing.
+		if (_query != null)
+			InternalHideAd();
 	}
 
 	private void Update ()

@@ -146,9 +146,9 @@ public class SettingsMenu : UIWindow
     {	
         if(mustReset)
         {
-            // Resets in the manager, then reloads the screen's copy and takes it as the new
-            // baseline.
-            ManagerSingleton<SettingsManager>.Instance.ResetGameSettings(true, true);
+            // Resets in the manager to the defaults, then reloads the screen's copy and takes it as
+            // the new baseline.
+            ManagerSingleton<SettingsManager>.Instance.ResetGameSettings(false, true);
             UpdateInterfaceValues();
             SetStartValues();
         }

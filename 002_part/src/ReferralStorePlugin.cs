@@ -65,11 +65,12 @@ public class ReferralStorePlugin : MonoBehaviour
     
     public void OnApplicationPause (bool pause)
     {
-        // Resuming reports false but keeps the delegate, so a later DismissMoreGames reports false
-        // again.
+        // Resuming reports false and clears the delegate, as DismissMoreGames does, so a later
+        // dismiss only logs a warning.
         if (!pause && _onShowReferralStoreDelegate != null)
         {
             _onShowReferralStoreDelegate(false);
+            _onShowReferralStoreDelegate = null;
         }
     }
 }

@@ -22,6 +22,10 @@ public class ServicesTests : Run
 		Assert.Contains("SliderMusic [slider 0.3]", Show());
 		Do("send Settings OnResetClicked");
 		Assert.Equal(1f, ManagerSingleton<SettingsManager>.Instance.GameSettings.MusicVolume);
+		// The reset popup's Yes goes back to the defaults, not to the saved file.
+		Do("send Settings OnResetPopupResult true");
+		Assert.Contains("SliderAccelerometerSensitivity [slider 0.5]", Show());
+		Assert.Contains("<UseAccelerometer>false</UseAccelerometer>", File.ReadAllText(Path.Combine(DataFolder, "SavedGameSettings")));
 	}
 
 	[Fact]
