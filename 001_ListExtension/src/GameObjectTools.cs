@@ -13,8 +13,8 @@ public static class GameObjectTools
 		where T : Component
 	{
 		List<T> all_T = new List<T>();
-		// Only children and deeper descendants are searched; parentTransform itself is never
-		// checked. Only the first T on each object is taken.
+		// Only children, and with isReccursive deeper descendants, are searched; parentTransform
+		// itself is never checked. Only the first T on each object is taken.
 		foreach (Transform t in parentTransform)
 		{
 			T t_T = t.GetComponent<T>(); 
@@ -31,7 +31,8 @@ public static class GameObjectTools
 				all_T.Add(t_T);
 			}
 			
-			all_T.AddRange(GetAllComponentsInChildren<T>(t, isReccursive, skipDisableIfInstantiated));
+			if (isReccursive)
+				all_T.AddRange(GetAllComponentsInChildren<T>(t, isReccursive, skipDisableIfInstantiated));
 		}
 
 		return all_T;

@@ -44,9 +44,8 @@ public class MathTools
 		//Variable definition
 		Vector4 currentValueVector = new Vector4(currentValue.r,currentValue.g,currentValue.b,currentValue.a);
 		Vector4 targetValueVector = new Vector4(targetValue.r,targetValue.g,targetValue.b,targetValue.a);
-		// Here speed is a fraction of the remaining gap, so 0.25 closes a quarter of the gap per
-		// call. True is returned only when |speed| >= 1 or the gap is zero.
-		Vector4 deltaValue = (targetValueVector - currentValueVector) * Mathf.Abs(speed);
+		// As for a float, the step is |speed| toward the target, here along the gap in r, g, b, a.
+		Vector4 deltaValue = (targetValueVector - currentValueVector).normalized * Mathf.Abs(speed);
 		
 		if(deltaValue.sqrMagnitude >= (targetValueVector - currentValueVector).sqrMagnitude)
 		{

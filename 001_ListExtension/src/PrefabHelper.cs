@@ -36,6 +36,6 @@ public static class PrefabHelper
 		// The entry is removed first so a later GetPrefab for this path loads again instead of
 		// returning the destroyed object.
 		Paths.Remove( path );
-		GameObject.DestroyImmediate( prefab );
+		GameObject.DestroyImmediate( prefab, true );
 	}
 }

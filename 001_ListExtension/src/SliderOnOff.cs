@@ -22,7 +22,7 @@ public class SliderOnOff : MonoBehaviour
 	// Use this for initialization
 	private void Awake()
 	{
-		DebugTools.Assert(_locOnOff != null, string.Format("_locOnOff is null", DebugTools.GetHierarchy(gameObject)));
+		DebugTools.Assert(_locOnOff != null, string.Format("_locOnOff is null on {0}", DebugTools.GetHierarchy(gameObject)));
 		_slider.onValueChange += ValueChanged;
 	}
 

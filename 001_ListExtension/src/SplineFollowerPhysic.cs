@@ -86,9 +86,9 @@ public class SplineFollowerPhysic
                 lv3_DiffPosition.y = 0;
             }
             
-            // The step is speed times the fixed step. Speed 5 at 0.02 s moves 0.1 units. A zero
-            // difference normalizes to zero, so the object stays put.
-            Vector3 lv3_Increment = lv3_DiffPosition.normalized * rf_DefaultRunSpeed * Time.fixedDeltaTime;
+            // The step is speed times the fixed step, at most the distance left. Speed 5 at 0.02 s
+            // moves 0.1 units. A zero difference normalizes to zero, so the object stays put.
+            Vector3 lv3_Increment = lv3_DiffPosition.normalized * Mathf.Min(rf_DefaultRunSpeed * Time.fixedDeltaTime, lv3_DiffPosition.magnitude);
             Vector3 lv3_NextPosition = mo_Object.GetPosition()+ lv3_Increment;
             mo_Object.SetPosition(lv3_NextPosition);
             

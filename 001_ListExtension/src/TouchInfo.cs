@@ -95,7 +95,7 @@ public abstract class TouchInfo
 		mb_WasMoved = false;
 		mf_TimeAlive = 0f;
 		// Position() runs before the subclass constructor body, so any subclass field it reads
-		// still holds its default value.
+		// still holds its default value; TouchscreenTouch samples its finger again once it is set.
 		mv2_StartPosition = mv2_StoppedPosition = mv2_Position = Position();
 		
 		// Every slot starts at the press point with time 0.
@@ -318,14 +318,14 @@ public abstract class TouchInfo
 	
 	/// <summary>
 	/// Averaged over the whole buffer. For example, 40 px between the oldest and newest samples
-	/// taken 0.1 s apart gives 400 px/s.
+	/// taken 0.1 s apart gives 400 px/s. No time between them (a time scale of 0) gives 0.
 	/// </summary>
 	private float GetAverageSpeed()
 	{ 
 		float d = (GetNewestBufferedFrame().mv2_Position - GetOldestBufferedFrame().mv2_Position).magnitude;
 		float t = (GetNewestBufferedFrame().f_Time - GetOldestBufferedFrame().f_Time);
 		
-		return d / t;		
+		return t > 0f ? d / t : 0f;		
 	}	
 
 	// Buffered positions
@@ -344,7 +344,7 @@ public abstract class TouchInfo
 		return mto_BufferedPositions[0]; 
 	}
 
-	private void ResetBufferedFrames( Vector2 av2_Position, float af_Time )
+	protected void ResetBufferedFrames( Vector2 av2_Position, float af_Time )
 	{
 		for ( int i = 0; i < ki_NumBufferFrames; i++ )
 		{						
@@ -639,6 +639,7 @@ public abstract class TouchInfo
 		if ( Disappeared() )
 		{
 			ChangeState( eState.ke_Released );
+			OnStop();
 		}
 		else
 		{		

@@ -7,6 +7,8 @@ public class TouchscreenTouch : TouchInfo
 	public TouchscreenTouch( int ai_FingerId )
 	{
 		mi_FingerId = ai_FingerId;
+		mv2_StartPosition = mv2_StoppedPosition = mv2_Position = Position();
+		ResetBufferedFrames( mv2_StartPosition, mf_TimeAlive );
 	}
 	
     protected override bool Released()
@@ -67,7 +69,7 @@ public class TouchscreenTouch : TouchInfo
 			}
 		}
 		
-		DebugTools.Assert( true, string.Format("Could not find touch with fingerId {0}\n", mi_FingerId ));
+		DebugTools.Assert( false, string.Format("Could not find touch with fingerId {0}\n", mi_FingerId ));
 		return new Touch();
 	}
 }

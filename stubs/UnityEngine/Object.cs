@@ -39,7 +39,13 @@ namespace UnityEngine
 			if (IsNull(obj)) return;
 			Engine.ScheduleDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
+		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
+		/// <summary>An asset loaded through Resources is destroyed only with allowDestroyingAssets; else an error, as in Unity.</summary>
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		{
+			if (!allowDestroyingAssets && Resources.IsAsset(obj)) { Debug.LogError("Destroying assets is not permitted to avoid data loss."); return; }
+			Engine.DestroyNow(obj);
+		}
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target is Component c ? c.gameObject : null);

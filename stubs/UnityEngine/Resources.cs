@@ -41,6 +41,7 @@ namespace UnityEngine
 		}
 
 		internal static void Reset() { s_cache.Clear(); }
+		internal static bool IsAsset(Object obj) { return s_cache.Values.Any(v => ReferenceEquals(v, obj)) || Engine.PrefabCache.Values.Any(v => ReferenceEquals(v, obj)); }
 
 		internal static GameObject LoadPrefab(string path)
 		{

@@ -78,6 +78,16 @@ public class PartsTests : Run
 		TouchInfo slow = Finger(new Vector2(300, 360), new Vector2(320, 360), 60);
 		Assert.True(slow.IsReleased() && slow.WasHeld());
 		Assert.False(slow.IsTapped() || slow.WasSwiped());
+
+		// A second finger's tap, the first held elsewhere, starts where it lands: a tap, no swipe.
+		EngineHost.TouchBegin(new Vector2(100, 100));
+		Commands.Frames(1);
+		EngineHost.TouchBegin(new Vector2(900, 500), 1);
+		Commands.Frames(1);
+		TouchInfo second = InputController.GetInstance().AssignedTouches.Last().GetTouchInfo();
+		EngineHost.TouchEnd(new Vector2(900, 500), 1);
+		Commands.Frames(1);
+		Assert.True(second.IsClicked() && second.GetStartPosition() == new Vector2(900, 500));
 	}
 
 	// ---- I2 state machine ----
@@ -295,6 +305,12 @@ public class PartsTests : Run
 		Assert.False(MathTools.GoToValue(ref value, 1f, 0.3f));
 		Assert.True(MathTools.GoToValue(ref value, 1f, 0.3f));
 		Assert.Equal(1f, value);
+		Color color = Color.black;
+		int calls = 0;
+		while (!MathTools.GoToValue(ref color, Color.white, 0.25f) && calls < 100)
+			calls++;
+		Assert.Equal(6, calls);
+		Assert.Equal(Color.white, color);
 
 		Start("About");
 		Sellaria_GameObject mover = new GameObject("Mover").AddComponent<Sellaria_GameObject>();
@@ -327,9 +343,12 @@ public class PartsTests : Run
 		off.SetActive(false);
 		Assert.Equal(3, GameObjectTools.GetAllComponentsInChildren<UILabel>(root.transform).Count);
 		Assert.Equal("On", GameObjectTools.GetAllComponentsInChildren<UILabel>(root.transform, true, true).Single().name);
+		Assert.Equal(new[] { "Off", "On" }, GameObjectTools.GetAllComponentsInChildren<UILabel>(root.transform, false).Select(l => l.name));
 
 		UnityEngine.Object prefab = PrefabHelper.GetPrefab("Characters/Mike");
 		Assert.Same(prefab, PrefabHelper.GetPrefab("Characters/Mike"));
+		PrefabHelper.DestroyPrefab(prefab);
+		Assert.True(prefab == null);
 
 		SpeedParameterComponent speed = new GameObject("Speed").AddComponent<SpeedParameterComponent>();
 		SpeedParameterComponent slow = new GameObject("Slow").AddComponent<SpeedParameterComponent>();
