@@ -134,7 +134,7 @@ class InAppPurchasesManager : ManagerSingleton<InAppPurchasesManager>
         {
             StoreItem item = new StoreItem();
             item.itemId = sku.sku;
-            item.price = float.Parse(sku.price, System.Globalization.NumberStyles.Currency);
+            float.TryParse(sku.price, System.Globalization.NumberStyles.Currency, null, out item.price);
             item.formattedPrice = sku.price;
 
             _fetchedItems[item.itemId] = item;
@@ -171,9 +171,9 @@ class InAppPurchasesManager : ManagerSingleton<InAppPurchasesManager>
             if (OnPurchaseSucceeded != null) 
                 OnPurchaseSucceeded(iap);
         }
-        catch
+        catch (System.Exception e)
         {
-
+            Debug.LogException(e);
         }
 
     }
@@ -205,7 +205,7 @@ class InAppPurchasesManager : ManagerSingleton<InAppPurchasesManager>
 		{
 			StoreItem item = new StoreItem();
 			item.itemId = sku.productId;
-			item.price = float.Parse(sku.price, System.Globalization.NumberStyles.Currency);
+			float.TryParse(sku.price, System.Globalization.NumberStyles.Currency, null, out item.price);
 			item.formattedPrice = sku.price;
 			
 			_fetchedItems[item.itemId] = item;

@@ -180,14 +180,15 @@ public class PopupDialogBuy : UIWindow
 
 	private void Dispose(bool clickResult)
 	{
-		if (_clickEvent != null)
-		{
-			// Listeners run before Close, so PopupActive is still true inside them.
-			_clickEvent(clickResult);
-		}
-
+		// Listeners run after Close, so one that shows the dialog again keeps it open.
+		PopupMenuClickDelegate clickEvent = _clickEvent;
 		_clickEvent = null;
 		
 		Close();
+
+		if (clickEvent != null)
+		{
+			clickEvent(clickResult);
+		}
 	}
 }

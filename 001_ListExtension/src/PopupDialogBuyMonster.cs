@@ -165,14 +165,15 @@ public class PopupDialogBuyMonster : UIWindow
 
 	private void Dispose(bool clickResult)
 	{
-		// Listeners run before Close, so PopupActive is still true inside them.
-		if (_clickEvent != null)
-		{
-			_clickEvent(clickResult);
-		}
-
+		// Listeners run after Close, so one that shows the dialog again keeps it open.
+		PopupMenuClickDelegate clickEvent = _clickEvent;
 		_clickEvent = null;
 		
 		Close();
+
+		if (clickEvent != null)
+		{
+			clickEvent(clickResult);
+		}
 	}
 }

@@ -119,7 +119,7 @@ public class SharePopup : UIWindow
 
 			if (validEmailUrl)
 			{
-				EtceteraAndroid.showEmailComposer("null", GameManager.GetHighScoreMessageTitle(GameManager.CurrentMinigame, GameData.Instance.CurrentRunData.TotalScore), 
+				EtceteraAndroid.showEmailComposer(string.Empty, GameManager.GetHighScoreMessageTitle(GameManager.CurrentMinigame, GameData.Instance.CurrentRunData.TotalScore), 
 			                                      GameManager.GetHighScoreMessage(GameManager.CurrentMinigame, GameData.Instance.CurrentRunData.TotalScore, 
 				                                           						  GameManager.SelectedDifficulty, emailUrl), false);
 			}

@@ -472,9 +472,9 @@ public class StoreMenu : UIWindow
 				{
 					Vector2 dir = tInfo.GetSwipeDirection();
 
-					// A swipe whose x direction is below 0.5 moves to the next capsule, and one
+					// A swipe whose x direction is below -0.5 moves to the next capsule, and one
 					// above 0.5 moves to the previous. The setter clamps at both ends.
-					if (dir.x < 0.5f)
+					if (dir.x < -0.5f)
 					{
 						WantedSelection++;
 					}
@@ -622,7 +622,7 @@ public class StoreMenu : UIWindow
 
 		if(Input.GetKeyDown(KeyCode.Return) || Input.GetButtonDown("Joystick A"))
 		{
-			if(!PopupMenu.PopupActive && !_isFocusOnButton)
+			if(!PopupMenu.PopupActive && !_isFocusOnButton && _capsules.Count > 0)
 			{
 				Debug.Log ("Alex Enter Clicked");
 				StoreCapsule capsule = null;
@@ -778,7 +778,10 @@ public class StoreMenu : UIWindow
 				_isFocusOnButton = false;
 				UICamera.selectedObject = null;
 				TweenColor.Begin (Tabs [_selectedTab].TabObject, 0.1f, Color.white);
-				InputController.tweenOnSelect (_cachedCapsulesTransform [WantedSelection].gameObject, false);
+				if (_cachedCapsulesTransform.Count > 0)
+				{
+					InputController.tweenOnSelect (_cachedCapsulesTransform [WantedSelection].gameObject, false);
+				}
 			}
 		}
 

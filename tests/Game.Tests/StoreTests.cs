@@ -133,12 +133,15 @@ public class StoreTests : Run
 		int failures = 0;
 		System.Action<string> failed = sku => failures++;
 		AmazonIAPManager.purchaseFailedEvent += failed;
-		AmazonIAPManager.SimulateItems(new AmazonItem { sku = "coinpack_small", price = "1.49" }, new AmazonItem { sku = "coinpack_large", price = "5.49" });
+		AmazonIAPManager.SimulateItems(new AmazonItem { sku = "coinpack_small", price = "1.49" }, new AmazonItem { sku = "coinpack_large", price = "$5.49" });
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		try
 		{
 			StartStore(0);
 			Do("send Store OnTabBankClicked\nwait 1");
-			Assert.Contains("LabelPrice [label \"5.49\"]", Show());
+			// A price in a currency other than the device's still lists the packs.
+			Assert.Contains("LabelPrice [label \"$5.49\"]", Show());
 			GameObject capsule = GameObject.Find("StoreIAPCapsule(Clone)");
 			capsule.SendMessage("OnBuyClicked", SendMessageOptions.RequireReceiver);
 			capsule.SendMessage("OnBuyClicked", SendMessageOptions.RequireReceiver);
@@ -153,6 +156,7 @@ public class StoreTests : Run
 		}
 		finally
 		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
 			AmazonIAPManager.purchaseFailedEvent -= failed;
 			AmazonIAPManager.ClearSimulated();
 		}
@@ -175,6 +179,9 @@ public class StoreTests : Run
 			Assert.Equal(0, Count(Show(), "StoreIAPCapsule(Clone)"));
 			Do("send EtceteraAndroidManager alertButtonClicked OK");
 			Assert.False(EtceteraAndroid.IsAlertShowing);
+			// Enter, and Up from the tab row, find no capsule on the empty tab.
+			Do("key Return\nkey DownArrow\nkey UpArrow");
+			Assert.Empty(EngineHost.Exceptions);
 		}
 		finally
 		{
