@@ -135,7 +135,7 @@ public class GameSelection : UIWindow
             TouchInfo touchInfo = SwipeInputController.AssignedTouches[0].GetTouchInfo();
             if (touchInfo.IsSwiped())
             {
-                if (touchInfo.GetSwipeDirection().x < 0.5f)
+                if (touchInfo.GetSwipeDirection().x < -0.5f)
                 {
                     ++WantedSelection;
                 }
@@ -311,8 +311,8 @@ public class GameSelection : UIWindow
 					DownloadingScreen.sNextSceneName = "GameSelection";
 					DownloadingScreen.sNextLoadingSceneName = "LoadingScreen_Black";
 					
-					DownloadingScreen.sFileToDownload.Add("Toxicity");
-					DownloadingScreen.sFileToDownload.Add("Video_Tutorial_TC");
+					DownloadingScreen.sFileToDownload.Add(gameCapsule.BundleID);
+					DownloadingScreen.sFileToDownload.Add(PreTutorialMovieMenu.GetTutorialMovieName(gameCapsule.MiniGame));
 			
 					GameFlowManager.LoadScene("DownloadScene", "LoadingScreen_Black");
 				}

@@ -236,9 +236,9 @@ public class LevelSelect : UIWindow {
             {
                 TouchInfo touchInfo = SwippingZoneInputControl.AssignedTouches[0].GetTouchInfo();
 
-                // A swipe whose direction x is below 0.5 moves to the next page. One above 0.5
+                // A swipe whose direction x is below -0.5 moves to the next page. One above 0.5
                 // moves to the previous page.
-                if (touchInfo.IsSwiped() && touchInfo.GetSwipeDirection().x < 0.5f)
+                if (touchInfo.IsSwiped() && touchInfo.GetSwipeDirection().x < -0.5f)
                     WantedSelection++;
                 else if (touchInfo.IsSwiped() && touchInfo.GetSwipeDirection().x > 0.5f)
                     WantedSelection--;
@@ -295,6 +295,8 @@ public class LevelSelect : UIWindow {
             Destroy(_capsules[i].gameObject);
         _capsules.Clear();
 
+        for (int i = 0; i < _selectDots.Count; i++)
+            Destroy(_selectDots[i].gameObject);
         _selectDots.Clear();
 
         // Create the new capsules
@@ -383,7 +385,7 @@ public class LevelSelect : UIWindow {
         }
 
         // setup the position and limits (with current selection)
-        CurrentSelection = (lastOpenLevel - 1) / capsulesPerPage + 1;
+        CurrentSelection = (lastOpenLevel - 1) / capsulesPerPage;
         WantedSelection = (lastOpenLevel - 1) / capsulesPerPage;
 
         _firstUpdate = true;
@@ -406,15 +408,18 @@ public class LevelSelect : UIWindow {
 
         UpdateSelectionInterface();
 
-        // This relies on child order matching capsule order.
-        InputController.tweenOnSelect(_capsulesCachedTransform.GetChild(Mathf.Max(lastOpenLevel - 1, 0)).gameObject, true);
+        // Taken from the new capsules: destroyed old ones stay children until the frame ends.
+        InputController.tweenOnSelect(_capsules[Mathf.Max(lastOpenLevel - 1, 0)].gameObject, true);
         _currentFocusedCapsule = Mathf.Max(lastOpenLevel - 1, 0);
     }
 
     void OnCapsuleClick(LevelCapsule capsule)
     {
-        // The lock test runs before the busy test, so a locked tap shows the popup even while
-        // busy.
+        // The busy test runs first, so a locked tap while busy shows no popup whose close would
+        // clear the flag.
+        if (_isBusy)
+            return;
+
         if (DEBUG_UnlockAll == false && _unlockAllDifficulties == false && capsule.Level > GameData.Instance.CurrentPlayerData.MiniGamesUnlockDifficultyLevel[(int)GameManager.CurrentMinigame])
         {
             _isBusy = true;
@@ -422,9 +427,6 @@ public class LevelSelect : UIWindow {
         }
         else
         {
-            if (_isBusy)
-                return;
-    
             GameManager.SelectedDifficulty = capsule.Level;
 
             StartGame();

@@ -148,7 +148,7 @@ public class PopupInfo : UIWindow
 		if (BackgroundInputControl.AssignedTouches != null && BackgroundInputControl.AssignedTouches.Count > 0)
 		{
 			TouchInfo touch = BackgroundInputControl.AssignedTouches[0].GetTouchInfo();
-			if (touch.IsSwiped() && touch.GetSwipeDirection().x < 0.5f)
+			if (touch.IsSwiped() && touch.GetSwipeDirection().x < -0.5f)
 			{
 				NextPage();
 			}

@@ -398,10 +398,10 @@ public class ScareCardsSelection : UIWindow
 		if(TouchDirectionV == 0) {
 			TouchDirectionV = InputController.GetDirection("Dpad Vertical");
 		}
-		// GetKey fires on every frame the key is held. Crossing between capsules takes two steps:
-		// the first press on a border card arms a target in the other capsule, and the next press
-		// moves there.
-		if (Input.GetKey(KeyCode.RightArrow) || TouchDirectionH == 1) 
+		// GetKeyDown fires once per press. Crossing between capsules takes two steps: the first
+		// press on a border card arms a target in the other capsule, and the next press moves
+		// there.
+		if (Input.GetKeyDown(KeyCode.RightArrow) || TouchDirectionH == 1) 
 		{	
 			if(!PopupMenu.PopupActive) {
 				unHighlightCard();
@@ -452,7 +452,7 @@ public class ScareCardsSelection : UIWindow
 			
 		} //End TouchDirectionH == 1
 
-		if (Input.GetKey(KeyCode.LeftArrow) || TouchDirectionH == -1) 
+		if (Input.GetKeyDown(KeyCode.LeftArrow) || TouchDirectionH == -1) 
 		{//Left
 			if(!PopupMenu.PopupActive) {
 				unHighlightCard();

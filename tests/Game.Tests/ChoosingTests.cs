@@ -38,7 +38,8 @@ public class ChoosingTests : Run
 	public void GameSelectionShowsEachGameAndBrowsesBySwipeAndKeys()
 	{
 		Start("GameSelection");
-		Do("wait 1");
+		// A vertical swipe leaves the strip on the first game.
+		Do("wait 1\nswipe 640 100 640 600\nwait 1");
 		string screen = Show();
 		Assert.Equal(6, Count(screen, "GameCapsule(Clone)"));
 		Assert.Equal(4, Count(screen, "[label \"Coming soon\"]"));
@@ -105,7 +106,8 @@ public class ChoosingTests : Run
 	{
 		GameManager.CurrentMinigame = GameManager.Minigame.ChaseArchie;
 		Start("LevelSelection");
-		Do("wait 1");
+		Do("wait 1\nswipe 640 100 640 600\nwait 1");
+		Assert.Equal("dot_selected", Regex.Match(Show(), "dot_(not_)?selected").Value);
 		Assert.Equal(30, Count(Show(), "level_locked"));
 		Do("key Return\nwait 1");
 		Assert.Contains("Finish the previous stage", Show());
