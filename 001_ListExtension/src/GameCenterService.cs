@@ -57,9 +57,8 @@ public class GameCenterService : UnityService<GameCenterService>, IUnityService 
 	public override void Start() {
 		AGSAchievementsClient.RequestAchievementsFailedEvent += RequestAchievementsFailedEvent;
 		AGSAchievementsClient.RequestAchievementsSucceededEvent += OnRequestAchievementsSucceededEvent;
-		// Client init runs only on the first launch and only when CheckInternetAvailability(true)
-		// returns false.
-		if ((GameData.Instance.CurrentPlayerData.LaunchCount == 1) && (!GUIHelper.CheckInternetAvailability(true)))
+		// Client init is skipped only on a first launch without internet.
+		if ((GameData.Instance.CurrentPlayerData.LaunchCount != 1) || GUIHelper.CheckInternetAvailability(true))
 		{
 			Debug.Log("Zalvono : GameCenterService Service Start");
 			AGSClient.ServiceReadyEvent += new Action(serviceReadyHandler);
@@ -93,7 +92,7 @@ public class GameCenterService : UnityService<GameCenterService>, IUnityService 
 	    // The check is throttled to every 0.5 s while no player ID is set, then every 5 s once one
 	    // is.
 	    if (Time.time > _nextPlayerChangedCheck) {
-			string newID = _playerID;
+			string newID = AGSPlayerClient.GetPlayerId();
 			if (newID != _playerID) {
 				string oldID = _playerID;
 				_playerID = newID;
@@ -116,8 +115,8 @@ public class GameCenterService : UnityService<GameCenterService>, IUnityService 
 			UpdateLeaderboards();
 			UpdateScores();
 			
-			// These flags are set by a send made while logged out; the send is replayed once, on
-			// the first Update that sees IsLogged.
+			// These flags are set by a send that could not go out; the send is replayed once, on
+			// the next Update that sees IsLogged.
 			if (_sendAchievementsOnNextLogin)
 			{
 				SendAchievements();
@@ -156,7 +155,7 @@ public class GameCenterService : UnityService<GameCenterService>, IUnityService 
 		void OnScoresLoadedCallback(List<GameCenterScore> scores) {
 			GameCenterScore HighestScore = null;
 			// Because the comparison uses >=, the last of several equal values wins; an empty list
-			// adds null to _scores.
+			// adds nothing to _scores.
 			long HighestScoreValue = long.MinValue;
 			foreach (var score in scores)
 			{
@@ -166,7 +165,8 @@ public class GameCenterService : UnityService<GameCenterService>, IUnityService 
 					HighestScoreValue = score.value;
 				}
 			}
-			_scores.Add(HighestScore);
+			if (HighestScore != null)
+				_scores.Add(HighestScore);
 			
 			_askNextScore ++;
 			// The next leaderboard is asked for 0.1 s later, and OnScoresLoaded fires once every
@@ -183,7 +183,7 @@ public class GameCenterService : UnityService<GameCenterService>, IUnityService 
 			_askLeaderboardsTime = Time.time + _kScoresRetryTime;
 		}
 		
-		List<GameCenterScore>	_scores = null;
+		List<GameCenterScore>	_scores = new List<GameCenterScore>();
 		int						_askNextScore = 0;
 
 		Dictionary<string, long> 	_scoresToPost = new Dictionary<string, long>();
@@ -192,6 +192,8 @@ public class GameCenterService : UnityService<GameCenterService>, IUnityService 
 		public void SendScores() {
 			if (IsLogged)
 			{
+				foreach (KeyValuePair<string, long> score in _scoresToPost)
+					AGSLeaderboardsClient.SubmitScore(score.Key, score.Value);
 				_scoresToPost.Clear();
 			}
 			else
@@ -279,9 +281,9 @@ public class GameCenterService : UnityService<GameCenterService>, IUnityService 
 			}
 		}
 		
-		if (IsLogged) {	
-			// The queue is cleared only when logged in; otherwise it stays and is sent again on
-			// the next login.
+		if (IsLogged && isInit) {	
+			// The queue is cleared only once sent; otherwise it stays and is sent again on the
+			// next login or send.
 			_achievementsToPost.Clear();
 		}
 		else
@@ -368,7 +370,7 @@ public class GameCenterService : UnityService<GameCenterService>, IUnityService 
     }
 
 	void OnRequestAchievementsSucceededEvent(List<AGSAchievement> achievements) {
-		isInit = false;
+		isInit = true;
 		Debug.Log("Zalvono: GameCenterService OnRequestAchievementsSucceededEvent ");
 	}
 

@@ -343,15 +343,17 @@ public class GameData
 			//we need to know what type it is
 			XmlSerializer serializer = new XmlSerializer(typeof(GameData));
 			// FileMode.Create truncates an existing file.
-			FileStream writer = new FileStream(path, FileMode.Create);
-			serializer.Serialize(writer, _sInstance);
-			writer.Close();
+			using (FileStream writer = new FileStream(path, FileMode.Create))
+			{
+				serializer.Serialize(writer, _sInstance);
+			}
 		}
 		catch (Exception e)
 		{
-			// A failed write is only logged; the mirrors and cloud sync below still run against
-			// whatever file is on disk.
+			// A failed write skips the cloud sync below, which would run against whatever file is
+			// on disk.
 			Debug.LogException(e);
+			return;
 		}
 		Debug.Log("Zalvono : GameData Save");
 		// Refreshes the mirrors before UpdateCloudData compares them with the cloud.
@@ -370,9 +372,10 @@ public class GameData
 		if (File.Exists(path))
 		{
 			XmlSerializer serializer = new XmlSerializer(typeof(GameData));
-			FileStream reader = new FileStream(Application.persistentDataPath + "/" + kSaveName, FileMode.Open);
-			_sInstance = serializer.Deserialize(reader) as GameData;
-			reader.Close();
+			using (FileStream reader = new FileStream(Application.persistentDataPath + "/" + kSaveName, FileMode.Open))
+			{
+				_sInstance = serializer.Deserialize(reader) as GameData;
+			}
 			}
 		}
 		catch (Exception e)
@@ -572,7 +575,7 @@ public class GameData
 	public void AddScore(long score)
 	{
 		// Taken from the score before adding, so a level change is detected only across this call.
-		int levelBefore = GameManager.GetLevelByCumulativeScore(GetCurrentCharacterLevelProgression().CumulativeScore);
+		int levelBefore = Mathf.Min(34, GameManager.GetLevelByCumulativeScore(GetCurrentCharacterLevelProgression().CumulativeScore));
 
 		GetCurrentCharacterLevelProgression().CumulativeScore += score;
 		RefreshLevel();

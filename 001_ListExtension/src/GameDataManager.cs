@@ -77,9 +77,10 @@ internal class GameDataManager
 			}
 
 			XmlSerializer serializer = new XmlSerializer(typeof(GameData));
-			TextWriter writer = new StreamWriter(Application.persistentDataPath + "/" + kSaveName);
-			serializer.Serialize(writer, _gameData);
-			writer.Close();
+			using (TextWriter writer = new StreamWriter(Application.persistentDataPath + "/" + kSaveName))
+			{
+				serializer.Serialize(writer, _gameData);
+			}
 
 			return true;
 		}
@@ -99,9 +100,10 @@ internal class GameDataManager
 			if (File.Exists(path))
 			{
 				XmlSerializer serializer = new XmlSerializer(typeof(GameData));
-				TextReader reader = new StreamReader(Application.persistentDataPath + "/" + kSaveName);
-				_gameData = (GameData)serializer.Deserialize(reader);
-				reader.Close();
+				using (TextReader reader = new StreamReader(Application.persistentDataPath + "/" + kSaveName))
+				{
+					_gameData = (GameData)serializer.Deserialize(reader);
+				}
 
 				return true;
 			}

@@ -48,9 +48,9 @@ class SettingsManager : ManagerSingleton<SettingsManager> {
 		try {
             var serializer = new System.Xml.Serialization.XmlSerializer( typeof( GameSettings ) );
 		    // FileMode.Create overwrites any earlier save.
-		    FileStream stream = new FileStream(filePath, FileMode.Create);
-            serializer.Serialize(stream, _gameSettings);
-            stream.Close();
+		    using (FileStream stream = new FileStream(filePath, FileMode.Create)) {
+                serializer.Serialize(stream, _gameSettings);
+            }
 		} catch ( System.Exception e ) {
 			Debug.LogException( e );
 		}
@@ -62,9 +62,9 @@ class SettingsManager : ManagerSingleton<SettingsManager> {
 		try {
 			if ( File.Exists(filePath) ) {
                 var serializer = new System.Xml.Serialization.XmlSerializer(typeof(GameSettings));
-                FileStream stream = new FileStream(filePath, FileMode.Open);
-                _gameSettings = serializer.Deserialize(stream) as GameSettings;
-                stream.Close();
+                using (FileStream stream = new FileStream(filePath, FileMode.Open)) {
+                    _gameSettings = serializer.Deserialize(stream) as GameSettings;
+                }
 			}
 		} catch ( System.Exception e ) {
 			Debug.LogException( e );

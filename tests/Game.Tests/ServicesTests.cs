@@ -90,6 +90,11 @@ public class ServicesTests : Run
 		Assert.Equal(0, GameManager.GetLevelByCumulativeScore(0));
 		Assert.True(GameManager.GetLevelByCumulativeScore(60000) > GameManager.GetLevelByCumulativeScore(59999));
 		Assert.True(GameManager.GetLevelByCumulativeScore(60000 + 165000) > GameManager.GetLevelByCumulativeScore(60000));
+		data.AddScore(75000000);
+		data.CurrentRunData.HasLevelledUp = false;
+		data.AddScore(1);
+		Assert.Equal(34, data.PlayerLevel);
+		Assert.False(data.CurrentRunData.HasLevelledUp);
 	}
 
 	[Fact]
@@ -106,8 +111,14 @@ public class ServicesTests : Run
 	[Fact]
 	public void AchievementsAreQueuedWhileNotSignedIn()
 	{
+		System.Action<string> log = EngineHost.Log;
+		string lines = "";
+		EngineHost.Log = line => lines += line + "\n";
+		AGSClient.release();
 		Start();
 		Do("wait 10");
+		EngineHost.Log = log;
+		Assert.Contains("GameCenterService Service is not ready", lines);
 		GameCenterService service = UnityService<GameCenterService>.Instance;
 		Assert.False(service.IsLogged);
 		service.ReportAchievementCounter(GameCenterData.AchievementType.BigBucks, 1);
