@@ -92,7 +92,7 @@ public class GameCenterService : UnityService<GameCenterService>, IUnityService 
 	    // The check is throttled to every 0.5 s while no player ID is set, then every 5 s once one
 	    // is.
 	    if (Time.time > _nextPlayerChangedCheck) {
-			string newID = AGSPlayerClient.GetPlayerId();
+			string newID = _playerID;
 			if (newID != _playerID) {
 				string oldID = _playerID;
 				_playerID = newID;
@@ -192,8 +192,6 @@ public class GameCenterService : UnityService<GameCenterService>, IUnityService 
 		public void SendScores() {
 			if (IsLogged)
 			{
-				foreach (KeyValuePair<string, long> score in _scoresToPost)
-					AGSLeaderboardsClient.SubmitScore(score.Key, score.Value);
 				_scoresToPost.Clear();
 			}
 			else
