@@ -234,7 +234,7 @@ public class GameManager : ManagerSingleton<GameManager> {
     {
         int level = 0;
         
-        while (cumulativeScore > ScoreToLevelUp[level])
+        while (cumulativeScore >= ScoreToLevelUp[level])
         {
             cumulativeScore -= ScoreToLevelUp[level];
             level++;
@@ -319,10 +319,12 @@ public class GameManager : ManagerSingleton<GameManager> {
                 UnityService<BundleDownloadManager>.Instance.LoadBundle("Image_Background_Loading", false, OnLoadingBackgroundLoaded, OnLoadingBackgroundLoadFailed, null);
                 break;
             case Minigame.AvoidTheParent:
+                _isAlreadyLoading = false;
                 GameFlowManager.LoadScene("AvoidTheParent", "LoadingScreen_AvoidTheParent");
                 break;
 
             default:
+                _isAlreadyLoading = false;
                 break;          
         }
     }

@@ -451,7 +451,7 @@ public class ToxicityChallengeGameManager : GameManager
 
         // On the first start DelayStart has already called InitLevel.
         if (isRestart)
-		    ManagerSingleton<TrackGenerator>.Instance.InitLevel(ManagerSingleton<TrackGenerator>.Instance.EnvironnementIndexes[_currentZoneIndex], 0);
+		    ManagerSingleton<TrackGenerator>.Instance.InitLevel(ManagerSingleton<TrackGenerator>.Instance.EnvironnementIndexes[0], 0);
 
 		_mainCharacter.TopSpeed = AssetBundleJSONDataLoader<ToxicityGameManager_Data>.Instance.TCLevelDatas[GameManager.SelectedDifficulty].MainCharacterTopSpeed;
 
@@ -673,7 +673,7 @@ public class ToxicityChallengeGameManager : GameManager
 
                 List<TCPatterns.Pattern> l;
                 
-                if (p.Value.IsValidFormat() == false)
+                if (p.Value.IsValidFormat() == false || !ManagerSingleton<AssetsSceneManager>.Instance.AssetsDatas.ContainsKey(p.Value.BundleInfo.AssetName))
                     continue;
                 
                 GameObject obj = (GameObject)ManagerSingleton<AssetsSceneManager>.Instance.AssetsDatas[p.Value.BundleInfo.AssetName];
@@ -1085,10 +1085,10 @@ public class ToxicityChallengeGameManager : GameManager
                 {
                     int val = (int) type;
                     current += _powerupProbabilities[val];
-                    // Picks the first type whose running weight total reaches the roll. With
-                    // weights 100 and 100 the roll is 0..199: rolls 0..100 give the first type and
-                    // 101..199 give the second.
-                    if (current >= rand)
+                    // Picks the first type whose running weight total exceeds the roll. With
+                    // weights 100 and 100 the roll is 0..199: rolls 0..99 give the first type and
+                    // 100..199 give the second.
+                    if (current > rand)
                     {
                         itemSubType = type;
                         break;

@@ -69,6 +69,9 @@ public class MinigameTests : Run
 	public void H1_ChaseFromLevelSelectStrafesJumpsSlidesRidesArchieAndWins()
 	{
 		Start("GameSelection");
+		// A mini-game that StartGame does not load leaves the next start free.
+		GameManager.CurrentMinigame = GameManager.Minigame.HideAndSneek;
+		GameManager.StartGame();
 		Player.MiniGamesUnlockDifficultyLevel[kCA] = 1;
 		Do("key Return\nwait 3\nkey Return\nwait 10");
 		Assert.Equal("ChaseArchie_GameplaySetup", Application.loadedLevelName);
@@ -169,7 +172,11 @@ public class MinigameTests : Run
 		Assert.Equal(RunData.TotalScore, Player.RunsBestData[kTC].LevelData[1].TotalScore);
 		Assert.Equal(2, Player.MiniGamesUnlockDifficultyLevel[kTC]);
 
-		Do("wait 15\nsend TallyScreen Restart\nwait 12");
+		Do("wait 15\nsend TallyScreen Restart");
+		// The restarted run starts again in the first zone.
+		WaitFor(() => !Shown("TallyScreen"), 10f);
+		Assert.Equal(1, ManagerSingleton<TrackGenerator>.Instance.WantedEnvironment);
+		Do("wait 12");
 		Assert.Equal(1, GameManager.SelectedDifficulty);
 		Assert.False(Shown("TallyScreen"));
 		Assert.False(Racer.ControlledObject.StatusFlags.GetFlag(ToxicityChallengeMC.eStatusFlags.Win));
@@ -374,6 +381,7 @@ public class MinigameTests : Run
 		GameData.Instance.AddScore(1);
 		Assert.True(RunData.HasLevelledUp);
 		Assert.Equal(1, GameData.Instance.GetCurrentCharacterLevelProgression().Level);
+		Assert.Equal(0f, GameManager.GetPercentToNextLevelUp(GameManager.ScoreToLevelUp[0]));
 		PowerupType boost;
 		int level;
 		Assert.True(TC.GetUnlockedPowerUpAtLevel(1, out boost, out level));
