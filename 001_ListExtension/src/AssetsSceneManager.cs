@@ -79,7 +79,7 @@ public class AssetsSceneManager : ManagerSingleton<AssetsSceneManager>
         foreach (KeyValuePair<string, AudioSource> value in AudioSamples)
         {
             // Every stored sample is unloaded before the dictionary is cleared.
-            Resources.UnloadAsset(value.Value.audio);
+            Resources.UnloadAsset(value.Value.clip);
         }
 
         AudioSamples.Clear();

@@ -97,7 +97,7 @@ public class BundleDownloadManager : UnityService<BundleDownloadManager>
         public float GetProgress()
         {
             // Mean of the members' DownloadProgress values. For example, three members at 1, 0.5
-            // and 0 give 0.5.
+            // and 0 give 0.5. A group with no members has nothing left to download.
             float progress = 0f;
 
             foreach (BundleInfo bundle in _bundles)
@@ -110,7 +110,7 @@ public class BundleDownloadManager : UnityService<BundleDownloadManager>
                 progress += dependency.DownloadProgress;
             }
 
-            return progress / TotalNumberOfBundles;
+            return TotalNumberOfBundles == 0 ? 1f : progress / TotalNumberOfBundles;
         }
 
         internal void OnBundleLoadSucceeded(BundleInfo bundleInfo, object customData)
@@ -191,7 +191,10 @@ public class BundleDownloadManager : UnityService<BundleDownloadManager>
                     }
                     else
                     {
-                        _onBundleLoadFailed(MainBundleInfo, BundleInfo.ErrorCode.BundleLoadError, string.Empty, _customData);
+                        if (_onBundleLoadFailed != null)
+                        {
+                            _onBundleLoadFailed(MainBundleInfo, BundleInfo.ErrorCode.BundleLoadError, string.Empty, _customData);
+                        }
 
                         UnityService<BundleDownloadManager>.Instance.StartCoroutine(UnloadBundles());
                     }
@@ -403,7 +406,10 @@ public class BundleDownloadManager : UnityService<BundleDownloadManager>
                     customData = bundleID;
                 }
 
-                failureCallback(null, BundleInfo.ErrorCode.BundleNameDoesNotExist, "Bundle: " + bundleID + " does not exist", customData);
+                if (failureCallback != null)
+                {
+                    failureCallback(null, BundleInfo.ErrorCode.BundleNameDoesNotExist, "Bundle: " + bundleID + " does not exist", customData);
+                }
 
                 // Should always exist
                 return null;

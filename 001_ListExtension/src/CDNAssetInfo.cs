@@ -126,6 +126,7 @@ public class CDNAssetInfo : MonoBehaviour, ICDNAssetInterface
         if (bundleInfo.Asset == null)
         {
             Debug.LogError("CDNAssetInfo - OnAssetLoaded GameObjectName (" + GameObjectName + "), but bundleInfo.Asset is null");
+            bundleInfo.UnloadBundle(false);
             return;
         }
 
@@ -138,6 +139,7 @@ public class CDNAssetInfo : MonoBehaviour, ICDNAssetInterface
                 if (prefab == null)
                 {
                     Debug.LogError("CDNAssetInfo - OnAssetLoaded GameObjectName(" + GameObjectName + "), go is null : " + prefab);
+                    bundleInfo.UnloadBundle(false);
                     return;
                 }
 
@@ -146,6 +148,7 @@ public class CDNAssetInfo : MonoBehaviour, ICDNAssetInterface
                 if (textureAsset == null)
                 {
                     Debug.LogError("CDNAssetInfo - OnAssetLoaded : " + GameObjectName + ", go is valid : "  + prefab+ " but asset component not found " + OwnType);
+                    bundleInfo.UnloadBundle(false);
                     return;
                 }
 
@@ -166,8 +169,8 @@ public class CDNAssetInfo : MonoBehaviour, ICDNAssetInterface
         }
 
         // The current asset is unloaded before the new one is loaded. IsNewAsset lets a subclass
-        // skip the swap when nothing changed.
-        if (IsNewAsset(textureAsset))
+        // skip the swap when nothing changed; with no asset, the current one stays.
+        if (textureAsset != null && IsNewAsset(textureAsset))
         {
             UnloadCurrentAsset();
   

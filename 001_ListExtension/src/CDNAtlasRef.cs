@@ -87,7 +87,7 @@ public class CDNAtlasRef : MonoBehaviour, ICDNAssetInterface
 
         // if the atlas has changed to a new atlas and then change back quickly, we could have a set replacement to what 
         // is already set as main. When this happens we end up in a recursive loop that is infinite.
-        if (newAtlas.spriteMaterial.mainTexture.name != Atlas.replacement.spriteMaterial.mainTexture.name)
+        if (Atlas.replacement == null || newAtlas.spriteMaterial.mainTexture.name != Atlas.replacement.spriteMaterial.mainTexture.name)
         {
             Atlas.replacement = newAtlas;
         }

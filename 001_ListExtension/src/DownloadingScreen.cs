@@ -297,6 +297,7 @@ public class DownloadingScreen : UIWindow
 				{
 					if (ManagerSingleton<AmpsGameManager>.Instance.DownloadAsset(sFileToDownload) == false)
 					{
+						AmpsEventListener.downloadFileFailed -= fileDownloadFailed;
 						_disableUpdate = true;
 						ExitScene();
 						

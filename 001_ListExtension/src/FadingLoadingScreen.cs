@@ -25,6 +25,7 @@ public class FadingLoadingScreen : LoadingScreen
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
+		Destroy(mo_material);
 	}
 	
 	protected override void Update()
@@ -68,8 +69,8 @@ public class FadingLoadingScreen : LoadingScreen
 		
 	protected override bool UpdateTransitionOut()
 	{
-		bool result = base.UpdateTransitionIn();
-		m_alpha = 1.0f - GetTransitionInPercent() * 1.0f;
+		bool result = base.UpdateTransitionOut();
+		m_alpha = 1.0f - GetTransitionOutPercent() * 1.0f;
 		return result;
 	}	
 }

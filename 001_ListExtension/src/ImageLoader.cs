@@ -66,5 +66,12 @@ public class ImageLoader : MonoBehaviour {
         {
             Resources.UnloadAsset(texture);
         }
+
+        // A splash asset still pending must not call back into this destroyed loader.
+        if (textureAsset != null && ImageSourceTool.displayTexture.Target == (object)this)
+        {
+            textureAsset.FileLoaded -= ImageSourceTool.LoadTextureFromAsset;
+            ImageSourceTool.displayTexture = (t) => { };
+        }
     }
 }

@@ -114,11 +114,13 @@ public class ImageSourceTool
             // 4x4 is only a starting size; LoadImage resizes the texture to the image's own
             // dimensions.
             texture 	    = new Texture2D(4, 4, TextureFormat.RGB24, false);
-            FileStream file = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-            var binary 	    = new byte[file.Length];
+            using (FileStream file = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+            {
+                var binary 	    = new byte[file.Length];
 
-            file.Read(binary, 0, (int)file.Length);
-            ((Texture2D)texture).LoadImage(binary);
+                file.Read(binary, 0, (int)file.Length);
+                ((Texture2D)texture).LoadImage(binary);
+            }
             Debug.Log("texture loaded:" + fileName);
         }
         else

@@ -6,9 +6,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs A3 and G1-G3: the download screen, asset bundles from the cache or the CDN, the CDN swaps
-/// and the splash image. The bundle rules run against a CDN folder of their own, put first in the
-/// config's remote paths.
+/// Jobs A2, A3 and G1-G3: the loading screen's fades, the download screen, asset bundles from the
+/// cache or the CDN, the CDN swaps and the splash image. The bundle rules run against a CDN folder
+/// of their own, put first in the config's remote paths.
 /// </summary>
 public class AssetsTests : Run, IDisposable
 {
@@ -73,6 +73,18 @@ public class AssetsTests : Run, IDisposable
 		Manager.LoadBundle(id, false, (b, o) => result = "ok " + b.Name, (b, e, err, o) => result = "fail " + e, null);
 		Do("wait 0.2");
 		return result;
+	}
+
+	[Fact]
+	public void TheLoadingScreenFadesOutOverItsOwnTime()
+	{
+		Start("About");
+		GameFlowManager.LoadScene("Settings", "LoadingScreen_Black");
+		GameObject.Find("LoadingScreen_Black(Clone)").GetComponent<FadingLoadingScreen>().mf_fadeOutTime = 3f;
+		Do("wait 2.5");
+		Assert.NotNull(GameObject.Find("LoadingScreen_Black(Clone)"));
+		Do("wait 2");
+		Assert.Null(GameObject.Find("LoadingScreen_Black(Clone)"));
 	}
 
 	[Fact]
@@ -172,6 +184,13 @@ public class AssetsTests : Run, IDisposable
 		Manager.LoadBundlesAndDependencies(new[] { "Pic", "Missing" }, false, (b, o) => result = "ok", (b, e, err, o) => result = "fail " + e, null);
 		Do("wait 0.5");
 		Assert.Equal("fail DownloadError", result);
+
+		// With no failure callback: an unknown name, and a bundle whose file arrives empty.
+		Assert.Null(Manager.LoadBundleAndDependencies("Nope", false, null, null, null));
+		File.WriteAllText(Path.Combine(_cdn, "Pic+fr.unity3d"), "");
+		BundleDownloadManager.DownloadBundleHelper group = Manager.DownloadBundleAndDependencies("Pic+fr", false, null, null, null);
+		Do("wait 0.5");
+		Assert.True(group.Finished);
 	}
 
 	[Fact]
@@ -181,6 +200,10 @@ public class AssetsTests : Run, IDisposable
 		Do("wait 10");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		CyteraBanner banner = ((MainMenu)UnityEngine.Object.FindObjectOfType(typeof(MainMenu))).CyteraBanner;
+		Assert.Equal("Image_CyteraBanner", banner.GetComponent<UITexture>().mainTexture.name);
+		// A bundle of another type leaves the banner's texture in place.
+		Manager.LoadBundle("Toxicity", false, (b, o) => banner.OnAssetLoaded(b, banner), null, null);
+		Do("wait 0.5");
 		Assert.Equal("Image_CyteraBanner", banner.GetComponent<UITexture>().mainTexture.name);
 
 		UIAtlas bundled = null;
@@ -195,10 +218,15 @@ public class AssetsTests : Run, IDisposable
 		GameObject reference = new GameObject("Atlas_MainMenu");
 		reference.AddComponent<UIAtlas>().replacement = current;
 		AssetsSceneManager.Instance.AtlasRefs.Add(reference.AddComponent<CDNAtlasRef>());
+		// An atlas with no replacement yet gets the bundled one too.
+		GameObject bare = new GameObject("Atlas_MainMenu");
+		bare.AddComponent<UIAtlas>();
+		AssetsSceneManager.Instance.AtlasRefs.Add(bare.AddComponent<CDNAtlasRef>());
 		AssetsSceneManager.Instance.Load();
 		Do("wait 0.5");
 		Assert.True(AssetsSceneManager.Instance.IsFinished);
 		Assert.Same(bundled, reference.GetComponent<UIAtlas>().replacement);
+		Assert.Same(bundled, bare.GetComponent<UIAtlas>().replacement);
 	}
 
 	[Fact]
@@ -254,5 +282,16 @@ public class AssetsTests : Run, IDisposable
 		Do("wait 3");
 		Assert.True(File.Exists(Path.Combine(DataFolder, "LanguagePack_en.txt")));
 		Assert.Equal(2000, splash.mainTexture.width);
+
+		// A loader destroyed before its splash file arrives again is not called back.
+		GameObject loader = new GameObject("Loader");
+		loader.AddComponent<UITexture>();
+		loader.AddComponent<ImageLoader>().camera = new GameObject("Camera").AddComponent<Camera>();
+		Do("wait 0.1");
+		UnityEngine.Object.Destroy(loader);
+		Do("wait 0.1");
+		File.SetLastWriteTimeUtc(Path.Combine(DataFolder, "Image_Splash+en+2000x800.png"), DateTime.UtcNow.AddMinutes(1));
+		Do("wait 0.1");
+		Assert.Empty(EngineHost.Exceptions);
 	}
 }
