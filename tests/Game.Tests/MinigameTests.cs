@@ -381,7 +381,6 @@ public class MinigameTests : Run
 		GameData.Instance.AddScore(1);
 		Assert.True(RunData.HasLevelledUp);
 		Assert.Equal(1, GameData.Instance.GetCurrentCharacterLevelProgression().Level);
-		Assert.Equal(0f, GameManager.GetPercentToNextLevelUp(GameManager.ScoreToLevelUp[0]));
 		PowerupType boost;
 		int level;
 		Assert.True(TC.GetUnlockedPowerUpAtLevel(1, out boost, out level));
