@@ -2,7 +2,7 @@
 //
 //   RegisterScene(name, build)        a scene for Application.LoadLevel; build() creates its objects (index = order registered)
 //   RegisterPrefab(path, build)       a prefab for Resources.Load(path) when no file has that path; built once, stays a template
-//   ResourcesRoot                     folder read by Resources.Load (default: 001_ListExtension/Resources, found by walking up)
+//   ResourcesRoot                     folder read by Resources.Load (default: Resources, found by walking up)
 //   PersistentDataPath                Application.persistentDataPath (PlayerPrefs.json lives there)
 //   InternetReachability              what Application.internetReachability reports
 //   LoadScene(name)                   loads the scene at once (Application.LoadLevel waits for the end of the frame)
@@ -58,7 +58,7 @@ namespace UnityEngine
 		{
 			for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
 			{
-				string candidate = Path.Combine(d.FullName, "001_ListExtension", "Resources");
+				string candidate = Path.Combine(d.FullName, "Resources");
 				if (Directory.Exists(candidate)) return candidate;
 			}
 			return null;

@@ -92,7 +92,7 @@ public class AssetsTests : Run, IDisposable
 	{
 		string amps = DataFolder + "-amps";
 		Directory.CreateDirectory(amps);
-		string served = Path.Combine(EngineHost.ResourcesRoot, "..", "..", "Amps");
+		string served = Path.Combine(EngineHost.ResourcesRoot, "..", "Amps");
 		File.Copy(Path.Combine(served, "Toxicity.unity3d"), Path.Combine(amps, "Toxicity.unity3d"));
 		Environment.SetEnvironmentVariable("AMPS_SOURCE_DIR", amps);
 		try
@@ -275,7 +275,7 @@ public class AssetsTests : Run, IDisposable
 	public void SplashShowsTheDefaultImageThenTheDownloadedOne()
 	{
 		Directory.CreateDirectory(DataFolder);
-		File.Copy(Path.Combine(EngineHost.ResourcesRoot, "..", "..", "Amps", "Image_Splash+en+2000x800.png"), Path.Combine(DataFolder, "Image_Splash+en+2000x800.png"));
+		File.Copy(Path.Combine(EngineHost.ResourcesRoot, "..", "Amps", "Image_Splash+en+2000x800.png"), Path.Combine(DataFolder, "Image_Splash+en+2000x800.png"));
 		Start();
 		UITexture splash = GameObject.Find("SplashImage").GetComponent<UITexture>();
 		Assert.Equal("Image_Splash+en", splash.mainTexture.name);

@@ -31,7 +31,7 @@ public class ChoosingTests : Run
 	{
 		Directory.CreateDirectory(DataFolder);
 		foreach (string name in names)
-			File.Copy(Path.Combine(EngineHost.ResourcesRoot, "..", "..", "Amps", name), Path.Combine(DataFolder, name));
+			File.Copy(Path.Combine(EngineHost.ResourcesRoot, "..", "Amps", name), Path.Combine(DataFolder, name));
 	}
 
 	[Fact]

@@ -138,7 +138,7 @@ public class MinigameTests : Run
 	public void H3_ToxicityFromLevelSelectChangesLanesWinsAtTheEndBlockAndRestarts()
 	{
 		Directory.CreateDirectory(DataFolder);
-		File.Copy(Path.Combine(EngineHost.ResourcesRoot, "..", "..", "Amps", "Toxicity.unity3d"), Path.Combine(DataFolder, "Toxicity.unity3d"));
+		File.Copy(Path.Combine(EngineHost.ResourcesRoot, "..", "Amps", "Toxicity.unity3d"), Path.Combine(DataFolder, "Toxicity.unity3d"));
 		Start("GameSelection");
 		Player.MiniGamesUnlockDifficultyLevel[kTC] = 1;
 		Do("key RightArrow\nwait 1\nkey Return\nwait 3\nkey Return\nwait 10");
