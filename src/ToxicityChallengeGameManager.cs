@@ -619,13 +619,13 @@ public class ToxicityChallengeGameManager : GameManager
                 switch (p.Value.Name)
                 {
                     case "Urchin":
-                        infos.PreloadAmt += 35;
+                        infos.PreloadAmt += kNumUrchinsOfEachTypeToPreload;
                         break;
                     case "Coins_X":
-                        infos.PreloadAmt += 30;
+                        infos.PreloadAmt += kNumCoinsOfEachTypeToPreload;
                         break;
                     default:
-                        infos.PreloadAmt += 1;
+                        infos.PreloadAmt += kNumCollectablesOfEachTypeToPreload;
                         break;
                 }
             }
