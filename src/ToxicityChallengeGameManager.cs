@@ -667,9 +667,7 @@ public class ToxicityChallengeGameManager : GameManager
                 if (inputParameter == "" || inputParameter == null)
                     continue;
 
-                // This key is split on '/', not on ParamIncasePathSeparator as in the
-                // resource-path loop above.
-                string key = inputParameter.Split('/')[0];
+                string key = inputParameter.Split(TCPatterns.ParamIncasePathSeparator)[0];
 
                 List<TCPatterns.Pattern> l;
                 
