@@ -1349,12 +1349,12 @@ public class ToxicityChallengeGameManager : GameManager
         float totalDistance = 0.0f;
         for (int index = 0; index < ManagerSingleton<TrackGenerator>.Instance.EnvironnementIndexes.Count; index++)
         {
-            int zoneIndex = ManagerSingleton<TrackGenerator>.Instance.EnvironnementIndexes[index];
+            int zoneId = ManagerSingleton<TrackGenerator>.Instance.EnvironnementIndexes[index];
             // EnvironnementIndexes holds zone ids counted from 1, hence the -1. With ids {2,1} and
             // per-zone distances {100,200}, the running totals are 200 then 300. A distance of 150
             // gives index 0, 250 gives index 1, and anything past 300 falls through to the last
             // index.
-            totalDistance += _distanceToTravelPerZone[zoneIndex-1];
+            totalDistance += _distanceToTravelPerZone[zoneId-1];
             if (totalDistance >= distance)
                 return index;
         }
