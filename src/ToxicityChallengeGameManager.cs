@@ -674,9 +674,9 @@ public class ToxicityChallengeGameManager : GameManager
                 if (p.Value.IsValidFormat() == false || !ManagerSingleton<AssetsSceneManager>.Instance.AssetsDatas.ContainsKey(p.Value.BundleInfo.AssetName))
                     continue;
                 
-                GameObject obj = (GameObject)ManagerSingleton<AssetsSceneManager>.Instance.AssetsDatas[p.Value.BundleInfo.AssetName];
+                GameObject prefabObject = (GameObject)ManagerSingleton<AssetsSceneManager>.Instance.AssetsDatas[p.Value.BundleInfo.AssetName];
                 // The spawnable's Name must be the name of a component type on the prefab.
-                p.Value.Prefab = obj.GetComponent(p.Value.Name) as Spawnable;
+                p.Value.Prefab = prefabObject.GetComponent(p.Value.Name) as Spawnable;
                 DebugTools.Assert(p.Value.Prefab != null, "Invalid prefab name " + p.Value.Name);
                 if (p.Value.Prefab is PickableItem)
                 {
