@@ -253,7 +253,7 @@ public class CA_GameHUD : UIWindow
 		
 		if( _gameTimerSlider.sliderValue != data.GameTimerRatio )
 		{
-			float percentSlideValue		            = Tools.PercentToRange(data.GameTimerRatio, 0.15f, 1.0f);
+			float percentSlideValue		            = Tools.PercentToRange(data.GameTimerRatio, _timerSlidePercentForZero, 1.0f);
 			_gameTimerSlider.sliderValue			= percentSlideValue;
 		}
 		
@@ -262,7 +262,7 @@ public class CA_GameHUD : UIWindow
 		{
 			// Indicators are indexed by the power-up's enum value. Only values below 6 that also
 			// fall inside the array and are non-null are touched.
-			if( _currentPowerup != PowerupType.None && (int)_currentPowerup < 6 && _PowerUpIndicators.Length > 0 && (int)_currentPowerup < _PowerUpIndicators.Length && _PowerUpIndicators[(int)_currentPowerup] != null )
+			if( _currentPowerup != PowerupType.None && (int)_currentPowerup < (int)PowerupType.Count && _PowerUpIndicators.Length > 0 && (int)_currentPowerup < _PowerUpIndicators.Length && _PowerUpIndicators[(int)_currentPowerup] != null )
 			{
 				_PowerUpIndicators[(int)_currentPowerup].SetActive( false );
 			}
@@ -274,7 +274,7 @@ public class CA_GameHUD : UIWindow
 		bool shouldShowPowerup = false;
 		
 		// never show for None && powerups past what we have indicators for
-		if( _currentPowerup != PowerupType.None && (int)_currentPowerup < 6 )
+		if( _currentPowerup != PowerupType.None && (int)_currentPowerup < (int)PowerupType.Count )
 		{
 			// if powerup is paused, dont show it
 			if( data.IsPowerupPaused )
