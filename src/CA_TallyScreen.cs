@@ -192,7 +192,7 @@ public class CA_TallyScreen : UIWindow
 
 		// The scare card data is loaded only while fewer than 20 cards are unlocked. Otherwise
 		// _data stays null and the total-score state skips the card.
-		if ( GameData.Instance.CurrentPlayerData.UnlockedScareCards.Count < 20 )
+		if ( GameData.Instance.CurrentPlayerData.UnlockedScareCards.Count < (int)ScareCard.COUNT )
 		{ 
 			_data =  Resources.Load( "Services/ScareCardsData" ) as ScareCardsData;
 		}
@@ -851,7 +851,7 @@ public class CA_TallyScreen : UIWindow
 				// tally carries on.
 				try
 				{
-					if((int)GameData.Instance.CurrentRunData.ScareCardWon < 20)
+					if((int)GameData.Instance.CurrentRunData.ScareCardWon < (int)ScareCard.COUNT)
 					{
 						if(_data != null)
 						{
@@ -1231,7 +1231,7 @@ public class CA_TallyScreen : UIWindow
 
 					// Counting stops when the player's real cumulative score is reached, or at
 					// level 34, the same cap used by ShouldSkipXPCounter.
-					if( (_XPBarTimeSinceFinishCounting == -1.0f && _currentXPTotalScore >= GameData.Instance.GetCurrentCharacterLevelProgression().CumulativeScore) || GameManager.GetLevelByCumulativeScore((int)_currentXPTotalScore) == 34)
+					if( (_XPBarTimeSinceFinishCounting == -1.0f && _currentXPTotalScore >= GameData.Instance.GetCurrentCharacterLevelProgression().CumulativeScore) || GameManager.GetLevelByCumulativeScore((int)_currentXPTotalScore) == GameManager.kMaxPlayerLevel)
 					{
 						_timeXPBarFinished = _timeSinceLastState;
 
@@ -1616,7 +1616,7 @@ public class CA_TallyScreen : UIWindow
 	bool ShouldSkipXPCounter()
 	{
 		// True from level 34 upward, the highest level counted on the bar.
-		return Mathf.Min(34, GameManager.GetLevelByCumulativeScore((int)_currentXPTotalScore)) == 34;
+		return Mathf.Min(GameManager.kMaxPlayerLevel, GameManager.GetLevelByCumulativeScore((int)_currentXPTotalScore)) == GameManager.kMaxPlayerLevel;
 	}
 
 	GameObject _buttonFlipToScoreCounting, _buttonFlipToLevelUp, _buttonPlayNext;
