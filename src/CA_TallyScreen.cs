@@ -652,9 +652,9 @@ public class CA_TallyScreen : UIWindow
 
 		_highScoreLabel.text = SellariaLocalization.Instance.GetFormattedInt(sLastHighScore);
 
-		bool hasKey;
-		string message = SellariaLocalization.Instance.GetValue("CA_Message_Stage", out hasKey);
-		if (hasKey)
+		bool isMissing;
+		string message = SellariaLocalization.Instance.GetValue("CA_Message_Stage", out isMissing);
+		if (isMissing)
 		{
 			Debug.LogError(string.Format("TallyScreen - key {0} not found in {1}", "CA_Message_Stage", SellariaLocalization.Instance.CurrentLanguage));
 			message = "Stage {0}";
@@ -1443,9 +1443,9 @@ public class CA_TallyScreen : UIWindow
 				
 				if(GameData.Instance.Preferences.RateMeAlreadyShowed == false && GameData.Instance.CurrentRunData.StarCount == 3 && GameManager.SelectedDifficulty >= 3)//only trigger after getting 3 stars for the 3rd level or later
 				{
-					bool hasKey;
-					string title = SellariaLocalization.Instance.GetValue("RateMyAppTitle", out hasKey) + "\n\n";
-					string message = SellariaLocalization.Instance.GetValue("RateMyAppMsg", out hasKey);
+					bool isMissing;
+					string title = SellariaLocalization.Instance.GetValue("RateMyAppTitle", out isMissing) + "\n\n";
+					string message = SellariaLocalization.Instance.GetValue("RateMyAppMsg", out isMissing);
 					
 					// Marked as shown so this only ever happens once.
 					GameData.Instance.Preferences.RateMeAlreadyShowed = true;
