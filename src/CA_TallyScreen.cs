@@ -914,22 +914,22 @@ public class CA_TallyScreen : UIWindow
 			break;
 		// Unlock slots fill in order: the level-up line, then the boost just unlocked or a second
 		// chance, then the next boost to come. Up to three label/sprite pairs are used.
-		// deactivatedUnlocksCount is the next free slot.
+		// activatedUnlocksCount is the next free slot.
 		case State.Unlocks:
 			{
 				PowerupType powerupUnlocked = PowerupType.None;
 				int newUnlockedLevel = -1;
 				
-				int deactivatedUnlocksCount = 0;
+				int activatedUnlocksCount = 0;
 
 				if(GameData.Instance.CurrentRunData.HasLevelledUp)
 				{
-					_unlockTextLabels[deactivatedUnlocksCount].text = string.Format(SellariaLocalization.Instance.GetValue("CA_LevelUp_Description"), GameData.Instance.GetCurrentCharacterLevelProgression().Level + 1);
-					SellariaLocalize.AutoFitLabel(_unlockTextLabels[deactivatedUnlocksCount]);
-					_unlockIconSprites[deactivatedUnlocksCount].spriteName = "Icon_LevelUp";
-					_unlockTextLabels[deactivatedUnlocksCount].enabled = true;
-					_unlockIconSprites[deactivatedUnlocksCount].enabled = true;
-					deactivatedUnlocksCount++;
+					_unlockTextLabels[activatedUnlocksCount].text = string.Format(SellariaLocalization.Instance.GetValue("CA_LevelUp_Description"), GameData.Instance.GetCurrentCharacterLevelProgression().Level + 1);
+					SellariaLocalize.AutoFitLabel(_unlockTextLabels[activatedUnlocksCount]);
+					_unlockIconSprites[activatedUnlocksCount].spriteName = "Icon_LevelUp";
+					_unlockTextLabels[activatedUnlocksCount].enabled = true;
+					_unlockIconSprites[activatedUnlocksCount].enabled = true;
+					activatedUnlocksCount++;
 
 					ManagerSingleton<GameManager>.Instance.GetUnlockedPowerUpAtLevel(GameData.Instance.GetCurrentCharacterLevelProgression().Level, out powerupUnlocked, out newUnlockedLevel);
 
@@ -952,7 +952,7 @@ public class CA_TallyScreen : UIWindow
 						// index 1 is shown as II.
 						string unlockText = SellariaLocalization.Instance.GetValue(_newUnlockData.Levels[_newUnlockLevel].TitleKey) + " " + SellariaLocalization.IntToRomanString(_newUnlockLevel + 1);
 
-						_unlockTextLabels[deactivatedUnlocksCount].text = unlockText;
+						_unlockTextLabels[activatedUnlocksCount].text = unlockText;
 
 						string message = unlockText;
 						// A price of 0 means the boost is already unlocked; otherwise it is only
@@ -966,22 +966,22 @@ public class CA_TallyScreen : UIWindow
 							message = string.Format(SellariaLocalization.Instance.GetValue("Boost_Available"), message);
 						}
 
-						_unlockTextLabels[deactivatedUnlocksCount].text = message;
-						SellariaLocalize.AutoFitLabel(_unlockTextLabels[deactivatedUnlocksCount]);
+						_unlockTextLabels[activatedUnlocksCount].text = message;
+						SellariaLocalize.AutoFitLabel(_unlockTextLabels[activatedUnlocksCount]);
 
-						_unlockIconSprites[deactivatedUnlocksCount].spriteName = TempGetPowerupSpriteName(powerupUnlocked);
-						_unlockTextLabels[deactivatedUnlocksCount].enabled = true;
-						_unlockIconSprites[deactivatedUnlocksCount].enabled = true;
-						deactivatedUnlocksCount++;
+						_unlockIconSprites[activatedUnlocksCount].spriteName = TempGetPowerupSpriteName(powerupUnlocked);
+						_unlockTextLabels[activatedUnlocksCount].enabled = true;
+						_unlockIconSprites[activatedUnlocksCount].enabled = true;
+						activatedUnlocksCount++;
 					}
 					else
 					{
-						_unlockTextLabels[deactivatedUnlocksCount].text = SellariaLocalization.Instance.GetValue("Unlocked_SecondChance");
-						SellariaLocalize.AutoFitLabel(_unlockTextLabels[deactivatedUnlocksCount]);
-						_unlockIconSprites[deactivatedUnlocksCount].spriteName = "TallyBox_saves";
-						_unlockTextLabels[deactivatedUnlocksCount].enabled = true;
-						_unlockIconSprites[deactivatedUnlocksCount].enabled = true;
-						deactivatedUnlocksCount++;
+						_unlockTextLabels[activatedUnlocksCount].text = SellariaLocalization.Instance.GetValue("Unlocked_SecondChance");
+						SellariaLocalize.AutoFitLabel(_unlockTextLabels[activatedUnlocksCount]);
+						_unlockIconSprites[activatedUnlocksCount].spriteName = "TallyBox_saves";
+						_unlockTextLabels[activatedUnlocksCount].enabled = true;
+						_unlockIconSprites[activatedUnlocksCount].enabled = true;
+						activatedUnlocksCount++;
 					}
 				}
 
@@ -994,12 +994,12 @@ public class CA_TallyScreen : UIWindow
 					int level = 0;				
 					level = ManagerSingleton<GameManager>.Instance.GetPowerupUnlockLevel(powerupUnlocked, newUnlockedLevel) + 1;
 
-					_unlockTextLabels[deactivatedUnlocksCount].text = string.Format(SellariaLocalization.Instance.GetValue("BoostNextBoostAt"), level);
-					SellariaLocalize.AutoFitLabel(_unlockTextLabels[deactivatedUnlocksCount]);
-					_unlockIconSprites[deactivatedUnlocksCount].spriteName = TempGetPowerupSpriteName(powerupUnlocked);
-					_unlockTextLabels[deactivatedUnlocksCount].enabled = true;
-					_unlockIconSprites[deactivatedUnlocksCount].enabled = true;
-					deactivatedUnlocksCount++;
+					_unlockTextLabels[activatedUnlocksCount].text = string.Format(SellariaLocalization.Instance.GetValue("BoostNextBoostAt"), level);
+					SellariaLocalize.AutoFitLabel(_unlockTextLabels[activatedUnlocksCount]);
+					_unlockIconSprites[activatedUnlocksCount].spriteName = TempGetPowerupSpriteName(powerupUnlocked);
+					_unlockTextLabels[activatedUnlocksCount].enabled = true;
+					_unlockIconSprites[activatedUnlocksCount].enabled = true;
+					activatedUnlocksCount++;
 				}	
 			}
 			break;
