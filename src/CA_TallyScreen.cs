@@ -151,7 +151,7 @@ public class CA_TallyScreen : UIWindow
 
 	Vector3 _scareCardStartingPosition;
 	Vector3 _scareCardGotoPosition;
-	float _scareCardMoveRatio;
+	float _scareCardElapsedTime;
 
 	int _newUnlockLevel;
 	Store_Data.JSONTabBoost.JSONItem _newUnlockData = null;
@@ -863,7 +863,7 @@ public class CA_TallyScreen : UIWindow
 								// _scareCardGotoTransform and slides to where the texture sits in
 								// the layout. That layout spot is read before the texture is
 								// moved.
-								_scareCardMoveRatio = 0.0f;
+								_scareCardElapsedTime = 0.0f;
 								_scareCardStartingPosition = _scareCardGotoTransform.position;
 								_scareCardGotoPosition = _scareCardUITexture.transform.position;
 								_scareCardUITexture.transform.position = _scareCardStartingPosition;
@@ -1322,21 +1322,21 @@ public class CA_TallyScreen : UIWindow
 		// of the distance.
 		if(_scareCardUITexture.gameObject.activeInHierarchy)
 		{
-			_scareCardMoveRatio += Time.deltaTime;
-			if(_scareCardMoveRatio < _kScareCardMoveTime)
+			_scareCardElapsedTime += Time.deltaTime;
+			if(_scareCardElapsedTime < _kScareCardMoveTime)
 			{
-				float ratio = _scareCardMoveRatio / _kScareCardMoveTime;
+				float ratio = _scareCardElapsedTime / _kScareCardMoveTime;
 				ratio *= ratio;
 				_scareCardUITexture.transform.position = Vector3.Lerp(_scareCardStartingPosition, _scareCardGotoPosition, ratio);
 			}
-			else if(_scareCardMoveRatio < _kScareCardMoveTime + _kScareCardStayTime)
+			else if(_scareCardElapsedTime < _kScareCardMoveTime + _kScareCardStayTime)
 			{
 				_scareCardUITexture.transform.position = _scareCardGotoPosition;
 			}
-			else if(_scareCardMoveRatio < _kScareCardMoveTime * 2.0f + _kScareCardStayTime)
+			else if(_scareCardElapsedTime < _kScareCardMoveTime * 2.0f + _kScareCardStayTime)
 			{
-				float tempRatio = _scareCardMoveRatio - _kScareCardMoveTime - _kScareCardStayTime;
-				float ratio = tempRatio / _kScareCardMoveTime;
+				float slideBackTime = _scareCardElapsedTime - _kScareCardMoveTime - _kScareCardStayTime;
+				float ratio = slideBackTime / _kScareCardMoveTime;
 				ratio *= ratio;
 				_scareCardUITexture.transform.position = Vector3.Lerp(_scareCardGotoPosition, _scareCardStartingPosition, ratio);
 			}
