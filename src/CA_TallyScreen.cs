@@ -151,7 +151,7 @@ public class CA_TallyScreen : UIWindow
 
 	Vector3 _scareCardStartingPosition;
 	Vector3 _scareCardGotoPosition;
-	float _scareCardMoveRatio;
+	float _scareCardElapsedTime;
 
 	int _newUnlockLevel;
 	Store_Data.JSONTabBoost.JSONItem _newUnlockData = null;
@@ -192,7 +192,7 @@ public class CA_TallyScreen : UIWindow
 
 		// The scare card data is loaded only while fewer than 20 cards are unlocked. Otherwise
 		// _data stays null and the total-score state skips the card.
-		if ( GameData.Instance.CurrentPlayerData.UnlockedScareCards.Count < 20 )
+		if ( GameData.Instance.CurrentPlayerData.UnlockedScareCards.Count < (int)ScareCard.COUNT )
 		{ 
 			_data =  Resources.Load( "Services/ScareCardsData" ) as ScareCardsData;
 		}
@@ -652,9 +652,9 @@ public class CA_TallyScreen : UIWindow
 
 		_highScoreLabel.text = SellariaLocalization.Instance.GetFormattedInt(sLastHighScore);
 
-		bool hasKey;
-		string message = SellariaLocalization.Instance.GetValue("CA_Message_Stage", out hasKey);
-		if (hasKey)
+		bool isMissing;
+		string message = SellariaLocalization.Instance.GetValue("CA_Message_Stage", out isMissing);
+		if (isMissing)
 		{
 			Debug.LogError(string.Format("TallyScreen - key {0} not found in {1}", "CA_Message_Stage", SellariaLocalization.Instance.CurrentLanguage));
 			message = "Stage {0}";
@@ -851,7 +851,7 @@ public class CA_TallyScreen : UIWindow
 				// tally carries on.
 				try
 				{
-					if((int)GameData.Instance.CurrentRunData.ScareCardWon < 20)
+					if((int)GameData.Instance.CurrentRunData.ScareCardWon < (int)ScareCard.COUNT)
 					{
 						if(_data != null)
 						{
@@ -863,7 +863,7 @@ public class CA_TallyScreen : UIWindow
 								// _scareCardGotoTransform and slides to where the texture sits in
 								// the layout. That layout spot is read before the texture is
 								// moved.
-								_scareCardMoveRatio = 0.0f;
+								_scareCardElapsedTime = 0.0f;
 								_scareCardStartingPosition = _scareCardGotoTransform.position;
 								_scareCardGotoPosition = _scareCardUITexture.transform.position;
 								_scareCardUITexture.transform.position = _scareCardStartingPosition;
@@ -914,22 +914,22 @@ public class CA_TallyScreen : UIWindow
 			break;
 		// Unlock slots fill in order: the level-up line, then the boost just unlocked or a second
 		// chance, then the next boost to come. Up to three label/sprite pairs are used.
-		// deactivatedUnlocksCount is the next free slot.
+		// activatedUnlocksCount is the next free slot.
 		case State.Unlocks:
 			{
 				PowerupType powerupUnlocked = PowerupType.None;
 				int newUnlockedLevel = -1;
 				
-				int deactivatedUnlocksCount = 0;
+				int activatedUnlocksCount = 0;
 
 				if(GameData.Instance.CurrentRunData.HasLevelledUp)
 				{
-					_unlockTextLabels[deactivatedUnlocksCount].text = string.Format(SellariaLocalization.Instance.GetValue("CA_LevelUp_Description"), GameData.Instance.GetCurrentCharacterLevelProgression().Level + 1);
-					SellariaLocalize.AutoFitLabel(_unlockTextLabels[deactivatedUnlocksCount]);
-					_unlockIconSprites[deactivatedUnlocksCount].spriteName = "Icon_LevelUp";
-					_unlockTextLabels[deactivatedUnlocksCount].enabled = true;
-					_unlockIconSprites[deactivatedUnlocksCount].enabled = true;
-					deactivatedUnlocksCount++;
+					_unlockTextLabels[activatedUnlocksCount].text = string.Format(SellariaLocalization.Instance.GetValue("CA_LevelUp_Description"), GameData.Instance.GetCurrentCharacterLevelProgression().Level + 1);
+					SellariaLocalize.AutoFitLabel(_unlockTextLabels[activatedUnlocksCount]);
+					_unlockIconSprites[activatedUnlocksCount].spriteName = "Icon_LevelUp";
+					_unlockTextLabels[activatedUnlocksCount].enabled = true;
+					_unlockIconSprites[activatedUnlocksCount].enabled = true;
+					activatedUnlocksCount++;
 
 					ManagerSingleton<GameManager>.Instance.GetUnlockedPowerUpAtLevel(GameData.Instance.GetCurrentCharacterLevelProgression().Level, out powerupUnlocked, out newUnlockedLevel);
 
@@ -952,7 +952,7 @@ public class CA_TallyScreen : UIWindow
 						// index 1 is shown as II.
 						string unlockText = SellariaLocalization.Instance.GetValue(_newUnlockData.Levels[_newUnlockLevel].TitleKey) + " " + SellariaLocalization.IntToRomanString(_newUnlockLevel + 1);
 
-						_unlockTextLabels[deactivatedUnlocksCount].text = unlockText;
+						_unlockTextLabels[activatedUnlocksCount].text = unlockText;
 
 						string message = unlockText;
 						// A price of 0 means the boost is already unlocked; otherwise it is only
@@ -966,22 +966,22 @@ public class CA_TallyScreen : UIWindow
 							message = string.Format(SellariaLocalization.Instance.GetValue("Boost_Available"), message);
 						}
 
-						_unlockTextLabels[deactivatedUnlocksCount].text = message;
-						SellariaLocalize.AutoFitLabel(_unlockTextLabels[deactivatedUnlocksCount]);
+						_unlockTextLabels[activatedUnlocksCount].text = message;
+						SellariaLocalize.AutoFitLabel(_unlockTextLabels[activatedUnlocksCount]);
 
-						_unlockIconSprites[deactivatedUnlocksCount].spriteName = TempGetPowerupSpriteName(powerupUnlocked);
-						_unlockTextLabels[deactivatedUnlocksCount].enabled = true;
-						_unlockIconSprites[deactivatedUnlocksCount].enabled = true;
-						deactivatedUnlocksCount++;
+						_unlockIconSprites[activatedUnlocksCount].spriteName = TempGetPowerupSpriteName(powerupUnlocked);
+						_unlockTextLabels[activatedUnlocksCount].enabled = true;
+						_unlockIconSprites[activatedUnlocksCount].enabled = true;
+						activatedUnlocksCount++;
 					}
 					else
 					{
-						_unlockTextLabels[deactivatedUnlocksCount].text = SellariaLocalization.Instance.GetValue("Unlocked_SecondChance");
-						SellariaLocalize.AutoFitLabel(_unlockTextLabels[deactivatedUnlocksCount]);
-						_unlockIconSprites[deactivatedUnlocksCount].spriteName = "TallyBox_saves";
-						_unlockTextLabels[deactivatedUnlocksCount].enabled = true;
-						_unlockIconSprites[deactivatedUnlocksCount].enabled = true;
-						deactivatedUnlocksCount++;
+						_unlockTextLabels[activatedUnlocksCount].text = SellariaLocalization.Instance.GetValue("Unlocked_SecondChance");
+						SellariaLocalize.AutoFitLabel(_unlockTextLabels[activatedUnlocksCount]);
+						_unlockIconSprites[activatedUnlocksCount].spriteName = "TallyBox_saves";
+						_unlockTextLabels[activatedUnlocksCount].enabled = true;
+						_unlockIconSprites[activatedUnlocksCount].enabled = true;
+						activatedUnlocksCount++;
 					}
 				}
 
@@ -994,12 +994,12 @@ public class CA_TallyScreen : UIWindow
 					int level = 0;				
 					level = ManagerSingleton<GameManager>.Instance.GetPowerupUnlockLevel(powerupUnlocked, newUnlockedLevel) + 1;
 
-					_unlockTextLabels[deactivatedUnlocksCount].text = string.Format(SellariaLocalization.Instance.GetValue("BoostNextBoostAt"), level);
-					SellariaLocalize.AutoFitLabel(_unlockTextLabels[deactivatedUnlocksCount]);
-					_unlockIconSprites[deactivatedUnlocksCount].spriteName = TempGetPowerupSpriteName(powerupUnlocked);
-					_unlockTextLabels[deactivatedUnlocksCount].enabled = true;
-					_unlockIconSprites[deactivatedUnlocksCount].enabled = true;
-					deactivatedUnlocksCount++;
+					_unlockTextLabels[activatedUnlocksCount].text = string.Format(SellariaLocalization.Instance.GetValue("BoostNextBoostAt"), level);
+					SellariaLocalize.AutoFitLabel(_unlockTextLabels[activatedUnlocksCount]);
+					_unlockIconSprites[activatedUnlocksCount].spriteName = TempGetPowerupSpriteName(powerupUnlocked);
+					_unlockTextLabels[activatedUnlocksCount].enabled = true;
+					_unlockIconSprites[activatedUnlocksCount].enabled = true;
+					activatedUnlocksCount++;
 				}	
 			}
 			break;
@@ -1231,7 +1231,7 @@ public class CA_TallyScreen : UIWindow
 
 					// Counting stops when the player's real cumulative score is reached, or at
 					// level 34, the same cap used by ShouldSkipXPCounter.
-					if( (_XPBarTimeSinceFinishCounting == -1.0f && _currentXPTotalScore >= GameData.Instance.GetCurrentCharacterLevelProgression().CumulativeScore) || GameManager.GetLevelByCumulativeScore((int)_currentXPTotalScore) == 34)
+					if( (_XPBarTimeSinceFinishCounting == -1.0f && _currentXPTotalScore >= GameData.Instance.GetCurrentCharacterLevelProgression().CumulativeScore) || GameManager.GetLevelByCumulativeScore((int)_currentXPTotalScore) == GameManager.kMaxPlayerLevel)
 					{
 						_timeXPBarFinished = _timeSinceLastState;
 
@@ -1322,21 +1322,21 @@ public class CA_TallyScreen : UIWindow
 		// of the distance.
 		if(_scareCardUITexture.gameObject.activeInHierarchy)
 		{
-			_scareCardMoveRatio += Time.deltaTime;
-			if(_scareCardMoveRatio < _kScareCardMoveTime)
+			_scareCardElapsedTime += Time.deltaTime;
+			if(_scareCardElapsedTime < _kScareCardMoveTime)
 			{
-				float ratio = _scareCardMoveRatio / _kScareCardMoveTime;
+				float ratio = _scareCardElapsedTime / _kScareCardMoveTime;
 				ratio *= ratio;
 				_scareCardUITexture.transform.position = Vector3.Lerp(_scareCardStartingPosition, _scareCardGotoPosition, ratio);
 			}
-			else if(_scareCardMoveRatio < _kScareCardMoveTime + _kScareCardStayTime)
+			else if(_scareCardElapsedTime < _kScareCardMoveTime + _kScareCardStayTime)
 			{
 				_scareCardUITexture.transform.position = _scareCardGotoPosition;
 			}
-			else if(_scareCardMoveRatio < _kScareCardMoveTime * 2.0f + _kScareCardStayTime)
+			else if(_scareCardElapsedTime < _kScareCardMoveTime * 2.0f + _kScareCardStayTime)
 			{
-				float tempRatio = _scareCardMoveRatio - _kScareCardMoveTime - _kScareCardStayTime;
-				float ratio = tempRatio / _kScareCardMoveTime;
+				float slideBackTime = _scareCardElapsedTime - _kScareCardMoveTime - _kScareCardStayTime;
+				float ratio = slideBackTime / _kScareCardMoveTime;
 				ratio *= ratio;
 				_scareCardUITexture.transform.position = Vector3.Lerp(_scareCardGotoPosition, _scareCardStartingPosition, ratio);
 			}
@@ -1443,9 +1443,9 @@ public class CA_TallyScreen : UIWindow
 				
 				if(GameData.Instance.Preferences.RateMeAlreadyShowed == false && GameData.Instance.CurrentRunData.StarCount == 3 && GameManager.SelectedDifficulty >= 3)//only trigger after getting 3 stars for the 3rd level or later
 				{
-					bool hasKey;
-					string title = SellariaLocalization.Instance.GetValue("RateMyAppTitle", out hasKey) + "\n\n";
-					string message = SellariaLocalization.Instance.GetValue("RateMyAppMsg", out hasKey);
+					bool isMissing;
+					string title = SellariaLocalization.Instance.GetValue("RateMyAppTitle", out isMissing) + "\n\n";
+					string message = SellariaLocalization.Instance.GetValue("RateMyAppMsg", out isMissing);
 					
 					// Marked as shown so this only ever happens once.
 					GameData.Instance.Preferences.RateMeAlreadyShowed = true;
@@ -1616,7 +1616,7 @@ public class CA_TallyScreen : UIWindow
 	bool ShouldSkipXPCounter()
 	{
 		// True from level 34 upward, the highest level counted on the bar.
-		return Mathf.Min(34, GameManager.GetLevelByCumulativeScore((int)_currentXPTotalScore)) == 34;
+		return Mathf.Min(GameManager.kMaxPlayerLevel, GameManager.GetLevelByCumulativeScore((int)_currentXPTotalScore)) == GameManager.kMaxPlayerLevel;
 	}
 
 	GameObject _buttonFlipToScoreCounting, _buttonFlipToLevelUp, _buttonPlayNext;
