@@ -38,12 +38,12 @@ public class AssetsSceneManager : ManagerSingleton<AssetsSceneManager>
 
     void OnAssetLoaded(BundleInfo bundleInfo, object customData)
     {
-        string lv3_Name = customData as string;
+        string lv_Name = customData as string;
         // customData is the key. A duplicate name makes Dictionary.Add throw, and so does a null
         // key.
-        AssetsDatas.Add(lv3_Name, bundleInfo.Asset);
+        AssetsDatas.Add(lv_Name, bundleInfo.Asset);
 
-        Debug.Log("AssetsSceneManager - OnAssetLoaded - " + lv3_Name);
+        Debug.Log("AssetsSceneManager - OnAssetLoaded - " + lv_Name);
         // The asset is stored before the bundle is unloaded.
         bundleInfo.UnloadBundle(false);
 
@@ -91,28 +91,28 @@ public class AssetsSceneManager : ManagerSingleton<AssetsSceneManager>
 
             if(lv_Go != null)
             {
-                BundleMeshReference lbmftns = lv_Go.GetComponent<BundleMeshReference>();
-                if (lbmftns != null)
+                BundleMeshReference lv_MeshReference = lv_Go.GetComponent<BundleMeshReference>();
+                if (lv_MeshReference != null)
                 {
-                    Resources.UnloadAsset(lbmftns.MeshRef);
+                    Resources.UnloadAsset(lv_MeshReference.MeshRef);
                     // Each reference is nulled after unloading, so later readers see null instead
                     // of an unloaded asset.
-                    lbmftns.MeshRef = null;
+                    lv_MeshReference.MeshRef = null;
                 }
-                BundleMaterialReference bmftns = lv_Go.GetComponent<BundleMaterialReference>();
-                if (bmftns != null)
+                BundleMaterialReference lv_MaterialReference = lv_Go.GetComponent<BundleMaterialReference>();
+                if (lv_MaterialReference != null)
                 {
-                    Resources.UnloadAsset(bmftns.MaterialRef);
-                    bmftns.MaterialRef = null;
+                    Resources.UnloadAsset(lv_MaterialReference.MaterialRef);
+                    lv_MaterialReference.MaterialRef = null;
                     // A material holder also carries its texture, and both are released.
-                    Resources.UnloadAsset(bmftns.TextureRef);
-                    bmftns.TextureRef = null;
+                    Resources.UnloadAsset(lv_MaterialReference.TextureRef);
+                    lv_MaterialReference.TextureRef = null;
                 }
-                BundleTextureReference btftns = lv_Go.GetComponent<BundleTextureReference>();
-                if (btftns != null)
+                BundleTextureReference lv_TextureReference = lv_Go.GetComponent<BundleTextureReference>();
+                if (lv_TextureReference != null)
                 {
-                    Resources.UnloadAsset(btftns.TextureRef);
-                    btftns.TextureRef = null;
+                    Resources.UnloadAsset(lv_TextureReference.TextureRef);
+                    lv_TextureReference.TextureRef = null;
                 }
             }
         }
