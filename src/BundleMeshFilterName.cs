@@ -12,8 +12,8 @@ public class BundleMeshFilterName : MonoBehaviour
         {
             MeshFilter meshFilter = gameObject.GetComponent<MeshFilter>();
             GameObject prefab = AssetsSceneManager.Instance.AssetsDatas[BundleName] as GameObject;
-            BundleMeshReference mftns = prefab.GetComponent<BundleMeshReference>();
-            meshFilter.sharedMesh = mftns.MeshRef;
+            BundleMeshReference meshReference = prefab.GetComponent<BundleMeshReference>();
+            meshFilter.sharedMesh = meshReference.MeshRef;
             
         }
         else

@@ -19,12 +19,12 @@ public class BundleMeshRendererName : MonoBehaviour
             if(AssetsSceneManager.Instance.AssetsDatas.TryGetValue(materialName, out lv_RefsName))
             {
                 GameObject prefab = lv_RefsName as GameObject;
-                BundleMaterialReference mftns = prefab.GetComponent<BundleMaterialReference>();
-                materials[index] = mftns.MaterialRef;
+                BundleMaterialReference materialReference = prefab.GetComponent<BundleMaterialReference>();
+                materials[index] = materialReference.MaterialRef;
                 if (index == 0)
                 {
                     // Slot 0 is also set as the renderer's shared material.
-                    meshRenderer.sharedMaterial = mftns.MaterialRef;
+                    meshRenderer.sharedMaterial = materialReference.MaterialRef;
                 }
             }
             else

@@ -13,8 +13,8 @@ public class BundleParticleSystemName : MonoBehaviour
 		if (AssetsSceneManager.Instance.AssetsDatas.TryGetValue(BundleName, out lv_RefsName))
 		{
             GameObject prefab = lv_RefsName as GameObject;
-            BundleMaterialReference mftns = prefab.GetComponent<BundleMaterialReference>();
-			ps.renderer.sharedMaterial = mftns.MaterialRef;
+            BundleMaterialReference materialReference = prefab.GetComponent<BundleMaterialReference>();
+			ps.renderer.sharedMaterial = materialReference.MaterialRef;
 		}
 	}
 }
