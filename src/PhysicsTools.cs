@@ -114,10 +114,10 @@ public class PhysicsTools
 
 		// Here j = -(1+e)(v·n) / (n·n (1/m1 + 1/m2)). With m1 = m2 = 1, e = 0, v = (0,-2) and n =
 		// (0,1): 2 / 2 = 1.
-		float impulseDenominator = -(1.0f + af_ImpactElasticity) * Vector2.Dot(av2_ImpactVelocity,av2_ImpactNormal);
-		float impulseNumerator = Vector2.Dot(av2_ImpactNormal,av2_ImpactNormal * (objectInverseMass0 + objectInverseMass1));
+		float impulseNumerator = -(1.0f + af_ImpactElasticity) * Vector2.Dot(av2_ImpactVelocity,av2_ImpactNormal);
+		float impulseDenominator = Vector2.Dot(av2_ImpactNormal,av2_ImpactNormal * (objectInverseMass0 + objectInverseMass1));
 
-		return impulseDenominator / impulseNumerator;
+		return impulseNumerator / impulseDenominator;
 	}
 
 
