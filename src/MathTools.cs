@@ -96,17 +96,17 @@ public class MathTools
 		//Determine if we should apply acceleration or deceleration
 		bool acceleratedMovement = speedSign * deltaSign > 0;
 		bool applyDeceleration = acceleratedMovement && decelerationTiming > deltaToTargetAbsolute;
-		float newSpeed = 0f;
+		float speedChange = 0f;
 		
 		//Determine new speed
 		if ( applyDeceleration )
 		{
-			// newSpeed is a change in speed, added to currentSpeed at the end.
-			newSpeed = - acceleration * deltaTime * deltaSign;
+			// speedChange is added to currentSpeed at the end.
+			speedChange = - acceleration * deltaTime * deltaSign;
 		}
 		else
 		{
-			newSpeed = acceleration * deltaTime * deltaSign;
+			speedChange = acceleration * deltaTime * deltaSign;
 			
 			// The clamp runs before the change is added, so speed can end up to acceleration *
 			// deltaTime above maxSpeed.
@@ -120,14 +120,14 @@ public class MathTools
 		float easeRange = maxSpeed * deltaTime * 0.1f;
 		float easeSpeed = acceleration * deltaTime * 0.1f;
 		
-		if ( ( deltaToTargetAbsolute < easeRange && ( currentSpeed + newSpeed < easeSpeed ) ) || newSpeed * deltaTime > deltaToTargetAbsolute )
+		if ( ( deltaToTargetAbsolute < easeRange && ( currentSpeed + speedChange < easeSpeed ) ) || speedChange * deltaTime > deltaToTargetAbsolute )
 		{
 			isTargetReached = true;
 			// On snap the speed is cancelled out, so it ends at exactly 0.
-			newSpeed = -currentSpeed;
+			speedChange = -currentSpeed;
 		}
 		
-		currentSpeed = currentSpeed + newSpeed;
+		currentSpeed = currentSpeed + speedChange;
 		
 		return isTargetReached;
 	}
