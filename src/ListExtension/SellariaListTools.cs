@@ -32,11 +32,11 @@ namespace ListExtension
 				return default(TValue);
 			}
 
-			List<TValue> keys = dict.Values.ToList();
+			List<TValue> values = dict.Values.ToList();
 
 			int rnd = UnityEngine.Random.Range(0, dict.Count);
 
-			return keys[rnd];
+			return values[rnd];
 		}
 
 		public static T RandomElement<T>(this List<T> list)
