@@ -92,7 +92,7 @@ public class CharacterCapsule : BaseCapsule
             SelectButtonLabel.text = SellariaLocalization.Instance.GetValue("CharacterCapsule_Download");
 
             Vector3 position = SelectButtonLabel.transform.localPosition;
-            position.x = 0f;
+            position.x = kCenterSelectButtonLabelXPos;
             SelectButtonLabel.transform.localPosition = position;
         }
         else if (characterIsUnlocked)
@@ -101,7 +101,7 @@ public class CharacterCapsule : BaseCapsule
             SelectButtonLabel.text = SellariaLocalization.Instance.GetValue("CharacterCapsule_Select");
             //set the position to standard width (it could have been moved for the price with coin on the same billing row)
             Vector3 position = SelectButtonLabel.transform.localPosition;
-            position.x = 0f;
+            position.x = kCenterSelectButtonLabelXPos;
             SelectButtonLabel.transform.localPosition = position;
         }
         else
