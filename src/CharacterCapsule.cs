@@ -29,7 +29,7 @@ public class CharacterCapsule : BaseCapsule
 
     private GameObject _3DModel;
 
-    public delegate void OnClickHandler(CharacterCapsule gameCapsule);
+    public delegate void OnClickHandler(CharacterCapsule characterCapsule);
 
     public event OnClickHandler OnClick;
 
