@@ -189,15 +189,15 @@ public class CharacterSelection : UIWindow
         _selectDots.Clear();
         for (int i = 0; i < CharacterDataList.Count - 1; i++)
         {
-            GameObject obj = Instantiate(CapsulePrefab) as GameObject;
-            Transform tr = obj.transform;
+            GameObject capsuleObject = Instantiate(CapsulePrefab) as GameObject;
+            Transform tr = capsuleObject.transform;
             tr.parent = CapsuleObject.transform;
             // Capsules go at increasing X. The strip moves to negative X to bring one to the
             // centre.
             tr.localPosition = new Vector3(i * DistanceBetweenCapsules, 0f, 0f);
             tr.localScale = Vector3.one;
 
-            CharacterCapsule cap = obj.GetComponent<CharacterCapsule>();
+            CharacterCapsule cap = capsuleObject.GetComponent<CharacterCapsule>();
             cap.BundleID = CharacterDataList[i].BundleID;
             cap.Character = CharacterDataList[i].Character;
             cap.SpriteName = CharacterDataList[i].SpriteName;
