@@ -72,9 +72,9 @@ public class EnterTextPopup : UIWindow
 	/// </summary>
 	private void Init(string titleKey,  string contentKey, string yesOrOkButtonText, string noButtonTextIfApplicable, bool oneButtonMode) 
 	{	
-		bool isKeyValid;
-		_contentLabel.text					= SellariaLocalization.Instance.GetValue( contentKey, out isKeyValid );
-		_titleLabel.text					= SellariaLocalization.Instance.GetValue( titleKey, out isKeyValid );
+		bool isMissing;
+		_contentLabel.text					= SellariaLocalization.Instance.GetValue( contentKey, out isMissing );
+		_titleLabel.text					= SellariaLocalization.Instance.GetValue( titleKey, out isMissing );
 
 		if ( oneButtonMode )
 		{
@@ -82,18 +82,18 @@ public class EnterTextPopup : UIWindow
 			_noButton.SetActive(false);
 			_okButton.SetActive(true);
 			
-			_okButtonLabel.text					= SellariaLocalization.Instance.GetValue( yesOrOkButtonText, out isKeyValid );
+			_okButtonLabel.text					= SellariaLocalization.Instance.GetValue( yesOrOkButtonText, out isMissing );
 			SellariaLocalize.AutoFitLabel(_okButtonLabel);
 		}
 		else
 		{
 			_yesButton.SetActive(true);
 			
-			_yesButtonLabel.text				= SellariaLocalization.Instance.GetValue( yesOrOkButtonText, out isKeyValid );
+			_yesButtonLabel.text				= SellariaLocalization.Instance.GetValue( yesOrOkButtonText, out isMissing );
 			SellariaLocalize.AutoFitLabel(_yesButtonLabel);
 
 			_noButton.SetActive(true);
-			_noButtonLabel.text					= SellariaLocalization.Instance.GetValue( noButtonTextIfApplicable, out isKeyValid );
+			_noButtonLabel.text					= SellariaLocalization.Instance.GetValue( noButtonTextIfApplicable, out isMissing );
 			SellariaLocalize.AutoFitLabel(_noButtonLabel);
 			
 			_okButton.SetActive(false);

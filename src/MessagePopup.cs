@@ -50,9 +50,9 @@ public class MessagePopup : UIWindow
 
 	protected virtual void Init(string contentKey, params object[] args)
 	{
-		bool isValidKey;
-        var messageContent = SellariaLocalization.Instance.GetValue(contentKey, out isValidKey);
-		if (isValidKey) {
+		bool isMissing;
+        var messageContent = SellariaLocalization.Instance.GetValue(contentKey, out isMissing);
+		if (isMissing) {
 			Debug.LogError(string.Format("MessagePopup - key {0} not found in {1}", contentKey, SellariaLocalization.Instance.CurrentLanguage));
 			return;
 		}
