@@ -59,7 +59,7 @@ public class PopupInfo : UIWindow
 	}
 
 	private GameObject _backButton;
-	private GameObject _videoButton;
+	private GameObject _tutorialButton;
 	private bool _isFocusOnButton;
 
 	private void Awake()
@@ -126,7 +126,7 @@ public class PopupInfo : UIWindow
 		// GameObject.Find searches the whole scene by name, so these pick up the first active
 		// objects with these names.
 		_backButton = GameObject.Find("ButtonClose");
-		_videoButton = GameObject.Find("ButtonTutorial");
+		_tutorialButton = GameObject.Find("ButtonTutorial");
     }
 
     private void OnDestroy()
