@@ -15,7 +15,7 @@ public class ScareCardsCapsule : MonoBehaviour
 
     private List<UISprite> _buttons = new List<UISprite>();
 
-    public delegate void OnClickHandler(GameObject name);
+    public delegate void OnClickHandler(GameObject sender);
     public event OnClickHandler OnClick;
 
     /// <summary>
