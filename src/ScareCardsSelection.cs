@@ -118,7 +118,7 @@ public class ScareCardsSelection : UIWindow
 		if (DEBUG_UnlockAll && GameData.Instance.CurrentPlayerData.UnlockedScareCards.Count == 0)
 		{
 			// Debug only. Unlocks enum values 0 to 19, and only when nothing is unlocked yet.
-			for (int i = 0; i < 20; i++)
+			for (int i = 0; i < (int)ScareCard.COUNT; i++)
 			{
 				GameData.Instance.CurrentPlayerData.UnlockedScareCards.Add((ScareCard)i);
 			}
