@@ -419,9 +419,9 @@ public class ScareCardsSelection : UIWindow
 					VectorTools.MoveToPosition3D(_capsulesCachedTransform.localPosition, position, _capsulesSpeed, MaxAcceleration, MaxSpeed, Time.deltaTime, out speed);
 					_capsulesSpeed += speed;
 
-					Vector3 position_2 = _capsulesSpeed * Time.deltaTime;
-					if(position_2.sqrMagnitude > 0.1f)
-						_capsulesCachedTransform.localPosition += position_2;
+					Vector3 step = _capsulesSpeed * Time.deltaTime;
+					if(step.sqrMagnitude > 0.1f)
+						_capsulesCachedTransform.localPosition += step;
 					
 					CurrentSelection = Mathf.RoundToInt(-_capsulesCachedTransform.localPosition.x / DistanceBetweenCapsules);
 					
@@ -468,9 +468,9 @@ public class ScareCardsSelection : UIWindow
 					VectorTools.MoveToPosition3D(_capsulesCachedTransform.localPosition, position, _capsulesSpeed, MaxAcceleration, MaxSpeed, Time.deltaTime, out speed);
 					_capsulesSpeed += speed;
 					
-					Vector3 position_2 = _capsulesSpeed * Time.deltaTime;
-					if(position_2.sqrMagnitude > 0.1f)
-						_capsulesCachedTransform.localPosition += position_2;
+					Vector3 step = _capsulesSpeed * Time.deltaTime;
+					if(step.sqrMagnitude > 0.1f)
+						_capsulesCachedTransform.localPosition += step;
 					
 					CurrentSelection = Mathf.RoundToInt(-_capsulesCachedTransform.localPosition.x / DistanceBetweenCapsules);
 					
