@@ -245,9 +245,9 @@ public class ScareCardsSelection : UIWindow
 			transform.localPosition = new Vector3(i * DistanceBetweenCapsules, 0, 0);
 			transform.localScale = Vector3.one;
 			
-			ScareCardsCapsule character = capsule.GetComponent<ScareCardsCapsule>();
-			character.OnClick += OnCapsuleClick;
-			_capsules.Add(character);
+			ScareCardsCapsule scareCardsCapsule = capsule.GetComponent<ScareCardsCapsule>();
+			scareCardsCapsule.OnClick += OnCapsuleClick;
+			_capsules.Add(scareCardsCapsule);
 			
 			_characterTransforms.Add(transform);
 			
