@@ -29,7 +29,7 @@ public class ScareCardsSelection : UIWindow
 	public bool DEBUG_UnlockAll = false;
 	private int _currentSelection = 0;
 	private int _wantedSelection = 0;
-	private List<Transform> _characterTransforms = new List<Transform>();
+	private List<Transform> _capsuleTransforms = new List<Transform>();
 	private List<ScareCardsCapsule> _capsules = new List<ScareCardsCapsule>();
 	private List<GameSelectionSelectDot> _selectDots = new List<GameSelectionSelectDot>();
 	
@@ -62,7 +62,7 @@ public class ScareCardsSelection : UIWindow
 			{
 				_wantedSelection = Mathf.Clamp(value, 0, CapsulePrefabs.Length - 1);
 				
-				_wantedX = - _characterTransforms[_wantedSelection].localPosition.x;
+				_wantedX = - _capsuleTransforms[_wantedSelection].localPosition.x;
 			}
 		}
 	}
@@ -131,7 +131,7 @@ public class ScareCardsSelection : UIWindow
 		_hiddenCardsCapsule2 = GameObject.Find("ScareCardsCapsule2(Clone)").transform.Find("ScaleObject").Find("HiddenCards");
 		_cardsCapsule1 = GameObject.Find("ScareCardsCapsule1(Clone)").transform.Find("ScaleObject").Find("Cards");
 		_cardsCapsule2 = GameObject.Find("ScareCardsCapsule2(Clone)").transform.Find("ScaleObject").Find("Cards");
-		// Set after CreateCapsules because WantedSelection indexes _characterTransforms. On first
+		// Set after CreateCapsules because WantedSelection indexes _capsuleTransforms. On first
 		// set, 0 equals the default, so _wantedX keeps 0, which is capsule 0's position.
 		CurrentSelection = 0;
 		WantedSelection = 0;
@@ -231,7 +231,7 @@ public class ScareCardsSelection : UIWindow
 	
 	private void CreateCapsules()
 	{
-		_characterTransforms.Clear();
+		_capsuleTransforms.Clear();
 		_selectDots.Clear();
 		
 		for (int i = 0; i < CapsulePrefabs.Length; i++)
@@ -249,7 +249,7 @@ public class ScareCardsSelection : UIWindow
 			scareCardsCapsule.OnClick += OnCapsuleClick;
 			_capsules.Add(scareCardsCapsule);
 			
-			_characterTransforms.Add(transform);
+			_capsuleTransforms.Add(transform);
 			
 			//Select dots
 			GameObject dot = (GameObject)GameObject.Instantiate(SelectDotPrefab);
