@@ -652,19 +652,19 @@ public class StoreMenu : UIWindow
 		}
 
 
-		int inputDirection = 0;
+		int horizontalDirection = 0;
 
-		inputDirection = InputController.GetDirection(HORIZONTAL_AXIS_BASED_INPUT);
+		horizontalDirection = InputController.GetDirection(HORIZONTAL_AXIS_BASED_INPUT);
 		// The stick is read first; the D-pad only counts when the stick gives no direction.
-		if(inputDirection == 0) inputDirection = InputController.GetDirection(HORIZONTAL_AXIS_BASED_DPAD);
+		if(horizontalDirection == 0) horizontalDirection = InputController.GetDirection(HORIZONTAL_AXIS_BASED_DPAD);
 
-		int inputDirection2 = 0;
-		inputDirection2 = InputController.GetDirection(VERTICAL_AXIS_BASED_INPUT);
-		if(inputDirection2 == 0) inputDirection2 = InputController.GetDirection(VERTICAL_AXIS_BASED_DPAD);
+		int verticalDirection = 0;
+		verticalDirection = InputController.GetDirection(VERTICAL_AXIS_BASED_INPUT);
+		if(verticalDirection == 0) verticalDirection = InputController.GetDirection(VERTICAL_AXIS_BASED_DPAD);
 
 
 		leftRightDeadly = 0;
-		if (Input.GetKeyDown(KeyCode.LeftArrow) || inputDirection == -1)
+		if (Input.GetKeyDown(KeyCode.LeftArrow) || horizontalDirection == -1)
 		{
 			
 			if(!PopupMenu.PopupActive)
@@ -717,7 +717,7 @@ public class StoreMenu : UIWindow
 
 		}
 
-		if (Input.GetKeyDown(KeyCode.RightArrow) || inputDirection == 1)
+		if (Input.GetKeyDown(KeyCode.RightArrow) || horizontalDirection == 1)
 		{
 
 			if(!PopupMenu.PopupActive)
@@ -773,7 +773,7 @@ public class StoreMenu : UIWindow
 		{
 			// Up returns focus from the tab row to the capsules; Down, below, moves it back to the
 			// tabs.
-			if (Input.GetKeyDown(KeyCode.UpArrow) || inputDirection2 == 1)
+			if (Input.GetKeyDown(KeyCode.UpArrow) || verticalDirection == 1)
 			{
 				_isFocusOnButton = false;
 				UICamera.selectedObject = null;
@@ -787,7 +787,7 @@ public class StoreMenu : UIWindow
 
 		if (!_isFocusOnButton)
 		{
-			if (Input.GetKeyDown (KeyCode.DownArrow) || inputDirection2 == -1)
+			if (Input.GetKeyDown (KeyCode.DownArrow) || verticalDirection == -1)
 			{
 				_isFocusOnButton = true;
 				InputController.tweenOnSelect (Tabs [_selectedTab].TabObject, false);
