@@ -461,7 +461,7 @@ public class StoreMenu : UIWindow
 		{
 			//Swipe Input handle
 
-			float leftRightDeadly = 0;
+			float deltaPosX = 0;
 
 			if ((SwipeInputControl.AssignedTouches != null) && (SwipeInputControl.AssignedTouches.Count > 0))
 			{
@@ -491,17 +491,17 @@ public class StoreMenu : UIWindow
 					}
 				}
 
-				leftRightDeadly = tInfo.GetDeltaPosFromStart().x;
-				float sign = Mathf.Sign(leftRightDeadly);
-				leftRightDeadly = Mathf.Abs(leftRightDeadly);
+				deltaPosX = tInfo.GetDeltaPosFromStart().x;
+				float sign = Mathf.Sign(deltaPosX);
+				deltaPosX = Mathf.Abs(deltaPosX);
 				// Rubber-band drag: the offset is 300*d/(d+300), so it never reaches 300. A 300 px
 				// drag gives 150 and a 900 px drag gives 225; the sign is restored below.
-				leftRightDeadly = (-1f / ((leftRightDeadly) / (300) + 1f) + 1f) * 300;
-				leftRightDeadly *= sign;
+				deltaPosX = (-1f / ((deltaPosX) / (300) + 1f) + 1f) * 300;
+				deltaPosX *= sign;
 			}
 
 			// Move the line
-			Vector3 targetPos = new Vector3(_wantedX + leftRightDeadly, _capsulesParentCachedTransform.localPosition.y, _capsulesParentCachedTransform.localPosition.z);
+			Vector3 targetPos = new Vector3(_wantedX + deltaPosX, _capsulesParentCachedTransform.localPosition.y, _capsulesParentCachedTransform.localPosition.z);
 			Vector3 acceleration;
 			VectorTools.MoveToPosition3D(_capsulesParentCachedTransform.localPosition, targetPos, _capsulesSpeed, MaxAcceleration, MaxSpeed, Time.deltaTime, out acceleration);
 			_capsulesSpeed += acceleration;
@@ -605,7 +605,7 @@ public class StoreMenu : UIWindow
 		Vector3 targetPos,
 				acceleration;
 
-		float leftRightDeadly = 0;
+		float deltaPosX = 0;
 
 		const string HORIZONTAL_AXIS_BASED_INPUT = "Joystick Horizontal";
 		const string HORIZONTAL_AXIS_BASED_DPAD = "Dpad Horizontal";
@@ -663,7 +663,7 @@ public class StoreMenu : UIWindow
 		if(verticalDirection == 0) verticalDirection = InputController.GetDirection(VERTICAL_AXIS_BASED_DPAD);
 
 
-		leftRightDeadly = 0;
+		deltaPosX = 0;
 		if (Input.GetKeyDown(KeyCode.LeftArrow) || horizontalDirection == -1)
 		{
 			
@@ -693,7 +693,7 @@ public class StoreMenu : UIWindow
 						InputController.tweenOnUnselect(_cachedCapsulesTransform[WantedSelection].gameObject, true);
 
 						WantedSelection = (WantedSelection - 1);
-						float leftContinous = _wantedX + leftRightDeadly;
+						float leftContinous = _wantedX + deltaPosX;
 						targetPos = new Vector3 (leftContinous, _capsulesParentCachedTransform.localPosition.y, _capsulesParentCachedTransform.localPosition.z);
 
 						VectorTools.MoveToPosition3D (_capsulesParentCachedTransform.localPosition, targetPos, _capsulesSpeed, MaxAcceleration, MaxSpeed, Time.deltaTime, out acceleration);
@@ -750,7 +750,7 @@ public class StoreMenu : UIWindow
 						InputController.tweenOnUnselect(_cachedCapsulesTransform[WantedSelection].gameObject, true);
 
 						WantedSelection = (WantedSelection + 1);
-						targetPos = new Vector3 (_wantedX + leftRightDeadly, _capsulesParentCachedTransform.localPosition.y, _capsulesParentCachedTransform.localPosition.z);
+						targetPos = new Vector3 (_wantedX + deltaPosX, _capsulesParentCachedTransform.localPosition.y, _capsulesParentCachedTransform.localPosition.z);
 
 						VectorTools.MoveToPosition3D (_capsulesParentCachedTransform.localPosition, targetPos, _capsulesSpeed, MaxAcceleration, MaxSpeed, Time.deltaTime, out acceleration);
 						_capsulesSpeed += acceleration;
