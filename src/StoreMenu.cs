@@ -693,8 +693,7 @@ public class StoreMenu : UIWindow
 						InputController.tweenOnUnselect(_cachedCapsulesTransform[WantedSelection].gameObject, true);
 
 						WantedSelection = (WantedSelection - 1);
-						float leftContinous = _wantedX + deltaPosX;
-						targetPos = new Vector3 (leftContinous, _capsulesParentCachedTransform.localPosition.y, _capsulesParentCachedTransform.localPosition.z);
+						targetPos = new Vector3 (_wantedX + deltaPosX, _capsulesParentCachedTransform.localPosition.y, _capsulesParentCachedTransform.localPosition.z);
 
 						VectorTools.MoveToPosition3D (_capsulesParentCachedTransform.localPosition, targetPos, _capsulesSpeed, MaxAcceleration, MaxSpeed, Time.deltaTime, out acceleration);
 						_capsulesSpeed += acceleration;
