@@ -29,7 +29,7 @@ public class ScareCardsSelection : UIWindow
 	public bool DEBUG_UnlockAll = false;
 	private int _currentSelection = 0;
 	private int _wantedSelection = 0;
-	private List<Transform> _characterTransforms = new List<Transform>();
+	private List<Transform> _capsuleTransforms = new List<Transform>();
 	private List<ScareCardsCapsule> _capsules = new List<ScareCardsCapsule>();
 	private List<GameSelectionSelectDot> _selectDots = new List<GameSelectionSelectDot>();
 	
@@ -62,7 +62,7 @@ public class ScareCardsSelection : UIWindow
 			{
 				_wantedSelection = Mathf.Clamp(value, 0, CapsulePrefabs.Length - 1);
 				
-				_wantedX = - _characterTransforms[_wantedSelection].localPosition.x;
+				_wantedX = - _capsuleTransforms[_wantedSelection].localPosition.x;
 			}
 		}
 	}
@@ -118,7 +118,7 @@ public class ScareCardsSelection : UIWindow
 		if (DEBUG_UnlockAll && GameData.Instance.CurrentPlayerData.UnlockedScareCards.Count == 0)
 		{
 			// Debug only. Unlocks enum values 0 to 19, and only when nothing is unlocked yet.
-			for (int i = 0; i < 20; i++)
+			for (int i = 0; i < (int)ScareCard.COUNT; i++)
 			{
 				GameData.Instance.CurrentPlayerData.UnlockedScareCards.Add((ScareCard)i);
 			}
@@ -131,7 +131,7 @@ public class ScareCardsSelection : UIWindow
 		_hiddenCardsCapsule2 = GameObject.Find("ScareCardsCapsule2(Clone)").transform.Find("ScaleObject").Find("HiddenCards");
 		_cardsCapsule1 = GameObject.Find("ScareCardsCapsule1(Clone)").transform.Find("ScaleObject").Find("Cards");
 		_cardsCapsule2 = GameObject.Find("ScareCardsCapsule2(Clone)").transform.Find("ScaleObject").Find("Cards");
-		// Set after CreateCapsules because WantedSelection indexes _characterTransforms. On first
+		// Set after CreateCapsules because WantedSelection indexes _capsuleTransforms. On first
 		// set, 0 equals the default, so _wantedX keeps 0, which is capsule 0's position.
 		CurrentSelection = 0;
 		WantedSelection = 0;
@@ -231,7 +231,7 @@ public class ScareCardsSelection : UIWindow
 	
 	private void CreateCapsules()
 	{
-		_characterTransforms.Clear();
+		_capsuleTransforms.Clear();
 		_selectDots.Clear();
 		
 		for (int i = 0; i < CapsulePrefabs.Length; i++)
@@ -245,11 +245,11 @@ public class ScareCardsSelection : UIWindow
 			transform.localPosition = new Vector3(i * DistanceBetweenCapsules, 0, 0);
 			transform.localScale = Vector3.one;
 			
-			ScareCardsCapsule character = capsule.GetComponent<ScareCardsCapsule>();
-			character.OnClick += OnCapsuleClick;
-			_capsules.Add(character);
+			ScareCardsCapsule scareCardsCapsule = capsule.GetComponent<ScareCardsCapsule>();
+			scareCardsCapsule.OnClick += OnCapsuleClick;
+			_capsules.Add(scareCardsCapsule);
 			
-			_characterTransforms.Add(transform);
+			_capsuleTransforms.Add(transform);
 			
 			//Select dots
 			GameObject dot = (GameObject)GameObject.Instantiate(SelectDotPrefab);
@@ -419,9 +419,9 @@ public class ScareCardsSelection : UIWindow
 					VectorTools.MoveToPosition3D(_capsulesCachedTransform.localPosition, position, _capsulesSpeed, MaxAcceleration, MaxSpeed, Time.deltaTime, out speed);
 					_capsulesSpeed += speed;
 
-					Vector3 position_2 = _capsulesSpeed * Time.deltaTime;
-					if(position_2.sqrMagnitude > 0.1f)
-						_capsulesCachedTransform.localPosition += position_2;
+					Vector3 step = _capsulesSpeed * Time.deltaTime;
+					if(step.sqrMagnitude > 0.1f)
+						_capsulesCachedTransform.localPosition += step;
 					
 					CurrentSelection = Mathf.RoundToInt(-_capsulesCachedTransform.localPosition.x / DistanceBetweenCapsules);
 					
@@ -468,9 +468,9 @@ public class ScareCardsSelection : UIWindow
 					VectorTools.MoveToPosition3D(_capsulesCachedTransform.localPosition, position, _capsulesSpeed, MaxAcceleration, MaxSpeed, Time.deltaTime, out speed);
 					_capsulesSpeed += speed;
 					
-					Vector3 position_2 = _capsulesSpeed * Time.deltaTime;
-					if(position_2.sqrMagnitude > 0.1f)
-						_capsulesCachedTransform.localPosition += position_2;
+					Vector3 step = _capsulesSpeed * Time.deltaTime;
+					if(step.sqrMagnitude > 0.1f)
+						_capsulesCachedTransform.localPosition += step;
 					
 					CurrentSelection = Mathf.RoundToInt(-_capsulesCachedTransform.localPosition.x / DistanceBetweenCapsules);
 					
