@@ -57,8 +57,7 @@ public class LoadingScreen : MonoBehaviour
 		case LoadingScreen.eTransitionPhase.eTransitionIn:
 		{
 			IndicatorPluginBinding.IndicatorShow();
-			bool flag = this.UpdateTransitionIn();
-			if (flag)
+			if (this.UpdateTransitionIn())
 			{
 				// LoadScene is synchronous, so IsLoading is already false when eChangeScene is
 				// first checked on the next frame.
@@ -77,8 +76,7 @@ public class LoadingScreen : MonoBehaviour
 			break;
 		case LoadingScreen.eTransitionPhase.eTransitionOut:
 		{
-			bool flag2 = this.UpdateTransitionOut();
-			if (flag2)
+			if (this.UpdateTransitionOut())
 			{
 				this.ChangeTransitionPhase(LoadingScreen.eTransitionPhase.eTransitionDone);
 			}
@@ -99,16 +97,7 @@ public class LoadingScreen : MonoBehaviour
 
 	protected virtual bool UpdateTransitionIn()
 	{
-		bool result;
-		if (this.mo_TransitionChrono.GetTime() > this.mf_fadeInTime)
-		{
-			result = true;
-		}
-		else
-		{
-			result = false;
-		}
-		return result;
+		return this.mo_TransitionChrono.GetTime() > this.mf_fadeInTime;
 	}
 
 	protected virtual void UpdateLoadingAnimation()
@@ -124,16 +113,7 @@ public class LoadingScreen : MonoBehaviour
 
 	protected virtual bool UpdateTransitionOut()
 	{
-		bool result;
-		if (this.mo_TransitionChrono.GetTime() > this.mf_fadeOutTime)
-		{
-			result = true;
-		}
-		else
-		{
-			result = false;
-		}
-		return result;
+		return this.mo_TransitionChrono.GetTime() > this.mf_fadeOutTime;
 	}
 
 	protected void ChangeTransitionPhase(LoadingScreen.eTransitionPhase ae_transitionPhase)
