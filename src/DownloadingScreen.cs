@@ -46,15 +46,15 @@ public class DownloadingScreen : UIWindow
 	/// </summary>
 	protected void Awake()
 	{
-		bool found = false;
-		_formatter = SellariaLocalization.Instance.GetValue("DownloadingScreen_Ratio_Label", out found);
-		if (found)
+		bool isMissing = false;
+		_formatter = SellariaLocalization.Instance.GetValue("DownloadingScreen_Ratio_Label", out isMissing);
+		if (isMissing)
 		{
 			Debug.LogError(string.Format("SellariaLocalize - key DownloadingScreen_Ratio_Label not found in {0}", SellariaLocalization.Instance.CurrentLanguage));
 		}
 
-		string stringValue = SellariaLocalization.Instance.GetValue("DownloadingScreen_CheckingServer", out found);
-		if (found)
+		string stringValue = SellariaLocalization.Instance.GetValue("DownloadingScreen_CheckingServer", out isMissing);
+		if (isMissing)
 		{
 			Debug.LogError(string.Format("SellariaLocalize - key DownloadingScreen_CheckingServer not found in {0}", SellariaLocalization.Instance.CurrentLanguage));
 		}
