@@ -202,12 +202,12 @@ public class MainMenu : UIWindow
 		
 		if( !GameData.Instance.Preferences.PushNotificationPromptAlreadyShown && !IsBusy )
 		{
-			bool success = false;
+			bool isMissing = false;
 			
-			string kUpsellTitle = SellariaLocalization.Instance.GetValue( "PushNotificationPromptTitle",  out success );
-			string kUpsellMessage = SellariaLocalization.Instance.GetValue( "PushNotificationPromptMessage",  out success );
-			string kAcceptLabel = SellariaLocalization.Instance.GetValue( "Popup_ButtonOk",  out success );
-			string kDeclineLabel = SellariaLocalization.Instance.GetValue( "PopupButton_DontAllow",  out success );
+			string kUpsellTitle = SellariaLocalization.Instance.GetValue( "PushNotificationPromptTitle",  out isMissing );
+			string kUpsellMessage = SellariaLocalization.Instance.GetValue( "PushNotificationPromptMessage",  out isMissing );
+			string kAcceptLabel = SellariaLocalization.Instance.GetValue( "Popup_ButtonOk",  out isMissing );
+			string kDeclineLabel = SellariaLocalization.Instance.GetValue( "PopupButton_DontAllow",  out isMissing );
 		}
 
 		// Remember the UI focus so that declining the exit prompt can give it back.
