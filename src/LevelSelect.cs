@@ -348,12 +348,12 @@ public class LevelSelect : UIWindow {
 			goTransform.localPosition = localPositionBackup;
 
             // For i = 17: column 2, row (17/5)%2 = 1, page 17/10 = 1.
-            int indexInPage = i % ColumnCount;
-            int colomn = (i / ColumnCount) % RowCountPerPage;
+            int column = i % ColumnCount;
+            int row = (i / ColumnCount) % RowCountPerPage;
             int page = i / (ColumnCount * RowCountPerPage);
 
-            float wantedX = topLeft.x + spacingX * (indexInPage + 1) + capsuleWidth * indexInPage + capsuleWidth / 2f + page * pageDistance;
-            float wantedY = topLeft.y - spacingY * (colomn + 1) - capsuleHeight * colomn - capsuleHeight / 2f;
+            float wantedX = topLeft.x + spacingX * (column + 1) + capsuleWidth * column + capsuleWidth / 2f + page * pageDistance;
+            float wantedY = topLeft.y - spacingY * (row + 1) - capsuleHeight * row - capsuleHeight / 2f;
 
 			goTransform.position = new Vector3(wantedX, wantedY, goTransform.position.z);
 
