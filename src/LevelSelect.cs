@@ -648,11 +648,11 @@ public class LevelSelect : UIWindow {
                     Vector3 accel;
                     VectorTools.MoveToPosition3D(_capsulesCachedTransform.localPosition, wantedLocalPosition, _capsulesSpeed, MaxAcceleration, MaxSpeed, Time.deltaTime, out accel);
                     _capsulesSpeed += accel;
-                    Vector3 speed = _capsulesSpeed * Time.deltaTime;
+                    Vector3 moveDirection = _capsulesSpeed * Time.deltaTime;
                     // The step is applied only when its squared length is above 0.1, about 0.32
                     // units. Update continues the scroll.
-                    if (speed.sqrMagnitude > 0.1f)
-                        _capsulesCachedTransform.localPosition += speed;
+                    if (moveDirection.sqrMagnitude > 0.1f)
+                        _capsulesCachedTransform.localPosition += moveDirection;
 
                     CurrentSelection = Mathf.RoundToInt(-_capsulesCachedTransform.localPosition.x / (DistanceBetweenPages));
                     Debug.Log("Sam Right Arrow Clicked, Page Changed");
@@ -681,9 +681,9 @@ public class LevelSelect : UIWindow {
                     Vector3 accel;
                     VectorTools.MoveToPosition3D(_capsulesCachedTransform.localPosition, wantedLocalPosition, _capsulesSpeed, MaxAcceleration, MaxSpeed, Time.deltaTime, out accel);
                     _capsulesSpeed += accel;
-                    Vector3 speed = _capsulesSpeed * Time.deltaTime;
-                    if (speed.sqrMagnitude > 0.1f)
-                        _capsulesCachedTransform.localPosition += speed;
+                    Vector3 moveDirection = _capsulesSpeed * Time.deltaTime;
+                    if (moveDirection.sqrMagnitude > 0.1f)
+                        _capsulesCachedTransform.localPosition += moveDirection;
 
                     CurrentSelection = Mathf.RoundToInt(-_capsulesCachedTransform.localPosition.x / (DistanceBetweenPages));
                     Debug.Log("Sam Left Arrow Clicked, Page Changed");
