@@ -9,7 +9,7 @@ public class DebugMenu : MonoBehaviour
     {
         // Capped at 34. Setting the cumulative score to that level's threshold lets RefreshLevel
         // derive the new level.
-        int newLevel = Mathf.Min(GameData.Instance.GetCurrentCharacterLevelProgression().Level + 1, 34);
+        int newLevel = Mathf.Min(GameData.Instance.GetCurrentCharacterLevelProgression().Level + 1, GameManager.kMaxPlayerLevel);
         GameData.Instance.GetCurrentCharacterLevelProgression().CumulativeScore = GameManager.GetCumulativeScoreForLevel(newLevel);
         GameData.Instance.RefreshLevel();
     }
