@@ -45,32 +45,32 @@ public class AudioManagerData : MonoBehaviour
 			this._rootNode.TraverseInit();
 		}
 		// '/' and '.' both separate segments, so "SFX/Game" and "SFX.Game" resolve alike.
-		string[] array = fullName.Replace('/', '.').Split(new char[]{'.'});
-		int num = 0;
-		AudioNode parent = this.AudioRootNode;
-		for (; num < array.Length; num++)
+		string[] segments = fullName.Replace('/', '.').Split(new char[]{'.'});
+		int i = 0;
+		AudioNode node = this.AudioRootNode;
+		for (; i < segments.Length; i++)
 		{
-			if (!parent.Childs.TryGetValue(array[num], out parent))
+			if (!node.Childs.TryGetValue(segments[i], out node))
 			{
 				// A missing segment anywhere makes the whole lookup return null.
-				parent = null;
+				node = null;
 				break;
 			}
 		}
-		return parent;
+		return node;
 	}
 
-	private AudioDataGroup GetGroupFromGameObject(GameObject obj, string path, AudioDataGroup parent)
+	private AudioDataGroup GetGroupFromGameObject(GameObject groupObject, string path, AudioDataGroup parent)
 	{
 		AudioDataGroup audioDataGroup = new AudioDataGroup();
 		audioDataGroup.Parent = parent;
-		foreach (Transform transform in obj.transform)
+		foreach (Transform child in groupObject.transform)
 		{
-			audioDataGroup.Childs.Add(transform.name, this.GetGroupFromGameObject(transform.gameObject, path + "." + transform.name, audioDataGroup));
+			audioDataGroup.Childs.Add(child.name, this.GetGroupFromGameObject(child.gameObject, path + "." + child.name, audioDataGroup));
 		}
-		foreach (AudioDataSampleBehaviour audioDataSampleBehaviour in obj.GetComponents<AudioDataSampleBehaviour>())
+		foreach (AudioDataSampleBehaviour audioDataSampleBehaviour in groupObject.GetComponents<AudioDataSampleBehaviour>())
 		{
-			AudioDataSample audioDataSample = new AudioDataSample(audioDataSampleBehaviour.AudioSourceRef, audioDataSampleBehaviour.AudioSourceRefBundlePath, obj, path);
+			AudioDataSample audioDataSample = new AudioDataSample(audioDataSampleBehaviour.AudioSourceRef, audioDataSampleBehaviour.AudioSourceRefBundlePath, groupObject, path);
 			audioDataSample.Parent = audioDataGroup;
 			audioDataGroup.Childs.Add(audioDataSample.SampleName, audioDataSample);
 			audioDataGroup.Samples.Add(audioDataSample);
