@@ -324,7 +324,7 @@ public class AudioManager : ManagerSingleton<AudioManager>
                 this.ClearMusicQueue();
             }
 
-            float num = 0f;
+            float extraDelay = 0f;
             // Replaying the same sample, or nothing playing, means no fade-out and no extra delay.
             if (music != this._currentMusicSample && this._currentMusicSample != null && this._currentMusicSample.IsPlaying())
             {
@@ -345,11 +345,11 @@ public class AudioManager : ManagerSingleton<AudioManager>
                 }
 
                 // The new track's fade-in waits 1 s plus delay while the displaced track fades.
-                num = 1f;
+                extraDelay = 1f;
             }
 
             this._currentMusicSample = music;
-            this._currentMusicSample.FadeIn(num + delay, 0.5f);
+            this._currentMusicSample.FadeIn(extraDelay + delay, 0.5f);
         }
     }
 
