@@ -11,8 +11,7 @@ public class CyteraBanner : CDNUITexture
     {
         get
         {
-            string assetName = "Image_CyteraBanner";
-            return assetName;
+            return "Image_CyteraBanner";
         }
     }
 
