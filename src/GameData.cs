@@ -149,7 +149,7 @@ public class GameData
 			if (BoostUnlockLevel == null)
 				BoostUnlockLevel = new List<int>();
 
-			for (int i = 0; i < 6; ++i)
+			for (int i = 0; i < (int)GameManager.Minigame.Count; ++i)
 			{
 				if (MiniGamesUnlockDifficultyLevel.Count <= i)
 					MiniGamesUnlockDifficultyLevel.Add(0);
@@ -167,13 +167,13 @@ public class GameData
 				RunsBestData[i].Init();
 			}
 
-			for (int i = 0; i < 4; ++i)
+			for (int i = 0; i < (int)GameManager.Characters.Count; ++i)
 			{
 				if (CharacterLockStatus.Count <= i)
 					CharacterLockStatus.Add(i == 0);
 			}
 
-			for (int j = 0; j < 6; j++)
+			for (int j = 0; j < (int)PowerupType.Count; j++)
 			{
 				if (BoostUnlockLevel.Count <= j)
 					BoostUnlockLevel.Add(-1);
@@ -197,7 +197,7 @@ public class GameData
 
 				// 31 slots per mini-game; slot 0 is excluded from the totals and from the star
 				// maximum.
-				for (int i = 0; i < 31; ++i)
+				for (int i = 0; i < GameManager.kNumDifficulty; ++i)
 				{
 					if (LevelData.Count <= i)
 					{
@@ -510,10 +510,10 @@ public class GameData
 	{
 		// A new card is drawn only when the stored value is 20 or above. Random.Range with ints
 		// excludes the upper bound, giving 0 to 19.
-		if ((int)CurrentRunData.ScareCardWon >= 20)
+		if (CurrentRunData.ScareCardWon >= ScareCard.COUNT)
 		{
 			//after Apes Together Strong pack, there will be 20 cards in total
-			CurrentRunData.ScareCardWon = (ScareCard)UnityEngine.Random.Range(0, 20);
+			CurrentRunData.ScareCardWon = (ScareCard)UnityEngine.Random.Range(0, (int)ScareCard.COUNT);
 
 			// A duplicate draw unlocks nothing, but the achievement counters below are still
 			// reported.
@@ -575,7 +575,7 @@ public class GameData
 	public void AddScore(long score)
 	{
 		// Taken from the score before adding, so a level change is detected only across this call.
-		int levelBefore = Mathf.Min(34, GameManager.GetLevelByCumulativeScore(GetCurrentCharacterLevelProgression().CumulativeScore));
+		int levelBefore = Mathf.Min(GameManager.kMaxPlayerLevel, GameManager.GetLevelByCumulativeScore(GetCurrentCharacterLevelProgression().CumulativeScore));
 
 		GetCurrentCharacterLevelProgression().CumulativeScore += score;
 		RefreshLevel();
@@ -690,7 +690,7 @@ public class GameData
 	public void RefreshLevel()
 	{
 		// Level is capped at 34; CumulativeScore is cast to int before the lookup.
-		GetCurrentCharacterLevelProgression().Level = Mathf.Min(34, GameManager.GetLevelByCumulativeScore((int)GetCurrentCharacterLevelProgression().CumulativeScore));
+		GetCurrentCharacterLevelProgression().Level = Mathf.Min(GameManager.kMaxPlayerLevel, GameManager.GetLevelByCumulativeScore((int)GetCurrentCharacterLevelProgression().CumulativeScore));
 	}
 
 	public int GetMinigameTotalScore()
