@@ -84,7 +84,7 @@ public class GameManager : ManagerSingleton<GameManager> {
 
     public static string GetAnalyticsCharacterName(Characters character)
     {
-        DebugTools.Assert((int)character < 4, string.Format("GameManager GetCharacterName() Invalid Character {0}\n", character));
+        DebugTools.Assert((int)character < (int)Characters.Count, string.Format("GameManager GetCharacterName() Invalid Character {0}\n", character));
         
         return _analyticsCharacterNames[(int)character];
     }
@@ -98,7 +98,7 @@ public class GameManager : ManagerSingleton<GameManager> {
 
     public static string GetCharacterName(Characters character)
     {
-        DebugTools.Assert((int)character < 4, string.Format("GameManager GetCharacterName() Invalid Character {0}\n", character));
+        DebugTools.Assert((int)character < (int)Characters.Count, string.Format("GameManager GetCharacterName() Invalid Character {0}\n", character));
 
         string key = _characterKeys[(int)character];
         return SellariaLocalization.Instance.GetValue(key);
@@ -113,7 +113,7 @@ public class GameManager : ManagerSingleton<GameManager> {
 
     public static string GetFullCharacterName(Characters character)
     {
-        DebugTools.Assert((int)character < 4, string.Format("GameManager GetCharacterName() Invalid Character {0}\n", character));
+        DebugTools.Assert((int)character < (int)Characters.Count, string.Format("GameManager GetCharacterName() Invalid Character {0}\n", character));
 
         string key = _fullCharacterKeys[(int)character];
         return SellariaLocalization.Instance.GetValue(key);
@@ -597,7 +597,7 @@ public class GameManager : ManagerSingleton<GameManager> {
                 return false;
             }
 
-            if (GameData.Instance.CurrentPlayerData.UnlockedScareCards.Count == 20)
+            if (GameData.Instance.CurrentPlayerData.UnlockedScareCards.Count == (int)ScareCard.COUNT)
                 return false;
 
             if (BuildConfig_Data.Instance.OverrideScareCardAppearingChance != 0f)
