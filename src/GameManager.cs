@@ -557,8 +557,7 @@ public class GameManager : ManagerSingleton<GameManager> {
     {
         // ReSharper disable once RedundantAssignment
         bool hasNoUsableTranslation = false;
-        string message = SellariaLocalization.Instance.GetValue("SocialTitle" + minigame, out hasNoUsableTranslation);
-        return message;
+        return SellariaLocalization.Instance.GetValue("SocialTitle" + minigame, out hasNoUsableTranslation);
     }
 
     #endregion
