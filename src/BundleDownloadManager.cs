@@ -332,7 +332,7 @@ public class BundleDownloadManager : UnityService<BundleDownloadManager>
     {
         // The object casts force a reference comparison. Only the first matching helper is
         // removed, and its coroutines keep running.
-        int bundleHelperIndex = _downloadBundleHelpers.FindIndex(p => (object)p.MainBundleInfo == (object)bundleInfo);
+        int bundleHelperIndex = _downloadBundleHelpers.FindIndex(p => p.MainBundleInfo == bundleInfo);
 
         if (bundleHelperIndex != -1)
         {

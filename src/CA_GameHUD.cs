@@ -52,7 +52,7 @@ public class CA_GameHUD : UIWindow
 	private const float _timerSlidePercentForZero               = 0.15f;
 	private const float _rideTimerSlidePercentForZero           = 0.15f;
 
-	private AudioRouteChange  _audioRootChange;
+	private AudioRouteChange  _audioRouteChange;
 	private LowBatteryHandler _lowBatteryHandler;
 	private ShutdownMenuHandler _shutdownMenuHandler;
 
@@ -91,10 +91,10 @@ public class CA_GameHUD : UIWindow
 		_currentPowerup	                                          = PowerupType.None;
 		_powerUpVisible	                                          = false;
 
-		_audioRootChange = gameObject.AddComponent<AudioRouteChange>();
+		_audioRouteChange = gameObject.AddComponent<AudioRouteChange>();
 		// Fields are assigned, not added, so each handler has exactly one callback. The low
 		// battery and shutdown handlers both go to LowBattery, which pauses.
-		_audioRootChange.mo_OnAudioDeviceUnpluggedMethod = AudioDeviceUnplugged;
+		_audioRouteChange.mo_OnAudioDeviceUnpluggedMethod = AudioDeviceUnplugged;
 
 		GameObject lowBatteryHandlerObj = new GameObject();
 		lowBatteryHandlerObj.name = "LowBatteryHandler";

@@ -1045,7 +1045,7 @@ public class CA_TallyScreen : UIWindow
 							// FinalResult.
 							if(GameData.Instance.CurrentPlayerData.Coins >= price)
 							{
-								PowerupType powerupType = (PowerupType)(int)Enum.Parse(typeof(PowerupType), _newUnlockData.TypeName);
+								PowerupType powerupType = (PowerupType)Enum.Parse(typeof(PowerupType), _newUnlockData.TypeName);
 						
 								GameData.Instance.IncreaseBoostItemLevel(powerupType, _newUnlockLevel);
 								GameData.Instance.SpendCoins(price);
@@ -1271,15 +1271,13 @@ public class CA_TallyScreen : UIWindow
 				// forth does not replay counting or unlocks. The focus is reapplied every frame of
 				// the flip.
 				UpdateFlipState(_scorePanel, _levelUpPanel, _finishedLevelUp ? State.FinalResult : State.LevelUp);
-				var o = GameObject.Find("Button_FlipToLevelUp");
-				UICamera.selectedObject = o;
+				UICamera.selectedObject = GameObject.Find("Button_FlipToLevelUp");
 				break;
 			}
 		case State.FlipToScoreCounting:
 			{
 				UpdateFlipState(_levelUpPanel, _scorePanel, _finishedCountingScore ? State.FinalResult : State.PointCountingCoins);	
-				var o = GameObject.Find("Button_FlipToScoreCounting");
-				UICamera.selectedObject = o;
+				UICamera.selectedObject = GameObject.Find("Button_FlipToScoreCounting");
 				break;
 			}
 		case State.LevelUp:

@@ -525,10 +525,10 @@ public class ScareCardsSelection : UIWindow
 			if ( _cardsCapsule1.Find ( UICamera.selectedObject.name ))
 			{
 				focusedCardImage = _cardsCapsule1.Find(UICamera.selectedObject.name).Find(UICamera.selectedObject.name).gameObject;
-				TweenColor.Begin(focusedCardImage, 0.1f, Color.grey);
+				TweenColor.Begin(focusedCardImage, InputController.kf_SelectTweenDuration, Color.grey);
 			} else if ( _cardsCapsule2.Find ( UICamera.selectedObject.name )){
 				focusedCardImage = _cardsCapsule2.Find(UICamera.selectedObject.name).Find(UICamera.selectedObject.name).gameObject;
-				TweenColor.Begin(focusedCardImage, 0.1f, Color.grey);
+				TweenColor.Begin(focusedCardImage, InputController.kf_SelectTweenDuration, Color.grey);
 			}
 			
 			_previousSelectedCard = focusedCardImage;
@@ -541,7 +541,7 @@ public class ScareCardsSelection : UIWindow
 	{
 		// A destroyed Unity object also tests false here.
 		if(_previousSelectedCard)
-			TweenColor.Begin(_previousSelectedCard, 0.1f, Color.white);
+			TweenColor.Begin(_previousSelectedCard, InputController.kf_SelectTweenDuration, Color.white);
 
 	}
 }

@@ -776,7 +776,7 @@ public class StoreMenu : UIWindow
 			{
 				_isFocusOnButton = false;
 				UICamera.selectedObject = null;
-				TweenColor.Begin (Tabs [_selectedTab].TabObject, 0.1f, Color.white);
+				TweenColor.Begin (Tabs [_selectedTab].TabObject, InputController.kf_SelectTweenDuration, Color.white);
 				if (_cachedCapsulesTransform.Count > 0)
 				{
 					InputController.tweenOnSelect (_cachedCapsulesTransform [WantedSelection].gameObject, false);
